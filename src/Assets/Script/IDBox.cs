@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class IDBox : MonoBehaviour {
+    public int ID = 0;
+}

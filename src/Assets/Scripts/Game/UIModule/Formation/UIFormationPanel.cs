@@ -1,0 +1,715 @@
+using System;using System.Collections;using System.Collections.Generic;using UnityEngine;
+
+public class UIFormationPanel : UIBasePanel
+{
+	public struct UnitCardHolder
+	{
+		public GameObject holder;
+
+		public UITexture unitCardImg;
+
+		public UILabel unitLevelLabel;
+
+		public UILabel unitNameLabel;
+
+		public UISprite attributeIcon;
+
+		public UISprite attackStyleIcon;
+
+		public UIAction uiAction;
+
+		public GameObject conditionNode;
+
+		public GameObject batchedNode;
+
+		public GameObject exploreNode;
+
+		public Unit unit;
+	}
+
+	public struct FormationUnitHolder
+	{
+		public GameObject holder;
+
+		public UISprite unitIcon;
+
+		public UISprite attackStyleIcon;
+
+		public UILabel unitLevel;
+
+		public Unit unit;
+	}
+
+	public enum eDragType
+	{
+		None,
+		Card_Move,
+		Card_Register
+	}
+
+	public struct InitCardTranInfo
+	{
+		public Vector3 localPos;
+
+		public Vector3 localScale;
+
+		public Quaternion localRotation;
+	}
+
+	public const int UNIT_VISIBLE_CARD_COUNT = 5;
+
+	public const int FORMATION_UNIT_COUNT = 4;
+
+	public UIUnitUpgradePopUp _UIUnitUpgradePopUp;
+
+	public GameObject _CardNode;
+
+	public GameObject _DragCursor;
+
+	public GameObject _FrontLeftFormationUnitNode;
+
+	public GameObject _FrontRightFormationUnitNode;
+
+	public GameObject _BackLeftFormationUnitNode;
+
+	public GameObject _BackRightFormationUnitNode;
+
+	public UIScrollBar _CardScrollBar;
+
+	public UILabel _CardScrollCurCountLabel;
+
+	public UILabel _CardScrollMaxCountLabel;
+
+	public UILabel _FormationTotalPower;
+
+	public UILabel _FormationFrontAddBonusLabel;
+
+	public UILabel _FormationFrontBonusLabel;
+
+	public UILabel _FormationFrontLevelLabel;
+
+	public UILabel _FormationFrontLevelupGoldLabel;
+
+	public UILabel _FormationBackAddBonusLabel;
+
+	public UILabel _FormationBackBonusLabel;
+
+	public UILabel _FormationBackLevelLabel;
+
+	public UILabel _FormationBackLevelupGoldLabel;
+
+	public UILabel _SelectedCardPower;
+
+	public UILabel _SelectedCardHP;
+
+	public UILabel _SelectedCardATT;
+
+	public UILabel _SelectedCardDEF;
+
+	private UIFormationPanel.UnitCardHolder[] _unitCardHolderList = new UIFormationPanel.UnitCardHolder[5];
+
+	private UIFormationPanel.InitCardTranInfo[] _initCardTranInfoList = new UIFormationPanel.InitCardTranInfo[5];
+
+	private UIFormationPanel.FormationUnitHolder[] _formationUnitHolderList = new UIFormationPanel.FormationUnitHolder[4];
+
+	private int _moveUnitCardIndex;
+
+	private UIFormationPanel.eDragType _dragType;
+
+	private int _dragUnitDataId;
+
+	private int _dragUnitFormationIndex;
+
+	private float _lastDragPosX;
+
+	private float _accumulateLerpValue;
+
+	private void Awake()
+	{
+		for (int i = 0; i < 5; i++)
+		{
+			this._unitCardHolderList[i].holder = this._CardNode.transform.FindChild(string.Format("BigHeroCard_{0}", i + 1)).gameObject;
+			Transform transform = this._unitCardHolderList[i].holder.transform;
+			this._unitCardHolderList[i].unitCardImg = transform.FindChild("HeroImage").gameObject.GetComponent<UITexture>();
+			this._unitCardHolderList[i].unitLevelLabel = transform.FindChild("CardLevel").gameObject.GetComponent<UILabel>();
+			this._unitCardHolderList[i].unitNameLabel = transform.FindChild("CardName").gameObject.GetComponent<UILabel>();
+			this._unitCardHolderList[i].attributeIcon = transform.FindChild("AttributeIcon").gameObject.GetComponent<UISprite>();
+			this._unitCardHolderList[i].attackStyleIcon = transform.FindChild("AttributeIcon2").gameObject.GetComponent<UISprite>();
+			this._unitCardHolderList[i].uiAction = transform.FindChild("HeroFrame").gameObject.GetComponent<UIAction>();
+			this._unitCardHolderList[i].conditionNode = transform.FindChild("HeroCondition").gameObject;
+			this._unitCardHolderList[i].batchedNode = this._unitCardHolderList[i].conditionNode.transform.FindChild("txt_batched").gameObject;
+			this._unitCardHolderList[i].exploreNode = this._unitCardHolderList[i].conditionNode.transform.FindChild("txt_Exploration").gameObject;
+			this._unitCardHolderList[i].unit = null;
+			this._initCardTranInfoList[i].localPos = transform.localPosition;
+			this._initCardTranInfoList[i].localScale = transform.localScale;
+			this._initCardTranInfoList[i].localRotation = transform.localRotation;
+		}
+		this.bindFormationUnitHolder(this._FrontLeftFormationUnitNode,"FrontLeftCard",0);
+		this.bindFormationUnitHolder(this._FrontRightFormationUnitNode,"FrontRightCard",1);
+		this.bindFormationUnitHolder(this._BackLeftFormationUnitNode,"BackLeftCard",2);
+		this.bindFormationUnitHolder(this._BackRightFormationUnitNode,"BackRightCard",3);
+	}
+
+	private void bindFormationUnitHolder(GameObject holder, string holderName, int index)
+	{
+		this._formationUnitHolderList[index].holder = holder;
+		Transform transform = this._formationUnitHolderList[index].holder.transform;
+		this._formationUnitHolderList[index].unitIcon = transform.FindChild("SmallHeroCard").GetComponent<UISprite>();
+		this._formationUnitHolderList[index].attackStyleIcon = transform.FindChild("AttriuteIcon").GetComponent<UISprite>();
+		this._formationUnitHolderList[index].unitLevel = transform.FindChild("CardLevel").GetComponent<UILabel>();
+		this._formationUnitHolderList[index].unit = null;
+	}
+
+	public override void Open()
+	{
+		SSingleton<EventManager>.Inst.AddUIEventHandler(new Action<UIEvent>(this.ProcessUIEventHandler));
+		User user = World.Inst.GetUser();
+		List<Unit> unitList = user.GetUnitList();
+		this._lastDragPosX = 0f;
+		this._accumulateLerpValue = 0f;
+		this._moveUnitCardIndex = 0;
+		this._dragType = UIFormationPanel.eDragType.None;
+		this._dragUnitDataId = 0;
+		this._dragUnitFormationIndex = -1;
+		this._DragCursor.SetActive(false);
+		this._CardScrollBar.numberOfSteps = unitList.Count;
+		this.updateUnitCard();
+		this.updateFormation();
+		this.updateCardScrollBar();
+		this.updateCardScrollLabel();
+		this._UIUnitUpgradePopUp.Hide();
+	}
+
+	public override void Open(params object[] args)
+	{
+		this.Open();
+		int unitIndex = (int)args[0];
+		Unit unit = World.Inst.GetUser().GetUnit(unitIndex);
+		if (unit == null)
+		{
+			return;
+		}
+		this._UIUnitUpgradePopUp.ShowProperty(unit);
+	}
+
+	public override void Close()
+	{
+		SSingleton<EventManager>.Inst.RemoveUIEventHandler(new Action<UIEvent>(this.ProcessUIEventHandler));
+	}
+
+	private void updateUnitCard()
+	{
+		Log.Debug(LogModule.UIFormation, "UIFormationPanel::updateUnitCard", new object[]{
+			
+		});
+		User user = World.Inst.GetUser();
+		List<Unit> unitList = user.GetUnitList();
+		Formation formation = user.GetFormation();
+		int[] formationUnitList = formation.GetFormationUnitList();
+		List<ExploreRuinStageInfo> ExploreRuinStageInfoList = user.GetExploreRuinStageInfoList();
+		for (int i = 0; i < 5; i++)
+		{
+			int num = this._moveUnitCardIndex + i - 2;
+			Transform transform = this._unitCardHolderList[i].holder.transform;
+			transform.localPosition = this._initCardTranInfoList[i].localPos;
+			transform.localScale = this._initCardTranInfoList[i].localScale;
+			transform.localRotation = this._initCardTranInfoList[i].localRotation;
+			if (unitList.Count <= num || num < 0)
+			{
+				this._unitCardHolderList[i].holder.SetActive(false);
+				this._unitCardHolderList[i].unit = null;
+			}
+			else
+			{
+				Unit unit = unitList[num];
+				DTUnit dTUnit = DataManager.GetDTUnit(unit.GetDataID());
+				this._unitCardHolderList[i].holder.SetActive(true);
+				this._unitCardHolderList[i].unitCardImg.mainTexture = SBehaviourSingleton<GameManager>.Inst.LoadUnitCardTexure(dTUnit.Image);
+				this._unitCardHolderList[i].unitLevelLabel.text = string.Format("LV.{0}", unit.GetLevel());
+				this._unitCardHolderList[i].unitNameLabel.text = dTUnit.UnitName;
+				this._unitCardHolderList[i].unit = unit;
+				this._unitCardHolderList[i].attributeIcon.spriteName = ContentsHelper.GetAttributeIcon(dTUnit.Attribute);
+				this._unitCardHolderList[i].attackStyleIcon.spriteName = ContentsHelper.GetAttackStyleIcon(dTUnit.AttackStyle);
+				if (ContainerHelper.IsCondition<int>(formationUnitList, (int formationUnit) => formationUnit == dTUnit.ID))
+				{
+					this._unitCardHolderList[i].conditionNode.SetActive(true);
+					this._unitCardHolderList[i].batchedNode.SetActive(true);
+					this._unitCardHolderList[i].exploreNode.SetActive(false);
+				}
+				else if (ContainerHelper.IsCondition<ExploreRuinStageInfo>(ExploreRuinStageInfoList, (ExploreRuinStageInfo exploreInfo) => exploreInfo.unitDataID == dTUnit.ID))
+				{
+					this._unitCardHolderList[i].conditionNode.SetActive(true);
+					this._unitCardHolderList[i].batchedNode.SetActive(false);
+					this._unitCardHolderList[i].exploreNode.SetActive(true);
+				}
+				else
+				{
+					this._unitCardHolderList[i].conditionNode.SetActive(false);
+					this._unitCardHolderList[i].batchedNode.SetActive(false);
+					this._unitCardHolderList[i].exploreNode.SetActive(false);
+				}
+			}
+		}
+		if (this._unitCardHolderList[2].unit == null)
+		{
+			return;
+		}
+		Stat stat = new Stat();
+		stat.InitializeUnitStat(this._unitCardHolderList[2].unit);
+		DTUnit curUnitInfo = DataManager.GetDTUnit(this._unitCardHolderList[2].unit.GetDataID());
+		this._SelectedCardPower.text = this._unitCardHolderList[2].unit.GetUnitPower().ToString();
+		this._SelectedCardHP.text = stat.HPMAX.ToString();
+		this._SelectedCardATT.text = stat.ATT.ToString();
+		this._SelectedCardDEF.text = stat.DEF.ToString();
+	}
+
+	private void updateCardScrollBar()
+	{
+		User user = World.Inst.GetUser();
+		List<Unit> unitList = user.GetUnitList();
+		if (unitList == null || unitList.Count <= 1)
+		{
+			return;
+		}
+		float num = 1f / (float)(unitList.Count - 1);
+		float num2 = (float)this._moveUnitCardIndex * num;
+		if (1f < num2)
+		{
+			num2 = 1f;
+		}
+		this._CardScrollBar.value = num2;
+	}
+
+	private void updateCardScrollLabel()
+	{
+		User user = World.Inst.GetUser();
+		List<Unit> unitList = user.GetUnitList();
+		this._CardScrollCurCountLabel.text = (this._moveUnitCardIndex + 1).ToString();
+		this._CardScrollMaxCountLabel.text = unitList.Count.ToString();
+	}
+
+	private void updateFormation()
+	{
+		User user = World.Inst.GetUser();
+		Formation formation = user.GetFormation();
+		int num = 0;
+		for (int i = 0; i < 4; i++)
+		{
+			Unit formationUnit = formation.GetFormationUnit(i);
+			if (formationUnit == null)
+			{
+				this._formationUnitHolderList[i].unitIcon.enabled = false;
+				this._formationUnitHolderList[i].attackStyleIcon.enabled = false;
+				this._formationUnitHolderList[i].unitLevel.enabled = false;
+				this._formationUnitHolderList[i].unit = null;
+			}
+			else
+			{
+				this._formationUnitHolderList[i].unitIcon.enabled = true;
+				this._formationUnitHolderList[i].attackStyleIcon.enabled = true;
+				this._formationUnitHolderList[i].unitLevel.enabled = true;
+				DTUnit dTUnit = DataManager.GetDTUnit(formationUnit.GetDataID());
+				this._formationUnitHolderList[i].unit = formationUnit;
+				this._formationUnitHolderList[i].unitIcon.spriteName = dTUnit.Icon;
+				this._formationUnitHolderList[i].attackStyleIcon.spriteName = ContentsHelper.GetAttackStyleIcon(dTUnit.AttackStyle);
+				this._formationUnitHolderList[i].unitLevel.text = string.Format("LV.{0}", formationUnit.GetLevel());
+				num += formationUnit.GetUnitPower();
+			}
+		}
+		this._FormationTotalPower.text = num.ToString();
+		DTUnitFormation unitFormation = DataManager.GetUnitFormation(eUnitFormationType.Front);
+		DTUnitFormation unitFormation2 = DataManager.GetUnitFormation(eUnitFormationType.Front);
+		this._FormationFrontLevelLabel.text = string.Format("LV.{0}", formation.GetFrontLevel());
+		this._FormationFrontAddBonusLabel.text = string.Format("+{0:F1}%", unitFormation.ValueRise * 100f);
+		this._FormationFrontBonusLabel.text = string.Format("+{0:F1}%", formation.GetFrontBonus() * 100f);
+		this._FormationFrontLevelupGoldLabel.text = formation.GetNeedFrontLevelupGold().ToString();
+		this._FormationBackLevelLabel.text = string.Format("LV.{0}", formation.GetBackLevel());
+		this._FormationBackAddBonusLabel.text = string.Format("+{0:F1}%", unitFormation2.ValueRise * 100f);
+		this._FormationBackBonusLabel.text = string.Format("+{0:F1}%", formation.GetBackBonus() * 100f);
+		this._FormationBackLevelupGoldLabel.text = formation.GetNeedBackLevelupGold().ToString();
+	}
+
+	public void OnCardScrollChanged()
+	{
+		User user = World.Inst.GetUser();
+		List<Unit> unitList = user.GetUnitList();
+		if (unitList == null || unitList.Count <= 1)
+		{
+			return;
+		}
+		float num = 1f / (float)(unitList.Count - 1);
+		Log.Debug(LogModule.UIFormation, "UIFormationPanel::OnCardScrollChanged {0} {1} {2} {3}", new object[]{
+			this._CardScrollBar.value,
+			num,
+			this._CardScrollBar.value / num,
+			Mathf.RoundToInt(this._CardScrollBar.value / num)
+		});
+		this._moveUnitCardIndex = Mathf.RoundToInt(this._CardScrollBar.value / num);
+		this.updateUnitCard();
+		this.updateCardScrollLabel();
+	}
+
+	public void OnDragCallBack(UIActionDragInfo dragInfo)
+	{
+		Vector3 vector = dragInfo.dragPos - dragInfo.dragStartPos;
+		if (this._dragType == UIFormationPanel.eDragType.None)
+		{
+			if (Math.Abs(vector.y) < Math.Abs(vector.x))
+			{
+				this._dragType = UIFormationPanel.eDragType.Card_Move;
+			}
+			else if (vector.y < 0f && dragInfo.uiAction.gameObject != this._CardNode.gameObject)
+			{
+				Unit unit = null;
+				for (int i = 0; i < 5; i++)
+				{
+					if (this._unitCardHolderList[i].uiAction == dragInfo.uiAction)
+					{
+						unit = this._unitCardHolderList[i].unit;
+						break;
+					}
+				}
+				if (unit == null)
+				{
+					return;
+				}
+				Formation formation = World.Inst.GetUser().GetFormation();
+				if (!formation.CheckRegisterFormationUnit(unit.GetDataID()))
+				{
+					return;
+				}
+				this._dragType = UIFormationPanel.eDragType.Card_Register;
+				DTUnit dTUnit = DataManager.GetDTUnit(unit.GetDataID());
+				this._dragUnitDataId = unit.GetDataID();
+				this._DragCursor.SetActive(true);
+				this._DragCursor.GetComponent<UISprite>().spriteName = dTUnit.Icon;
+			}
+		}
+		switch (this._dragType)
+		{
+		case UIFormationPanel.eDragType.Card_Move:
+			this.rotateCard(vector);
+			break;
+		case UIFormationPanel.eDragType.Card_Register:
+		{
+			Vector3 dragPos = dragInfo.dragPos;
+			dragPos.x = Mathf.Clamp01(dragPos.x / (float)Screen.width);
+			dragPos.y = Mathf.Clamp01(dragPos.y / (float)Screen.height);
+			this._DragCursor.transform.position = UICamera.mainCamera.ViewportToWorldPoint(dragPos);
+			break;
+		}
+		}
+	}
+
+	public void OnDragCompleteCallBack(UIActionDragInfo dragInfo)
+	{
+		User user = World.Inst.GetUser();
+		switch (this._dragType)
+		{
+		case UIFormationPanel.eDragType.Card_Move:
+			SBehaviourSingleton<SoundManager>.Inst.PlaySound("UI_Wheel");
+			{
+				List<Unit> unitList = user.GetUnitList();
+				if (this._accumulateLerpValue < -0.5f && this._moveUnitCardIndex < unitList.Count - 1)
+				{
+					this._moveUnitCardIndex++;
+				}
+				else if (0.5f < this._accumulateLerpValue && 0 < this._moveUnitCardIndex)
+				{
+					this._moveUnitCardIndex--;
+				}
+			}
+			break;
+		case UIFormationPanel.eDragType.Card_Register:
+		{
+			RaycastHit raycastHit;
+			Camera mainCamera = UICamera.mainCamera;
+			Ray ray = mainCamera.ScreenPointToRay(dragInfo.dragPos);
+			if (Physics.Raycast(ray, out raycastHit, float.PositiveInfinity))
+			{
+				for (int i = 0; i < this._formationUnitHolderList.Length; i++)
+				{
+					if (this._formationUnitHolderList[i].holder == raycastHit.collider.gameObject)
+					{
+						Formation formation = user.GetFormation();
+						formation.RequestRegisterFormationUnit(this._dragUnitDataId, i);
+						this.updateFormation();
+						break;
+					}
+				}
+			}
+			break;
+		}
+		}
+		this._DragCursor.SetActive(false);
+		this._lastDragPosX = 0f;
+		this._accumulateLerpValue = 0f;
+		this._dragType = UIFormationPanel.eDragType.None;
+		this._dragUnitDataId = 0;
+		this.updateUnitCard();
+		this.updateCardScrollBar();
+		this.updateCardScrollLabel();
+		Log.Debug(LogModule.UIFormation, "UIFormationPanel::OnDragCompleteCallBack complete", new object[]{
+			
+		});
+	}
+
+	public void OnDragUnitCallBack(UIActionDragInfo dragInfo)
+	{
+		Unit unit = null;
+		for (int i = 0; i < 4; i++)
+		{
+			if (this._formationUnitHolderList[i].holder == dragInfo.uiAction.gameObject)
+			{
+				this._dragUnitFormationIndex = i;
+				unit = this._formationUnitHolderList[i].unit;
+				break;
+			}
+		}
+		if (unit == null)
+		{
+			return;
+		}
+		DTUnit dTUnit = DataManager.GetDTUnit(unit.GetDataID());
+		this._dragUnitDataId = unit.GetDataID();
+		this._DragCursor.SetActive(true);
+		this._DragCursor.GetComponent<UISprite>().spriteName = dTUnit.Icon;
+		Vector3 dragPos = dragInfo.dragPos;
+		dragPos.x = Mathf.Clamp01(dragPos.x / (float)Screen.width);
+		dragPos.y = Mathf.Clamp01(dragPos.y / (float)Screen.height);
+		this._DragCursor.transform.position = UICamera.mainCamera.ViewportToWorldPoint(dragPos);
+	}
+
+	public void OnDragUnitCompleteCallBack(UIActionDragInfo dragInfo)
+	{
+		if (this._dragUnitFormationIndex < 0)
+		{
+			return;
+		}
+		User user = World.Inst.GetUser();
+		Formation formation = user.GetFormation();
+		bool flag = false;
+		RaycastHit raycastHit;
+		Camera mainCamera = UICamera.mainCamera;
+		Ray ray = mainCamera.ScreenPointToRay(dragInfo.dragPos);
+		if (Physics.Raycast(ray, out raycastHit, float.PositiveInfinity))
+		{
+			for (int i = 0; i < this._formationUnitHolderList.Length; i++)
+			{
+				if (this._formationUnitHolderList[i].holder == raycastHit.collider.gameObject)
+				{
+					flag = true;
+					formation.RequestRegisterFormationUnit(this._dragUnitDataId, i);
+					break;
+				}
+			}
+		}
+		if (!flag)
+		{
+			formation.RequestRegisterFormationUnit(0, this._dragUnitFormationIndex);
+		}
+		this.updateFormation();
+		this._DragCursor.SetActive(false);
+		this._dragUnitDataId = 0;
+		this._dragUnitFormationIndex = -1;
+		Log.Debug(LogModule.UIFormation, "UIFormationPanel::OnDragUnitCompleteCallBack complete", new object[]{
+			
+		});
+	}
+
+	private void rotateCard(Vector3 dragVec)
+	{
+		User user = World.Inst.GetUser();
+		List<Unit> unitList = user.GetUnitList();
+		float num = dragVec.x - this._lastDragPosX;
+		if (this._lastDragPosX == 0f)
+		{
+			this._accumulateLerpValue = 0f;
+		}
+		this._lastDragPosX = dragVec.x;
+		float num2 = num / 100f;
+		this._accumulateLerpValue += num2;
+		if (this._accumulateLerpValue < -0.5f && unitList.Count - 1 <= this._moveUnitCardIndex)
+		{
+			this._accumulateLerpValue = -0.5f;
+		}
+		else if (0.5f < this._accumulateLerpValue && this._moveUnitCardIndex <= 0)
+		{
+			this._accumulateLerpValue = 0.5f;
+		}
+		Log.Debug(LogModule.UIFormation, "UIFormationPanel::rotateCard {0}", new object[]{
+			this._accumulateLerpValue
+		});
+		if (1f <= Math.Abs(this._accumulateLerpValue))
+		{
+			if (0f < this._accumulateLerpValue)
+			{
+				this._accumulateLerpValue -= (int)this._accumulateLerpValue;
+				this._moveUnitCardIndex--;
+			}
+			else
+			{
+				this._accumulateLerpValue += (int)(-this._accumulateLerpValue);
+				this._moveUnitCardIndex++;
+			}
+			SBehaviourSingleton<SoundManager>.Inst.PlaySound("UI_Wheel");
+			this.updateUnitCard();
+			this.updateCardScrollBar();
+			this.updateCardScrollLabel();
+		}
+		if (0f < this._accumulateLerpValue)
+		{
+			for (int i = 0; i < 5; i++)
+			{
+				float num3 = this._accumulateLerpValue;
+				int num4 = i;
+				if (num4 == 4)
+				{
+					num4 = 3;
+					num3 += 1f;
+				}
+				Transform transform = this._unitCardHolderList[i].holder.transform;
+				transform.localPosition = Vector3.SlerpUnclamped(this._initCardTranInfoList[num4].localPos, this._initCardTranInfoList[num4 + 1].localPos, num3);
+				transform.localScale = Vector3.LerpUnclamped(this._initCardTranInfoList[num4].localScale, this._initCardTranInfoList[num4 + 1].localScale, num3);
+				transform.localRotation = Quaternion.SlerpUnclamped(this._initCardTranInfoList[num4].localRotation, this._initCardTranInfoList[num4 + 1].localRotation, num3);
+			}
+		}
+		else
+		{
+			for (int j = 0; j < 5; j++)
+			{
+				float num5 = -this._accumulateLerpValue;
+				int num6 = j;
+				if (num6 == 0)
+				{
+					num6 = 1;
+					num5 += 1f;
+				}
+				Transform transform2 = this._unitCardHolderList[j].holder.transform;
+				transform2.localPosition = Vector3.SlerpUnclamped(this._initCardTranInfoList[num6].localPos, this._initCardTranInfoList[num6 - 1].localPos, num5);
+				transform2.localScale = Vector3.LerpUnclamped(this._initCardTranInfoList[num6].localScale, this._initCardTranInfoList[num6 - 1].localScale, num5);
+				transform2.localRotation = Quaternion.SlerpUnclamped(this._initCardTranInfoList[num6].localRotation, this._initCardTranInfoList[num6 - 1].localRotation, num5);
+			}
+		}
+	}
+
+	public void OnClickFormationFrontLevelup()
+	{
+		User user = World.Inst.GetUser();
+		Formation formation = user.GetFormation();
+		if (user.Gold < formation.GetNeedFrontLevelupGold())
+		{
+			SBehaviourSingleton<UIManager>.Inst.OpenUIConfirm(eConfirmType.Confirm, "txt_lackfund", null);
+			return;
+		}
+		if (formation.GetLimitFomationLevel() <= formation.GetFrontLevel())
+		{
+			SBehaviourSingleton<UIManager>.Inst.OpenUIConfirm(eConfirmType.Confirm, "txt_lackAccountLevel", null);
+			return;
+		}
+		formation.RequestLevelupFront();
+	}
+
+	public void OnClickFormationBackLevelup()
+	{
+		User user = World.Inst.GetUser();
+		Formation formation = user.GetFormation();
+		if (user.Gold < formation.GetNeedBackLevelupGold())
+		{
+			SBehaviourSingleton<UIManager>.Inst.OpenUIConfirm(eConfirmType.Confirm, "txt_lackfund", null);
+			return;
+		}
+		if (formation.GetLimitFomationLevel() <= formation.GetBackLevel())
+		{
+			SBehaviourSingleton<UIManager>.Inst.OpenUIConfirm(eConfirmType.Confirm, "txt_lackAccountLevel", null);
+			return;
+		}
+		formation.RequestLevelupBack();
+	}
+
+	public void OnHoldUnit(UIAction uiAction)
+	{
+		int num = -1;
+		for (int i = 0; i < this._unitCardHolderList.Length; i++)
+		{
+			if (this._unitCardHolderList[i].uiAction == uiAction)
+			{
+				num = i;
+				break;
+			}
+		}
+		if (num == -1)
+		{
+			return;
+		}
+		SBehaviourSingleton<UIManager>.Inst.OpenEventPanel<UIUnitInfoPopUpPanel>(new object[]{
+			this._unitCardHolderList[num].unit.GetDataID()
+		});
+	}
+
+	public void OnHoldFormationUnit(UIAction uiAction)
+	{
+		Unit unit = null;
+		for (int i = 0; i < 4; i++)
+		{
+			if (this._formationUnitHolderList[i].holder == uiAction.gameObject)
+			{
+				unit = this._formationUnitHolderList[i].unit;
+				break;
+			}
+		}
+		if (unit == null)
+		{
+			return;
+		}
+		SBehaviourSingleton<UIManager>.Inst.OpenEventPanel<UIUnitInfoPopUpPanel>(new object[]{
+			unit.GetDataID()
+		});
+	}
+
+	public void OnClickTip()
+	{
+		SBehaviourSingleton<UIManager>.Inst.OpenPopUpPanel<UIHelpHeroPanel>(new object[]{
+			
+		});
+	}
+
+	public void OnClickUnitUpgrade()
+	{
+		User user = World.Inst.GetUser();
+		List<Unit> unitList = user.GetUnitList();
+		this._UIUnitUpgradePopUp.Show(unitList[this._moveUnitCardIndex]);
+	}
+
+	public void ProcessUIEventHandler(UIEvent uiEvent)
+	{
+		UIEventCmd cmd = uiEvent.cmd;
+		if (cmd == UIEventCmd.FormationLevelup)
+		{
+			this.updateFormation();
+			SBehaviourSingleton<SoundManager>.Inst.PlaySound("UI_GearUpgraded");
+		}
+	}
+
+	public void UpdateContents()
+	{
+		this.updateUnitCard();
+		this.updateFormation();
+	}
+
+	public void OnClickBack()
+	{
+		SBehaviourSingleton<GameSceneManager>.Inst._UIMainPanel.ShowMainHomePanel();
+	}
+
+	public override bool ProcessEscapeEvent()
+	{
+		if (this._UIUnitUpgradePopUp.gameObject.activeSelf)
+		{
+			this._UIUnitUpgradePopUp.OnClickHide();
+			return true;
+		}
+		this.OnClickBack();
+		return true;
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class SkillTestScene : MonoBehaviour
+{
+    void Start()
+    {
+        Config.LoadConfig();
+        DataManager.LoadData();
+    }
+    
+}
