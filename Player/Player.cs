@@ -1,0 +1,30 @@
+// The host's part of the Unity player and editor: the paths and the data build.
+using System;
+using System.IO;
+using UnityEngine;
+
+public static class Player
+{
+	// Application.dataPath is the checkout's src/Assets; saves go under the user's home unless LOSTKEEPER_DATA names another folder
+	public static void SetPaths()
+	{
+		for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
+		{
+			string assets = Path.Combine(d.FullName, "src", "Assets");
+			if (Directory.Exists(assets))
+			{
+				Application.dataPath = assets;
+				break;
+			}
+		}
+		string data = Environment.GetEnvironmentVariable("LOSTKEEPER_DATA");
+		Application.persistentDataPath = string.IsNullOrEmpty(data) ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".lostkeeper") : data;
+	}
+
+	// the editor menu's data build (wired in the Data issue)
+	public static bool BuildData()
+	{
+		Console.Error.WriteLine("the data build is not wired yet");
+		return false;
+	}
+}

@@ -1,0 +1,267 @@
+// Stand-in for UnityEngine.Resources and the assets it returns. A file under src/Assets/Resources/ loads as a
+// TextAsset; the art the repository does not hold loads as a blank placeholder (textures, sounds, prefabs).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Text;
+
+namespace UnityEngine
+{
+	public class TextAsset : Object
+	{
+		readonly byte[] _bytes;
+
+		public TextAsset(byte[] bytes) { _bytes = bytes; }
+
+		public byte[] bytes { get { return _bytes; } }
+		public string text { get { return Encoding.UTF8.GetString(_bytes); } }
+	}
+
+	public class Texture : Object
+	{
+		public virtual int width { get { return 0; } }
+		public virtual int height { get { return 0; } }
+	}
+
+	public class Texture2D : Texture
+	{
+	}
+
+	public class AudioClip : Object
+	{
+	}
+
+	public class AnimationClip : Object
+	{
+		public float length { get; internal set; }
+	}
+
+	public class RuntimeAnimatorController : Object
+	{
+		public AnimationClip[] animationClips { get; internal set; }
+	}
+
+	public class Shader : Object
+	{
+		public static Shader Find(string name) { return new Shader() { name = name }; }
+	}
+
+	public class Material : Object
+	{
+		public Shader shader { get; set; }
+		public Vector2 mainTextureOffset { get; set; }
+		public Vector2 mainTextureScale { get; set; }
+		readonly Dictionary<string, Texture> _textures = new Dictionary<string, Texture>();
+
+		public void SetTexture(string propertyName, Texture texture) { _textures[propertyName] = texture; }
+	}
+
+	public static class Resources
+	{
+		static readonly Dictionary<string, Object> _cache = new Dictionary<string, Object>();
+		static readonly string[] _textExtensions = { ".bytes", ".txt", ".json", ".xml" };
+
+		public static string Root { get { return Path.Combine(Application.dataPath, "Resources"); } }
+
+		internal static void ClearCache() { _cache.Clear(); }
+
+		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
+
+		public static Object Load(string path) { return Load(path, null); }
+
+		static Object Load(string path, Type type)
+		{
+			string key = path + "|" + (type == null ? "" : type.Name);
+			Object found;
+			if (_cache.TryGetValue(key, out found) && found != null)
+				return found;
+			found = LoadFile(path);
+			if (found == null)
+				found = Placeholder.Create(path, type ?? GuessType(path));
+			if (found != null && type != null && !type.IsInstanceOfType(found))
+				found = null;
+			_cache[key] = found;
+			return found;
+		}
+
+		static Object LoadFile(string path)
+		{
+			foreach (string ext in _textExtensions)
+			{
+				string file = Path.Combine(Root, path + ext);
+				if (File.Exists(file))
+					return new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileName(path) };
+			}
+			return null;
+		}
+
+		// what an untyped Load of an absent file stands for, by the folders src loads from
+		static Type GuessType(string path)
+		{
+			string p = path.ToLowerInvariant();
+			if (p.StartsWith("textures/"))
+				return typeof(Texture2D);
+			if (p.StartsWith("prefabs/sound/"))
+				return typeof(AudioClip);
+			if (p.StartsWith("data/"))
+				return typeof(TextAsset);
+			return typeof(GameObject);
+		}
+
+		public static void UnloadUnusedAssets()
+		{
+		}
+	}
+
+	// blank placeholders for the art the repository does not hold
+	static class Placeholder
+	{
+		const int ArrayLength = 10;
+		const int MaxDepth = 10;
+		static readonly Dictionary<Type, bool> _hasSubclass = new Dictionary<Type, bool>();
+		static Dictionary<string, Type> _componentTypes;
+
+		public static Object Create(string path, Type type)
+		{
+			string last = path.Substring(path.LastIndexOf('/') + 1);
+			if (type == typeof(TextAsset))
+				return null;
+			if (type == typeof(Texture2D) || type == typeof(Texture))
+				return new Texture2D() { name = last };
+			if (type == typeof(AudioClip))
+				return new AudioClip() { name = last };
+			if (type == typeof(AnimationClip))
+				return new AnimationClip() { name = last };
+			if (type != typeof(GameObject) && type != typeof(Object))
+				return null;
+			// a prefab: it carries the component whose class has the path's last name
+			GameObject go = new GameObject(last, true);
+			go._isAsset = true;
+			go._elastic = true;
+			Type comp = ComponentType(last);
+			if (comp != null)
+				go.AddComponent(comp);
+			return go;
+		}
+
+		static Type ComponentType(string name)
+		{
+			if (_componentTypes == null)
+			{
+				_componentTypes = new Dictionary<string, Type>();
+				foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+				{
+					foreach (Type t in SafeTypes(a))
+					{
+						if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && !t.IsGenericTypeDefinition)
+							_componentTypes[t.Name] = t;
+					}
+				}
+			}
+			Type found;
+			return _componentTypes.TryGetValue(name, out found) ? found : null;
+		}
+
+		static Type[] SafeTypes(Assembly a)
+		{
+			try
+			{
+				return a.GetTypes();
+			}
+			catch (ReflectionTypeLoadException e)
+			{
+				return Array.FindAll(e.Types, t => t != null);
+			}
+		}
+
+		// GetComponent<T>() on a placeholder object adds T when it is missing and there is one concrete T
+		public static bool CanAdd(Type t)
+		{
+			if (t.IsAbstract || t.IsInterface || t == typeof(Transform) || !typeof(Component).IsAssignableFrom(t))
+				return false;
+			bool has;
+			if (!_hasSubclass.TryGetValue(t, out has))
+			{
+				has = false;
+				foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+				{
+					foreach (Type s in SafeTypes(a))
+					{
+						if (s != t && t.IsAssignableFrom(s))
+						{
+							has = true;
+							break;
+						}
+					}
+					if (has)
+						break;
+				}
+				_hasSubclass[t] = has;
+			}
+			return !has;
+		}
+
+		public static Transform BlankChild(Transform parent, string name)
+		{
+			GameObject child = new GameObject(name, true);
+			child._elastic = true;
+			child.transform.AttachTo(parent);
+			if (!parent.gameObject._isAsset)
+				Engine.RegisterBare(child);
+			return child.transform;
+		}
+
+		// a null serialized reference of a prefab's component gets a child named after the field, carrying that component
+		public static void Wire(Component c)
+		{
+			int depth = 0;
+			for (Transform t = c.transform; t != null; t = t._parent)
+				depth++;
+			if (depth > MaxDepth)
+				return;
+			foreach (FieldInfo f in Serialization.SerializedFields(c.GetType()))
+			{
+				if (f.IsDefined(typeof(HideInInspector), false))
+					continue;
+				Type ft = f.FieldType;
+				if (ft.IsArray && Wireable(ft.GetElementType()))
+				{
+					Array array = f.GetValue(c) as Array;
+					if (array == null)
+						array = Array.CreateInstance(ft.GetElementType(), ArrayLength);
+					for (int i = 0; i < array.Length; ++i)
+					{
+						if (array.GetValue(i) as Object == null)
+							array.SetValue(Make(c, f.Name + i, ft.GetElementType()), i);
+					}
+					f.SetValue(c, array);
+				}
+				else if (Wireable(ft) && f.GetValue(c) as Object == null)
+					f.SetValue(c, Make(c, f.Name, ft));
+			}
+		}
+
+		static bool Wireable(Type t)
+		{
+			return t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && (t == typeof(Transform) || CanAdd(t));
+		}
+
+		static Object Make(Component owner, string name, Type type)
+		{
+			// a reference to a component an ancestor carries points at it, as inside a prefab
+			for (Transform t = owner.transform; t != null && typeof(Component).IsAssignableFrom(type) && type != typeof(Transform); t = t._parent)
+			{
+				Component up = t.gameObject.FindComponent(type);
+				if (up != null)
+					return up;
+			}
+			Transform child = BlankChild(owner.transform, name);
+			if (type == typeof(GameObject))
+				return child.gameObject;
+			if (type == typeof(Transform))
+				return child;
+			return child.gameObject.AddComponent(type);
+		}
+	}
+}
