@@ -80,7 +80,7 @@ public class GoogleManager : LoginManager
 	{
 		if (_requestedAchievementList.Contains(id) == true) return;
 
-		Achievement googleAchievment = PlayGamesPlatform.Instance.GetAchievement(id);
+		GooglePlayGames.BasicApi.Achievement googleAchievment = PlayGamesPlatform.Instance.GetAchievement(id);
 		if (googleAchievment == null) return;
 		if (googleAchievment.IsUnlocked == true) return;
 		

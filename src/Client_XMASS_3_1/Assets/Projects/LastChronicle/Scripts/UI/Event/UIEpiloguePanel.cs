@@ -29,7 +29,7 @@ public class UIEpiloguePanel : UIBasePanel
 
 	public GameObject		_EndingNode;
 	public UILabel			_EndingLabel;
-	public Animation		_FinAnim;
+	public UnityEngine.Animation		_FinAnim;
 
 	// 시작, 끝 스토리 ID 
 	int					_storyStartID;
