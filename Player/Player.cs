@@ -1,5 +1,6 @@
 // The host's part of the Unity player and editor: the paths and the data build.
 using System;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 
@@ -21,10 +22,14 @@ public static class Player
 		Application.persistentDataPath = string.IsNullOrEmpty(data) ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".lostkeeper") : data;
 	}
 
-	// the editor menu's data build (wired in the Data issue)
+	// the editor menu's data build: Datatable/*.xml into Resources/Data/*.bytes, with "." decimals whatever the machine's culture
 	public static bool BuildData()
 	{
-		Console.Error.WriteLine("the data build is not wired yet");
-		return false;
+		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+		CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
+		Directory.CreateDirectory(Path.Combine(Application.dataPath, "Resources", "Data"));
+		bool ok = DataManager.MakeData() && TextManager.MakeTextData() && new ConfigLoader().MakeSerializeFile();
+		Console.WriteLine(ok ? "data built in " + Path.Combine(Application.dataPath, "Resources", "Data") : "data build failed");
+		return ok;
 	}
 }

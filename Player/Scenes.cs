@@ -1,5 +1,6 @@
 // The scenes of the build settings. Unity scenes are not in the repository: each builder creates only the objects
-// that scene holds. The tests use the same builders.
+// that scene holds (a UI root with its camera, the managers and the scene's own script) and sets the serialized
+// fields the scene would set. Panels that a scene holds are their prefabs' placeholders. The tests use the same builders.
 using UnityEngine;
 
 public static class Scenes
@@ -8,6 +9,145 @@ public static class Scenes
 
 	public static void Register()
 	{
-		Engine.RegisterScene(First, () => { });
+		Engine.RegisterScene(First, BuildLogo);
+		Engine.RegisterScene("sc_login", () => Build<LoginScene>(true));
+		Engine.RegisterScene(LoginScene.PROLOG_SCENE_NAME, BuildProlog);
+		Engine.RegisterScene("sc_game", () => Build<GameSceneManager>(true));
+		Engine.RegisterScene("sc_battle", BuildBattle);
+		Engine.RegisterScene("sc_epilogue", BuildEpilogue);
+		Engine.RegisterScene("sc_changelanguage", () => Build<ChangeLanguageScene>(false));
+		// the developers' test scenes, played by name
+		Engine.RegisterScene("sc_test", () => Build<Test>(false));
+		Engine.RegisterScene("sc_skilltest", BuildSkillTest);
+		Engine.RegisterScene("sc_monstertest", BuildMonsterTest);
+	}
+
+	static T Build<T>(bool input) where T : MonoBehaviour
+	{
+		Transform root = UIRoot();
+		if (input)
+			new GameObject("InputManager", typeof(InputManager));
+		return new GameObject(typeof(T).Name, typeof(T)).GetComponent<T>();
+	}
+
+	// the NGUI root: a camera with UICamera under it, and the UIManager that takes the camera's parent as the UI root
+	static Transform UIRoot()
+	{
+		GameObject root = new GameObject("UI Root");
+		Node("Camera", root.transform, typeof(Camera), typeof(UICamera));
+		root.AddComponent<UIManager>();
+		return root.transform;
+	}
+
+	static GameObject Node(string name, Transform parent, params System.Type[] components)
+	{
+		GameObject go = new GameObject(name, components);
+		go.transform.SetParent(parent, false);
+		return go;
+	}
+
+	// a panel the scene holds: its prefab's placeholder under the UI root
+	static T Panel<T>(Transform root) where T : Component
+	{
+		GameObject panel = Object.Instantiate(Resources.Load<GameObject>("prefabs/ui/" + typeof(T).Name));
+		panel.transform.SetParent(root, false);
+		return panel.GetComponent<T>();
+	}
+
+	static void BuildLogo()
+	{
+		GameObject go = new GameObject("LogoScene");
+		go.SetActive(false);
+		LogoScene logo = go.AddComponent<LogoScene>();
+		logo._GoogleLogoNode = Node("GoogleLogo", go.transform);
+		logo._ZaldenexLogoNode = Node("ZaldenexLogo", go.transform, typeof(Animation));
+		logo._ZaldenexLogoAnimation = logo._ZaldenexLogoNode.GetComponent<Animation>();
+		logo._BrivivoLogoNode = Node("BrivivoLogo", go.transform, typeof(Animator));
+		logo._LogoAnimator = logo._BrivivoLogoNode.GetComponent<Animator>();
+		logo._Root93LogoNode = Node("Root93Logo", go.transform, typeof(Animation));
+		logo._Root93LogoAnimation = logo._Root93LogoNode.GetComponent<Animation>();
+		go.SetActive(true);
+	}
+
+	static void BuildProlog()
+	{
+		Transform root = UIRoot();
+		new GameObject("InputManager", typeof(InputManager));
+		GameObject go = new GameObject("PrologScene");
+		go.SetActive(false);
+		PrologScene prolog = go.AddComponent<PrologScene>();
+		prolog._UIIntroPanel = Panel<UIIntroPanel>(root);
+		prolog._StoryStartID = 1;
+		prolog._StoryEndID = 5;
+		go.SetActive(true);
+	}
+
+	static void BuildEpilogue()
+	{
+		Transform root = UIRoot();
+		GameObject go = new GameObject("EpilogueScene");
+		go.SetActive(false);
+		go.AddComponent<EpilogueScene>()._UIEpiloguePanel = Panel<UIEpiloguePanel>(root);
+		go.SetActive(true);
+	}
+
+	static void BuildBattle()
+	{
+		UIRoot();
+		new GameObject("InputManager", typeof(InputManager));
+		Stage();
+		new GameObject("BattleScene", typeof(BattleScene));
+	}
+
+	// the battle field: monster positions Pos1..Pos8 in two lines of four, four unit spawn nodes with their cameras
+	static StageManager Stage()
+	{
+		GameObject go = new GameObject("StageManager");
+		go.SetActive(false);
+		StageManager stage = go.AddComponent<StageManager>();
+		go.AddComponent<CameraShake>();
+		stage._BattleRootNode = Node("BattleRoot", go.transform).transform;
+		stage._BattleCamera = Node("BattleCamera", stage._BattleRootNode, typeof(Camera)).GetComponent<Camera>();
+		stage._SkillAreaNode = Node("SkillArea", stage._BattleRootNode).transform;
+		stage._MonsterTransNode = Node("MonsterTrans", stage._BattleRootNode).transform;
+		for (int i = 0; i < StageManager.MAX_BATTLE_MONSTER_COUNT; ++i)
+		{
+			Transform pos = Node("Pos" + (i + 1), stage._MonsterTransNode).transform;
+			int line = i % StageManager.MAX_BATTLE_MONSTER_LINE_COUNT;
+			pos.localPosition = new Vector3(-1.5f + line, i < StageManager.MAX_BATTLE_MONSTER_LINE_COUNT ? 1f : 2f, 0f);
+		}
+		stage._ProjectileDefaultTran = Node("ProjectileDefault", stage._BattleRootNode).transform;
+		stage._ProjectileDefaultTran.localPosition = new Vector3(0f, -1f, 0f);
+		stage._TestUnitTran = Node("TestUnit", stage._BattleRootNode).transform;
+		int count = StageManager.MAX_BATTLE_UNIT_COUNT;
+		stage._UnitSpawnNodeList = new Transform[count];
+		stage._UnitCameraList = new Camera[count];
+		stage._UnitCameraAnimList = new Animation[count];
+		for (int i = 0; i < count; ++i)
+		{
+			stage._UnitSpawnNodeList[i] = Node("UnitSpawn" + (i + 1), stage._BattleRootNode).transform;
+			stage._UnitSpawnNodeList[i].localPosition = new Vector3(-1.5f + i, -2f, 0f);
+			GameObject cam = Node("UnitCamera" + (i + 1), stage._UnitSpawnNodeList[i], typeof(Camera), typeof(Animation));
+			stage._UnitCameraList[i] = cam.GetComponent<Camera>();
+			stage._UnitCameraAnimList[i] = cam.GetComponent<Animation>();
+		}
+		go.SetActive(true);
+		return stage;
+	}
+
+	static void BuildSkillTest()
+	{
+		UIRoot();
+		Stage();
+		new GameObject("SkillTestScene", typeof(SkillTestScene));
+		new GameObject("TesterSkillTarget", typeof(TesterSkillTarget));
+	}
+
+	static void BuildMonsterTest()
+	{
+		Transform root = UIRoot();
+		new GameObject("InputManager", typeof(InputManager));
+		Stage();
+		Panel<UIMonsterTestPanel>(root);
 	}
 }

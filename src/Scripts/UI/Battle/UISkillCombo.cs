@@ -63,7 +63,7 @@ public class UISkillCombo : MonoBehaviour
 
 	private string getComboRiseValueString(ComboResult comboResult, int index)
 	{
-		if (comboResult._DtCombo.ComboEffectList[index] == EffType.EffType_None)
+		if (comboResult._DtCombo.ComboEffectList[index] == eComboEffect.None)
 			return string.Empty;
 
 		float value = comboResult.GetComboEffectValue(comboResult._DtCombo.ComboEffectList[index]);

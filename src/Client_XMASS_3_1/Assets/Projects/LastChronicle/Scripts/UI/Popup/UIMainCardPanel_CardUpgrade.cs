@@ -19,7 +19,7 @@ public class UICardItem : MonoBehaviour
 		DTSkillCard dtSkillCard = _SkillCard.GetDTSkillCard();
 		_Icon.spriteName = dtSkillCard.CardIcon;
 		_TypeIcon.spriteName = ContentsHelper.GetSkillTypeIcon(skillCard.GetDTSkill().SkillType);
-		_AreaIcon.spriteName = ContentsHelper.GetSkillTargetAreaIcon(skillCard.GetDTSkill().TargetType);
+		_AreaIcon.spriteName = ContentsHelper.GetSkillTargetAreaIcon(skillCard.GetDTSkill().TargetType, 0);
 
 		_LevelLabel.text = string.Format("LV.{0}", skillCard.GetLevel());
 

@@ -1,0 +1,30 @@
+using UnityEngine;
+
+/// <summary> 입력 관리 : 입력 막기, 월드맵 카메라 조작 대상 </summary>
+public class InputManager : SBehaviourSingleton<InputManager>
+{
+	public eInputState	State = eInputState.NORMAL;
+
+	private bool			_isBlockInput = false;
+	private CameraSystem	_controlCamera = null;
+
+	public void SetBlockInput(bool block)
+	{
+		_isBlockInput = block;
+	}
+
+	public bool IsBlockInput()
+	{
+		return _isBlockInput;
+	}
+
+	public void RegisterControlCamera(CameraSystem cameraSystem)
+	{
+		_controlCamera = cameraSystem;
+	}
+
+	public void ClearControlCamera()
+	{
+		_controlCamera = null;
+	}
+}
