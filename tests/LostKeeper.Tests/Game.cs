@@ -1,0 +1,72 @@
+// Drives the game as the Player does: a fresh device (the engine reset, an empty save folder), the Player's scene
+// builders, and frames until the game answers. A tap is the call of the handler its button calls.
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class Game
+{
+	static bool _registered;
+
+	public static string SaveFolder { get; private set; }
+
+	// a new device: nothing saved, nobody signed in to Google Play
+	public static void NewDevice()
+	{
+		Debug.enabled = Environment.GetEnvironmentVariable("LOSTKEEPER_TEST_LOG") == "1";
+		Engine.Reset();
+		Player.SetPaths();
+		SaveFolder = Path.Combine(Path.GetTempPath(), "lostkeeper-tests", Guid.NewGuid().ToString("N"));
+		Application.persistentDataPath = SaveFolder;
+		GooglePlayGames.PlayGamesPlatform.DeviceAccount = "";
+		if (!_registered)
+		{
+			Scenes.Register();
+			_registered = true;
+		}
+	}
+
+	// the app is closed and started again on the same device
+	public static void Restart()
+	{
+		Engine.Reset();
+	}
+
+	// from the first scene to the lobby (through the prolog on a new save)
+	public static UIMainPanel ToLobby()
+	{
+		Engine.LoadSceneNow(Scenes.First);
+		Assert.True(RunUntil(() => Lobby != null && Lobby.gameObject.activeInHierarchy, 120f), "the lobby did not open");
+		return Lobby;
+	}
+
+	public static UIMainPanel Lobby
+	{
+		get
+		{
+			GameSceneManager scene = Find<GameSceneManager>();
+			return scene == null ? null : scene._UIMainPanel;
+		}
+	}
+
+	public static User User { get { return World.Inst.GetUser(); } }
+
+	public static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
+
+	public static void Run(float seconds) { Engine.RunSeconds(seconds); }
+
+	public static bool RunUntil(Func<bool> condition, float seconds = 30f)
+	{
+		return Engine.RunUntil(condition, (int)(seconds / Engine.FixedStep) + 1);
+	}
+
+	// the Back key, down for one frame
+	public static void PressBack()
+	{
+		Engine.PressKey(KeyCode.Escape);
+		Engine.Frame();
+	}
+}

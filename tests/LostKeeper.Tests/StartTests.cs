@@ -1,0 +1,45 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// the start (job 1, 2) and the save (job 34) through the Player's scenes
+public class StartTests
+{
+	[Fact]
+	public void NewSaveGoesThroughTheProlog_ToTheLobbyWithTheFirstHeroes()
+	{
+		Game.NewDevice();
+		UIMainPanel lobby = Game.ToLobby();
+
+		Assert.Equal("sc_game", Engine.ActiveSceneName);
+		Assert.Equal(1, PlayerPrefs.GetInt("Prolog"));
+		Assert.NotNull(Game.User.GetUnit(1));
+		Assert.NotNull(Game.User.GetUnit(3));
+		Assert.Equal(5000, Game.User.Lua);
+		Assert.Equal(0, Engine.ExceptionCount);
+	}
+
+	[Fact]
+	public void QuitWritesTheSave_AndTheNextStartLoadsIt()
+	{
+		Game.NewDevice();
+		Game.ToLobby();
+		User user = Game.User;
+		user.RequestAcquireGear(2);
+		int gold = user.Gold, lua = user.Lua, gears = user.GetGearList().Count, units = user.GetUnitList().Count;
+
+		Application.Quit();
+		Engine.Frame();
+		Assert.True(File.Exists(Path.Combine(Game.SaveFolder, "data2.bytes")));
+
+		Game.Restart();
+		Engine.LoadSceneNow(Scenes.First);
+		Assert.True(Game.RunUntil(() => Engine.ActiveSceneName == LoginScene.PROLOG_SCENE_NAME || Game.Lobby != null, 60f));
+		Assert.Equal("sc_game", Engine.ActiveSceneName);
+		Assert.Equal(gold, Game.User.Gold);
+		Assert.Equal(lua, Game.User.Lua);
+		Assert.Equal(gears, Game.User.GetGearList().Count);
+		Assert.Equal(units, Game.User.GetUnitList().Count);
+		Assert.Equal(0, Engine.ExceptionCount);
+	}
+}
