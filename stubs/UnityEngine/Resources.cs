@@ -237,6 +237,23 @@ namespace UnityEngine
 					}
 					f.SetValue(c, array);
 				}
+				else if (ft.IsArray && !typeof(Object).IsAssignableFrom(ft.GetElementType()) && ft.GetElementType().IsDefined(typeof(SerializableAttribute), false))
+				{
+					// an array of [Serializable] structs/classes: the references inside each element are wired the same way
+					Type et = ft.GetElementType();
+					Array array = f.GetValue(c) as Array ?? Array.CreateInstance(et, ArrayLength);
+					for (int i = 0; i < array.Length; ++i)
+					{
+						object e = array.GetValue(i) ?? Activator.CreateInstance(et, true);
+						foreach (FieldInfo ef in Serialization.SerializedFields(et))
+						{
+							if (Wireable(ef.FieldType) && ef.GetValue(e) as Object == null)
+								ef.SetValue(e, Make(c, f.Name + i + ef.Name, ef.FieldType));
+						}
+						array.SetValue(e, i);
+					}
+					f.SetValue(c, array);
+				}
 				else if (Wireable(ft) && f.GetValue(c) as Object == null)
 					f.SetValue(c, Make(c, f.Name, ft));
 			}
