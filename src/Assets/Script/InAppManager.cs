@@ -41,6 +41,8 @@ public class InAppManager : SBehaviourSingleton<InAppManager>
 		if (!isPaid || dtGoods == null)
 		{
 			SSingleton<EventManager>.Inst.ExecUIEventHandler(new UIEvent(UIEventCmd.BuyGoodsFail));
+			// 결제 실패 안내 (상점은 BuyGoodsFail 에 아무것도 하지 않는다)
+			SBehaviourSingleton<UIManager>.Inst.OpenUIConfirm(eConfirmType.Confirm, "txt_buyfail");
 			return;
 		}
 
