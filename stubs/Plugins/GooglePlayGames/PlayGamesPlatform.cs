@@ -2,7 +2,8 @@
 // rebuilt). It signs in the device's Google account named by the setting PlayGamesPlatform.DeviceAccount
 // (default: the environment variable LOSTKEEPER_GOOGLE_ACCOUNT; unset or empty = sign-in fails, as on a device
 // with no Google account) and keeps, per account, achievements, leaderboard best scores and saved games in files
-// under Application.persistentDataPath/googleplay/<account>/. Every callback runs at once, inside the call.
+// under Application.persistentDataPath/googleplay/<account>/. Every callback runs at once, inside the call, except
+// the saved games' callbacks: the plugin runs them on the game thread in a later frame (PlayGamesHelperObject).
 // Achievement definitions (the Play Console's) are not here: every id is an incremental achievement of
 // AchievementTotalSteps steps (the game reports its goal tiers as steps), hidden until progress is first reported.
 using System;
@@ -29,11 +30,11 @@ namespace GooglePlayGames
 		PlayGamesLocalUser mLocalUser;
 		SavedGameClient mSavedGameClient;
 
-		// the Google account on the device; a test may set it (null or "" = no account)
+		// the Google account on the device; a test may set it (null or "" = no account); a signed-in player is signed out
 		public static string DeviceAccount
 		{
 			get { return sDeviceAccountSet ? sDeviceAccount : Environment.GetEnvironmentVariable(AccountVariable); }
-			set { sDeviceAccount = value; sDeviceAccountSet = true; }
+			set { sDeviceAccount = value; sDeviceAccountSet = true; if (sInstance != null) sInstance.mLocalUser.SignOut(); }
 		}
 
 		internal PlayGamesPlatform(PlayGamesClientConfiguration configuration)
@@ -278,6 +279,7 @@ namespace GooglePlayGames
 		public void OpenWithAutomaticConflictResolution(string filename, DataSource source, ConflictResolutionStrategy resolutionStrategy,
 			Action<SavedGameRequestStatus, ISavedGameMetadata> callback)
 		{
+			callback = PlayGamesHelperObject.OnGameThread(callback);
 			if (!mPlatform.IsAuthenticated())
 			{
 				callback(SavedGameRequestStatus.AuthenticationError, null);
@@ -296,6 +298,7 @@ namespace GooglePlayGames
 
 		public void ReadBinaryData(ISavedGameMetadata metadata, Action<SavedGameRequestStatus, byte[]> completedCallback)
 		{
+			completedCallback = PlayGamesHelperObject.OnGameThread(completedCallback);
 			if (!mPlatform.IsAuthenticated())
 			{
 				completedCallback(SavedGameRequestStatus.AuthenticationError, null);
@@ -313,6 +316,7 @@ namespace GooglePlayGames
 		public void CommitUpdate(ISavedGameMetadata metadata, SavedGameMetadataUpdate updateForMetadata, byte[] updatedBinaryData,
 			Action<SavedGameRequestStatus, ISavedGameMetadata> callback)
 		{
+			callback = PlayGamesHelperObject.OnGameThread(callback);
 			if (!mPlatform.IsAuthenticated())
 			{
 				callback(SavedGameRequestStatus.AuthenticationError, null);
@@ -330,6 +334,38 @@ namespace GooglePlayGames
 			committed.IsOpen = false;
 			committed.Filename = metadata.Filename;
 			callback(SavedGameRequestStatus.Success, committed);
+		}
+	}
+
+	// the plugin's helper object: it runs the services' callbacks on the game thread, in its Update
+	public class PlayGamesHelperObject : MonoBehaviour
+	{
+		static PlayGamesHelperObject sInstance;
+		static List<Action> sQueue = new List<Action>();
+
+		public static void RunOnGameThread(Action action)
+		{
+			if (sInstance == null)
+			{
+				sQueue.Clear();
+				GameObject go = new GameObject("PlayGamesHelperObject");
+				DontDestroyOnLoad(go);
+				sInstance = go.AddComponent<PlayGamesHelperObject>();
+			}
+			sQueue.Add(action);
+		}
+
+		internal static Action<T1, T2> OnGameThread<T1, T2>(Action<T1, T2> callback)
+		{
+			return delegate (T1 a, T2 b) { RunOnGameThread(delegate { callback(a, b); }); };
+		}
+
+		void Update()
+		{
+			List<Action> actions = sQueue;
+			sQueue = new List<Action>();
+			foreach (Action action in actions)
+				action();
 		}
 	}
 }

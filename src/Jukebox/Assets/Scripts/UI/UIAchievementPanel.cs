@@ -82,7 +82,8 @@ public class UIAchievementPanel : UIBasePanel
 	    	_uiAchievementItemList[i].gameObject.SetActive(true);
         	_uiAchievementItemList[i]._AchievementId = progressInfo.id;
 	    	_uiAchievementItemList[i]._Icon.spriteName = progressInfo.dtAchievement.Icon;
-	    	_uiAchievementItemList[i]._NameLabel.text = progressInfo.dtAchievement.Name;
+	    	// 언어 변경후 다시 읽은 데이터의 이름 (진행정보의 dtAchievement 는 처음 읽은 데이터)
+	    	_uiAchievementItemList[i]._NameLabel.text = DataManager.GetDTAchievement(progressInfo.id).Name;
 
             // 랭크 표현.
             for(int rankIndex=0; rankIndex<_uiAchievementItemList[i]._RankIconList.Length; ++rankIndex)
