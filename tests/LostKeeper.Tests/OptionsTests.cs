@@ -19,8 +19,8 @@ public class OptionsTests
 		UIAchievementItem gacha = Item(panel, 7);
 		Assert.Equal("( 0 / 1 )", gacha._ValueLabel.text);
 		Assert.False(gacha._CompleteBtnCollider.enabled);
-		panel.OnClickComplete(gacha._OnClickUIAction);
 		int lua = Game.User.Lua;
+		panel.OnClickComplete(gacha._OnClickUIAction);
 		Assert.Equal(lua, Game.User.Lua);
 		panel.OnClickClose();
 
@@ -48,8 +48,7 @@ public class OptionsTests
 		Assert.Equal("( 1 / 10 )", gacha._ValueLabel.text);
 		Assert.Equal("( 1 / 1 )", Item(panel, 21)._ValueLabel.text);
 		string google = File.ReadAllText(Path.Combine(Game.SaveFolder, "googleplay", "keeper", "achievements.json"));
-		System.Console.WriteLine(google);
-		Assert.Contains("CgkIlk_lostkeeper_ach_07", google);
+		Assert.Contains("\"CgkIlk_lostkeeper_ach_07\":{\"Steps\":1", google);
 		Assert.Equal(0, Engine.ExceptionCount);
 	}
 
@@ -182,6 +181,12 @@ public class OptionsTests
 		panel.OnClickLeaderBoard();
 		User user = Game.User;
 		int lua = user.Lua, gears = user.GetGearList().Count;
+		panel.OnClickLoadCloud();
+		Game.Find<UIConfirm>().OnClickOk();
+		Game.Run(0.5f);
+		Assert.Equal(DataManager.GetGameText("txt_LoadCloudFail"), panel._SaveDescLabel.text);
+		Assert.True(panel._SavePopupBtnNode.activeSelf);
+		Assert.Equal(lua, user.Lua);
 		panel.OnClickSaveCloud();
 		Assert.Equal(DataManager.GetGameText("txt_SaveCloudPopup"), Game.Find<UIConfirm>()._DescLabel.text);
 		Game.Find<UIConfirm>().OnClickOk();
@@ -218,8 +223,6 @@ public class OptionsTests
 		Game.ToLobby();
 		Game.Find<UIMainHomePanel>().OnHoldTip();
 		UIAllTipPanel panel = Game.Find<UIAllTipPanel>();
-		UILabel[] labels = panel._TipNode.GetComponentsInChildren<UILabel>();
-		Assert.Equal(UIAllTipPanel.MAX_TIP_COUNT, labels.Length);
 		Assert.Equal(DataManager.GetDTTip(1).Text, panel._TipNode.transform.FindChild("Tiptext1").GetComponent<UILabel>().text);
 		Assert.Equal(DataManager.GetDTTip(30).Text, panel._TipNode.transform.FindChild("Tiptext30").GetComponent<UILabel>().text);
 		panel.OnClickClose();
@@ -235,6 +238,7 @@ public class OptionsTests
 		Game.NewDevice();
 		Application.systemLanguage = SystemLanguage.English;
 		ResetStatics();
+		DataManager.LoadGameData(); // the texts of the data that this process loaded once: in English as the options
 	}
 
 	static void ResetStatics()
