@@ -2,6 +2,7 @@
 // builders, and frames until the game answers. A tap is the call of the handler its button calls.
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -17,11 +18,12 @@ public static class Game
 	public static void NewDevice()
 	{
 		Debug.enabled = Environment.GetEnvironmentVariable("LOSTKEEPER_TEST_LOG") == "1";
-		Engine.Reset();
 		Player.SetPaths();
 		SaveFolder = Path.Combine(Path.GetTempPath(), "lostkeeper-tests", Guid.NewGuid().ToString("N"));
 		Application.persistentDataPath = SaveFolder;
+		Application.systemLanguage = SystemLanguage.English;
 		GooglePlayGames.PlayGamesPlatform.DeviceAccount = "";
+		NewProcess();
 		if (!_registered)
 		{
 			Scenes.Register();
@@ -32,7 +34,17 @@ public static class Game
 	// the app is closed and started again on the same device
 	public static void Restart()
 	{
+		GooglePlayGames.PlayGamesPlatform.DeviceAccount = GooglePlayGames.PlayGamesPlatform.DeviceAccount;
+		NewProcess();
+	}
+
+	// what a new process of the app starts without: the objects, the one user, the options (the loaded tables stay)
+	static void NewProcess()
+	{
 		Engine.Reset();
+		BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Static;
+		typeof(SSingleton<World>).GetField("m_instance", flags).SetValue(null, null);
+		typeof(GameOption).GetField("_instance", flags).SetValue(null, Activator.CreateInstance(typeof(GameOption), true));
 	}
 
 	// from the first scene to the lobby (through the prolog on a new save)

@@ -103,7 +103,6 @@ public class OptionsTests
 
 		// the next start reads them
 		Game.Restart();
-		ResetStatics();
 		Engine.LoadSceneNow(Scenes.First);
 		Assert.True(Game.RunUntil(() => Game.Lobby != null, 60f));
 		Game.Run(0.5f);
@@ -111,7 +110,6 @@ public class OptionsTests
 		Assert.False(Game.Find<UIMainHomePanel>()._TipNode.activeSelf);
 		Assert.Equal(5, GameOption.Inst.GetOptionData().storySpeed);
 		Assert.Equal(0, Engine.ExceptionCount);
-		ResetStatics();
 	}
 
 	[Fact]
@@ -236,16 +234,7 @@ public class OptionsTests
 	static void NewDevice()
 	{
 		Game.NewDevice();
-		Application.systemLanguage = SystemLanguage.English;
-		ResetStatics();
 		DataManager.LoadGameData(); // the texts of the data that this process loaded once: in English as the options
-	}
-
-	static void ResetStatics()
-	{
-		BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Static;
-		typeof(SSingleton<World>).GetField("m_instance", flags).SetValue(null, null);
-		typeof(GameOption).GetField("_instance", flags).SetValue(null, Activator.CreateInstance(typeof(GameOption), true));
 	}
 
 	static bool Korean(string text) { return System.Text.RegularExpressions.Regex.IsMatch(text, @"\p{IsHangulSyllables}"); }
