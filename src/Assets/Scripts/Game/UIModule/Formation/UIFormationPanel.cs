@@ -669,9 +669,8 @@ public class UIFormationPanel : UIBasePanel
 
 	public void OnClickTip()
 	{
-		SBehaviourSingleton<UIManager>.Inst.OpenPopUpPanel<UIHelpHeroPanel>(new object[]{
-			
-		});
+		// 인자 없이 열어야 Open() 이 첫 페이지를 보여준다 (open without args so Open() shows page 1)
+		SBehaviourSingleton<UIManager>.Inst.OpenPopUpPanel<UIHelpHeroPanel>();
 	}
 
 	public void OnClickUnitUpgrade()

@@ -1,0 +1,216 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// the lobby (job 4), hero and card details (5), the formation (6), hero level-up (7) and property (8), the Back key (36)
+public class LobbyTests
+{
+	// the prolog's hidden skip (four hot-spots in order) ends it with skipTutorial: the lobby opens out of the tutorial
+	static UIMainPanel toLobbySkippingTutorial()
+	{
+		Game.NewDevice();
+		Engine.LoadSceneNow(Scenes.First);
+		Assert.True(Game.RunUntil(() => Game.Find<UIIntroPanel>() != null, 60f));
+		Game.Run(0.5f);
+		UIIntroPanel intro = Game.Find<UIIntroPanel>();
+		intro.OnClickSkip1();
+		intro.OnClickSkip2();
+		intro.OnClickSkip3();
+		intro.OnClickSkip4();
+		Assert.True(Game.RunUntil(() => Game.Lobby != null && Game.Lobby.gameObject.activeInHierarchy, 120f));
+		Assert.Equal(eTutorialStep.None, Game.User.GetTutorialStep());
+		return Game.Lobby;
+	}
+
+	// the confirm popup's text, or null when none shows
+	static string confirmText()
+	{
+		UIConfirm confirm = Game.Find<UIConfirm>();
+		return confirm == null ? null : confirm._DescLabel.text;
+	}
+
+	static UIFormationPanel openFormation()
+	{
+		Game.Find<UIMainHomePanel>().OnClickFormation();
+		Game.Run(0.2f);
+		return Game.Find<UIFormationPanel>();
+	}
+
+	[Fact]
+	public void LobbyShowsTheTopBar_TheFormationHeroes_Tips_Badges_AndTheTabs()
+	{
+		UIMainPanel lobby = toLobbySkippingTutorial();
+		User user = Game.User;
+		Game.Run(1.5f);
+		Assert.Equal("0", lobby._GoldLabel.text);
+		Assert.Equal("5000", lobby._LuaLabel.text);
+		Assert.Equal("1", lobby._UserLevel.text);
+		Assert.Equal("160", lobby._MaxExpLabel.text);
+		Assert.Equal("24", lobby._MaxStaminalLabel.text);
+		Assert.True(IGAWorksManager.IsIGAWorksStart);
+
+		UIMainHomePanel home = Game.Find<UIMainHomePanel>();
+		Assert.Equal(3, home._unitPrefabInfoList[1].dtUnit.ID);
+		Assert.Equal(1, home._unitPrefabInfoList[2].dtUnit.ID);
+		Assert.True(home._NewUnitIconNode.activeSelf);
+		Assert.True(home._HasNewAchievementNode.activeSelf);
+		home._TipTextLabel.text = "";
+		Game.Run(3.1f);
+		Assert.NotEqual("", home._TipTextLabel.text);
+
+		user.Stamina = 10;
+		Game.Run(1.1f);
+		Assert.Equal("10", lobby._StaminalLabel.text);
+		Assert.True(lobby._StaminaChargeLeftTimeLabel.enabled);
+		Assert.Equal("05:00", lobby._StaminaChargeLeftTimeLabel.text);
+
+		lobby.OnClickCard();
+		Game.Run(0.5f);
+		Assert.NotNull(Game.Find<UIMainCardPanel>());
+		Assert.True(lobby._SelectedCardIcon.activeSelf);
+		lobby.OnClickBattle();
+		Game.Run(0.5f);
+		Assert.NotNull(Game.Find<UIMainWorldMapPanel>());
+		lobby.OnClickGear();
+		Game.Run(0.5f);
+		Assert.NotNull(Game.Find<UIMainGearPanel>());
+		lobby.OnClickShop();
+		Game.Run(0.5f);
+		Assert.NotNull(Game.Find<UIMainShopPanel>());
+		lobby.OnClickHome();
+		Game.Run(0.5f);
+		Assert.NotNull(Game.Find<UIMainHomePanel>());
+		Assert.True(lobby._SelectedHomeIcon.activeSelf);
+		Assert.False(lobby._SelectedShopIcon.activeSelf);
+		Assert.Equal(0, Engine.ExceptionCount);
+	}
+
+	[Fact]
+	public void HoldingAHeroOrACard_ShowsItsDetails_WithEquipPropertyAndExpand()
+	{
+		UIMainPanel lobby = toLobbySkippingTutorial();
+		UIMainHomePanel home = Game.Find<UIMainHomePanel>();
+		home.OnHoldUnit(home._unitPrefabInfoList[1].unitUIAction);
+		Game.Run(0.2f);
+		UIUnitInfoPopUpPanel info = Game.Find<UIUnitInfoPopUpPanel>();
+		Assert.Equal(DataManager.GetDTUnit(3).UnitName, info._UnitCardNameLabel.text);
+		Assert.Equal("LV.1", info._UnitCardLevelLabel.text);
+		Assert.True(info._UnitEquipBtnNode.activeSelf);
+		info.OnClickExpand();
+		Assert.True(info._ExpandHolder.activeSelf);
+		Assert.False(info._NormalHolder.activeSelf);
+		Assert.Equal(DataManager.GetDTUnit(3).UnitName, info._ExpandUnitCardNameLabel.text);
+		info.OnClickEquip();
+		Game.Run(0.2f);
+		Assert.Null(Game.Find<UIUnitInfoPopUpPanel>());
+		Assert.NotNull(Game.Find<UIMainGearPanel>());
+		Assert.True(lobby._SelectedGearIcon.activeSelf);
+
+		lobby.OnClickHome();
+		Game.Run(0.2f);
+		home = Game.Find<UIMainHomePanel>();
+		home.OnHoldUnit(home._unitPrefabInfoList[2].unitUIAction);
+		Game.Run(0.2f);
+		Game.Find<UIUnitInfoPopUpPanel>().OnClickProperty();
+		Game.Run(0.2f);
+		UIFormationPanel formation = Game.Find<UIFormationPanel>();
+		Assert.NotNull(formation);
+		Assert.True(formation._UIUnitUpgradePopUp._UIUnitPropertyTab.gameObject.activeSelf);
+		Assert.Equal(DataManager.GetDTUnit(1).PropertyGroupName, formation._UIUnitUpgradePopUp._UIUnitPropertyTab._UnitNameLabel.text);
+
+		lobby.OnClickCard();
+		Game.Run(0.2f);
+		UIMainCardPanel cards = Game.Find<UIMainCardPanel>();
+		UIAction card = cards._CardImageNode.transform.FindChild("BigHeroCard_3").FindChild("HeroFrame").GetComponent<UIAction>();
+		cards.OnHoldCard(card);
+		Game.Run(0.2f);
+		UICardInfoPopUpPanel cardInfo = Game.Find<UICardInfoPopUpPanel>();
+		Assert.NotEqual("", cardInfo._CardNameLabel.text);
+		Assert.True(cardInfo._AwakeBtn.activeSelf);
+		cardInfo.OnClickExpand();
+		Assert.True(cardInfo._ExpandHolder.activeSelf);
+		Assert.Equal(cardInfo._CardNameLabel.text, cardInfo._ExpandCardNameLabel.text);
+		cardInfo.OnClickCloseBtn();
+		Game.Run(0.2f);
+		Assert.Null(Game.Find<UICardInfoPopUpPanel>());
+		Assert.Equal(0, Engine.ExceptionCount);
+	}
+
+	[Fact]
+	public void Formation_RegistersAHero_RefusesOneAway_LevelsFrontAndBackForGold_AndShowsHelp()
+	{
+		toLobbySkippingTutorial();
+		User user = Game.User;
+		user.RequestAcquireUnit(2, true);
+		UIFormationPanel panel = openFormation();
+		Assert.False(Game.Find<UIMainHomePanel>() != null);
+		Formation formation = user.GetFormation();
+
+		// hero 2 comes to the centre of the card wheel, then is dragged down to a slot
+		panel._CardScrollBar.value = 0.5f;
+		panel.OnCardScrollChanged();
+		UIAction centre = panel._CardNode.transform.FindChild("BigHeroCard_3").FindChild("HeroFrame").GetComponent<UIAction>();
+		panel.OnDragCallBack(new UIActionDragInfo { uiAction = centre, dragStartPos = new Vector3(360, 600, 0), dragPos = new Vector3(360, 300, 0) });
+		Assert.True(panel._DragCursor.activeSelf);
+		// the drop lands through a raycast on the slot, which hits nothing here: the drop's own call stands in for it
+		formation.RequestRegisterFormationUnit(2, 0);
+		panel.OnDragCompleteCallBack(new UIActionDragInfo { uiAction = centre, dragStartPos = new Vector3(360, 600, 0), dragPos = new Vector3(360, 300, 0) });
+		panel.UpdateContents();
+		Assert.False(panel._DragCursor.activeSelf);
+		Assert.Equal(2, formation.GetFormationUnit(0).GetDataID());
+		Assert.True(panel._FrontLeftFormationUnitNode.transform.FindChild("SmallHeroCard").GetComponent<UISprite>().enabled);
+		Assert.True(panel._CardNode.transform.FindChild("BigHeroCard_3").FindChild("HeroCondition").FindChild("txt_batched").gameObject.activeSelf);
+
+		// a hero dragged off its slot to nowhere leaves it
+		UIAction slot = panel._FrontLeftFormationUnitNode.GetComponent<UIAction>();
+		panel.OnDragUnitCallBack(new UIActionDragInfo { uiAction = slot, dragStartPos = new Vector3(100, 300, 0), dragPos = new Vector3(100, 900, 0) });
+		panel.OnDragUnitCompleteCallBack(new UIActionDragInfo { uiAction = slot, dragStartPos = new Vector3(100, 300, 0), dragPos = new Vector3(100, 900, 0) });
+		Assert.Null(formation.GetFormationUnit(0));
+		Assert.False(panel._FrontLeftFormationUnitNode.transform.FindChild("SmallHeroCard").GetComponent<UISprite>().enabled);
+
+		// a hero away on a ruin expedition cannot be picked up for a slot
+		user.GetExploreRuinStageInfoList().Add(new ExploreRuinStageInfo { ruinStageID = 1, unitDataID = 2, startTimeTick = System.DateTime.Now.Ticks });
+		panel.UpdateContents();
+		Assert.True(panel._CardNode.transform.FindChild("BigHeroCard_3").FindChild("HeroCondition").FindChild("txt_Exploration").gameObject.activeSelf);
+		panel.OnDragCallBack(new UIActionDragInfo { uiAction = centre, dragStartPos = new Vector3(360, 600, 0), dragPos = new Vector3(360, 300, 0) });
+		Assert.False(panel._DragCursor.activeSelf);
+		formation.RequestRegisterFormationUnit(2, 0);
+		Assert.Null(formation.GetFormationUnit(0));
+
+		// front/back level-up: gold first, then the account level caps it
+		panel.OnClickFormationFrontLevelup();
+		Assert.Equal(DataManager.GetGameText("txt_lackfund"), confirmText());
+		Game.Find<UIConfirm>().OnClickConfirm();
+		user.RequestClearReward(1, new RewardInfo { gold = 1000 });
+		panel.OnClickFormationBackLevelup();
+		Assert.Equal(DataManager.GetGameText("txt_lackAccountLevel"), confirmText());
+		Game.Find<UIConfirm>().OnClickConfirm();
+		user.RequestClearReward(1, new RewardInfo { exp = 160 });
+		Assert.Equal(2, user.Level);
+		panel.OnClickFormationBackLevelup();
+		Game.Run(1.1f);
+		Assert.Equal(2, formation.GetBackLevel());
+		Assert.Equal(900, user.Gold);
+		Assert.Equal("LV.2", panel._FormationBackLevelLabel.text);
+		Assert.Equal("400", panel._FormationBackLevelupGoldLabel.text);
+		Assert.Equal("900", Game.Lobby._GoldLabel.text);
+		Assert.False(Game.Find<UIConfirm>() != null);
+
+		// the help panel pages
+		panel.OnClickTip();
+		Game.Run(0.2f);
+		UIHelpHeroPanel help = Game.Find<UIHelpHeroPanel>();
+		Assert.Equal("1", help._CurPageLabel.text);
+		help.OnClickTipNext();
+		Assert.Equal("2", help._CurPageLabel.text);
+		Assert.True(help._TipList[1].activeSelf);
+		Assert.False(help._TipList[0].activeSelf);
+		help.OnClickTipPrev();
+		Assert.Equal("1", help._CurPageLabel.text);
+
+		panel.OnClickBack();
+		Game.Run(0.2f);
+		Assert.False(Game.Find<UIMainHomePanel>()._NewUnitIconNode.activeSelf);
+		Assert.Equal(0, Engine.ExceptionCount);
+	}
+}
