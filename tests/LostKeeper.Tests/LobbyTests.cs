@@ -213,4 +213,119 @@ public class LobbyTests
 		Assert.False(Game.Find<UIMainHomePanel>()._NewUnitIconNode.activeSelf);
 		Assert.Equal(0, Engine.ExceptionCount);
 	}
+
+	[Fact]
+	public void HeroLevelUp_UsesStatuesByTapAndHold_AndRefusesAtMaxLevel()
+	{
+		toLobbySkippingTutorial();
+		User user = Game.User;
+		user.RequestAcquireItem(101, 10);
+		UIFormationPanel panel = openFormation();
+		panel.OnClickUnitUpgrade();
+		Game.Run(0.2f);
+		UIUnitLevelUpTab tab = panel._UIUnitUpgradePopUp._UIUnitLevelUpTab;
+		Assert.True(tab.gameObject.activeSelf);
+		Unit unit = user.GetUnitList()[0];
+		Assert.Equal(DataManager.GetDTUnit(unit.GetDataID()).UnitName, tab._UnitNameLabel.text);
+		Transform small = tab._StatueNode.FindChild("Slot1").FindChild("SmallCard");
+		Assert.Equal("10", small.FindChild("PieceCnt_txt").GetComponent<UILabel>().text);
+		UIAction statue = small.GetComponent<UIAction>();
+
+		tab.OnClickStatue(statue);
+		Game.Run(0.5f);
+		Assert.Equal(9, user.GetItemCount(101));
+		Assert.Equal(2, unit.GetLevel());
+		Assert.Equal("LV.2", tab._UnitLevelLabel.text);
+		Assert.Equal("0", tab._UnitGaugeCurExpLabel.text);
+
+		tab.OnHoldStatue(statue);
+		Game.Run(1.0f);
+		tab.OnHoldOutStatue(statue);
+		int left = user.GetItemCount(101);
+		Assert.InRange(left, 1, 7);
+		Game.Run(0.5f);
+		Assert.Equal(left, user.GetItemCount(101));
+		Assert.True(unit.GetLevel() > 1);
+		Assert.Equal("LV." + unit.GetLevel(), tab._UnitLevelLabel.text);
+
+		unit.RequestAcquireExp(1000000);
+		Assert.Equal(0, Unit.GetUnitLevelUpNeedExp(unit.GetLevel()));
+		tab.OnClickStatue(statue);
+		Assert.Equal(DataManager.GetGameText("txt_maxexp"), confirmText());
+		Assert.Equal(left, user.GetItemCount(101));
+		Assert.Equal(0, Engine.ExceptionCount);
+	}
+
+	[Fact]
+	public void HeroProperty_ConsumesPoints_AndResetsForGold()
+	{
+		toLobbySkippingTutorial();
+		User user = Game.User;
+		UIFormationPanel panel = openFormation();
+		panel.OnClickUnitUpgrade();
+		panel._UIUnitUpgradePopUp.OnClickPropertyTab();
+		Game.Run(0.2f);
+		UIUnitPropertyTab tab = panel._UIUnitUpgradePopUp._UIUnitPropertyTab;
+		Unit unit = user.GetUnitList()[0];
+		Assert.Equal("1", tab._UnitPropertyLeftPointLabel.text);
+		UIUnitPropertyItem first = tab._Grid.transform.FindChild("1_1").GetComponent<UIUnitPropertyItem>();
+		UIUnitPropertyItem locked = tab._Grid.transform.FindChild("2_1").GetComponent<UIUnitPropertyItem>();
+		Assert.True(first._PropLabelNode.activeSelf);
+		Assert.False(locked._PropLabelNode.activeSelf);
+
+		tab.OnClickConsumeProperty(locked._UIAction);
+		Assert.Equal(1, unit.GetLeftPropertyPoint());
+		tab.OnClickConsumeProperty(first._UIAction);
+		Assert.Equal(0, unit.GetLeftPropertyPoint());
+		Assert.Equal("LV.1", first._PropLevelLabel.text);
+		Assert.Equal("0", tab._UnitPropertyLeftPointLabel.text);
+		Assert.Equal("100", tab._UnitResetPropertyCostLabel.text);
+		tab.OnClickConsumeProperty(first._UIAction);
+		Assert.Equal(1, unit.GetUnitPropertyLevel(1, 0));
+
+		tab.OnClickResetProperty();
+		Assert.Equal(DataManager.GetGameText("txt_lackfund"), confirmText());
+		Assert.Equal(1, unit.GetUnitPropertyLevel(1, 0));
+		Game.Find<UIConfirm>().OnClickConfirm();
+		user.RequestClearReward(1, new RewardInfo { gold = 150 });
+		tab.OnClickResetProperty();
+		Assert.Equal(50, user.Gold);
+		Assert.Equal("50", Game.Lobby._GoldLabel.text);
+		Assert.Equal("1", tab._UnitPropertyLeftPointLabel.text);
+		Assert.Equal("LV.0", first._PropLevelLabel.text);
+		Assert.Equal(0, Engine.ExceptionCount);
+	}
+
+	[Fact]
+	public void BackKey_ClosesTheTopPopup_AndInTheLobbyAsksToQuit_SavingOnQuit()
+	{
+		Game.NewDevice();
+		Game.ToLobby();
+		Assert.Equal(eTutorialStep.StepStart, Game.User.GetTutorialStep());
+		Assert.False(IGAWorksManager.IsIGAWorksStart);
+		Game.PressBack();
+		Assert.Null(confirmText());
+
+		toLobbySkippingTutorial();
+		Game.Find<UIMainHomePanel>().OnClickGameOption();
+		Game.Run(0.2f);
+		Assert.NotNull(Game.Find<UIGameOptionPanel>());
+		Game.PressBack();
+		Game.Run(0.2f);
+		Assert.Null(Game.Find<UIGameOptionPanel>());
+		Assert.Null(confirmText());
+
+		Game.PressBack();
+		Assert.Equal(DataManager.GetGameText("txt_lobbyquit"), confirmText());
+		Game.PressBack();
+		Assert.Null(confirmText());
+		Assert.False(Engine.QuitRequested);
+
+		Game.PressBack();
+		Game.Find<UIConfirm>().OnClickOk();
+		Engine.Frame();
+		Assert.True(Engine.QuitRequested);
+		Assert.True(File.Exists(Path.Combine(Game.SaveFolder, "data2.bytes")));
+		Assert.Equal(0, Engine.ExceptionCount);
+	}
 }

@@ -8,6 +8,12 @@ public class InputManager : SBehaviourSingleton<InputManager>
 	private bool			_isBlockInput = false;
 	private CameraSystem	_controlCamera = null;
 
+	// 씬에 놓이면 바로 싱글톤으로 잡는다 : UIManager 의 ESC 처리가 IsNull() 로 확인한다
+	void Awake()
+	{
+		Inst.SetBlockInput(false);
+	}
+
 	public void SetBlockInput(bool block)
 	{
 		_isBlockInput = block;
