@@ -47,6 +47,7 @@ public class LobbyTests
 		Assert.Equal("1", lobby._UserLevel.text);
 		Assert.Equal("160", lobby._MaxExpLabel.text);
 		Assert.Equal("24", lobby._MaxStaminalLabel.text);
+		Assert.False(lobby._StaminaChargeLeftTimeLabel.enabled);
 		Assert.True(IGAWorksManager.IsIGAWorksStart);
 
 		UIMainHomePanel home = Game.Find<UIMainHomePanel>();
@@ -54,6 +55,8 @@ public class LobbyTests
 		Assert.Equal(1, home._unitPrefabInfoList[2].dtUnit.ID);
 		Assert.True(home._NewUnitIconNode.activeSelf);
 		Assert.True(home._HasNewAchievementNode.activeSelf);
+		home.OnClickUnit(home._unitPrefabInfoList[1].unitUIAction);
+		Game.Run(0.1f);
 		home._TipTextLabel.text = "";
 		Game.Run(3.1f);
 		Assert.NotEqual("", home._TipTextLabel.text);
@@ -143,7 +146,7 @@ public class LobbyTests
 		User user = Game.User;
 		user.RequestAcquireUnit(2, true);
 		UIFormationPanel panel = openFormation();
-		Assert.False(Game.Find<UIMainHomePanel>() != null);
+		Assert.Null(Game.Find<UIMainHomePanel>());
 		Formation formation = user.GetFormation();
 
 		// hero 2 comes to the centre of the card wheel, then is dragged down to a slot
@@ -194,7 +197,7 @@ public class LobbyTests
 		Assert.Equal("LV.2", panel._FormationBackLevelLabel.text);
 		Assert.Equal("400", panel._FormationBackLevelupGoldLabel.text);
 		Assert.Equal("900", Game.Lobby._GoldLabel.text);
-		Assert.False(Game.Find<UIConfirm>() != null);
+		Assert.Null(confirmText());
 
 		// the help panel pages
 		panel.OnClickTip();
@@ -314,6 +317,16 @@ public class LobbyTests
 		Game.Run(0.2f);
 		Assert.Null(Game.Find<UIGameOptionPanel>());
 		Assert.Null(confirmText());
+
+		UIFormationPanel formation = openFormation();
+		formation.OnClickUnitUpgrade();
+		Game.PressBack();
+		Game.Run(0.2f);
+		Assert.False(formation._UIUnitUpgradePopUp.gameObject.activeSelf);
+		Game.PressBack();
+		Game.Run(0.2f);
+		Assert.Null(Game.Find<UIFormationPanel>());
+		Assert.NotNull(Game.Find<UIMainHomePanel>());
 
 		Game.PressBack();
 		Assert.Equal(DataManager.GetGameText("txt_lobbyquit"), confirmText());
