@@ -1,0 +1,93 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// the gear jobs (12-16) from the lobby's gear tab
+public class GearTests
+{
+	// job 12: tap a gear slot, pick a gear in the select popup, equip it, unequip it; sort; hold = tooltip; help
+	[Fact]
+	public void EquipGear()
+	{
+		UIMainGearPanel panel = ToGearTab();
+		Unit unit = Game.User.GetUnit(panel.GetSelectedUnitDataID());
+		Game.User.RequestAcquireGear(2);
+		Gear newGear = Game.User.GetGearByDataId(2);
+		Gear oldGear = unit.GetEquipGear(eGearType.Weapon);
+
+		panel.OnClickGearIcon(Action(panel._GearNode, "Weapon/BlankCard"));
+		Game.Run(0.5f);
+		UIGearSelectPopUp select = panel._UIGearSelectPopUp;
+		Assert.True(select.gameObject.activeSelf);
+		Assert.Equal(DataManager.GetGameText("txt_gear_weapon"), select._TitleLabel.text);
+
+		UIAction item = GridItem(select._Grid, 2);
+		select.OnHoldGearIcon(item);
+		Assert.NotNull(Game.Find<UIGearTooltip>());
+		select.OnHoldOutGearIcon(item);
+		Game.Run(0.1f);
+		Assert.Null(Game.Find<UIGearTooltip>());
+
+		select.OnClickGearItem(item);
+		Assert.True(select._EquipEnableSprite.gameObject.activeSelf);
+		select.OnClickEquipGear();
+		Game.Run(0.5f);
+		Assert.False(select.gameObject.activeSelf);
+		Assert.Same(newGear, unit.GetEquipGear(eGearType.Weapon));
+		Assert.Equal(unit.GetDataID(), newGear.GetEquipUnitDataId());
+		Assert.Equal(0, oldGear.GetEquipUnitDataId());
+		Assert.Equal(newGear.GetDTGear().Icon, panel._GearNode.Find("Weapon/GearCard/GearCard").GetComponent<UISprite>().spriteName);
+
+		panel.OnClickGearIcon(Action(panel._GearNode, "Weapon/BlankCard"));
+		Game.Run(0.5f);
+		select.OnClickSortGrade();
+		Assert.Equal(Color.white, select._SortGradeSprite.color);
+		select.OnClickGearItem(GridItem(select._Grid, 0));
+		Assert.True(select._UnEquipEnableSprite.gameObject.activeSelf);
+		select.OnClickUnEquipGear();
+		Assert.Null(unit.GetEquipGear(eGearType.Weapon));
+		Assert.Equal(0, newGear.GetEquipUnitDataId());
+		select.OnClickHide();
+		Game.Run(0.5f);
+		Assert.False(panel._GearNode.Find("Weapon/GearCard").gameObject.activeSelf);
+
+		panel.OnClickTip();
+		Game.Run(0.5f);
+		Assert.NotNull(Game.Find<UIHelpGearPanel>());
+		Assert.Equal(0, Engine.ExceptionCount);
+	}
+
+	// from a new device to the lobby's gear tab. A new user starts the tutorial, whose panel covers the lobby but
+	// the battle button; the prolog's hidden skip (tap its four corners in order) ends the tutorial, as the code allows.
+	static UIMainGearPanel ToGearTab()
+	{
+		Game.NewDevice();
+		Engine.LoadSceneNow(Scenes.First);
+		Assert.True(Game.RunUntil(() => Game.Find<UIIntroPanel>() != null, 60f));
+		Game.Run(0.1f);
+		UIIntroPanel intro = Game.Find<UIIntroPanel>();
+		intro.OnClickSkip1();
+		intro.OnClickSkip2();
+		intro.OnClickSkip3();
+		intro.OnClickSkip4();
+		Assert.True(Game.RunUntil(() => Game.Lobby != null && Game.Lobby.gameObject.activeInHierarchy, 60f));
+		Assert.Equal(eTutorialStep.None, Game.User.GetTutorialStep());
+		Assert.Null(Game.Find<UITutorialPanel>());
+		Game.Lobby.OnClickGear();
+		Game.Run(0.5f);
+		UIMainGearPanel panel = Game.Find<UIMainGearPanel>();
+		Assert.NotNull(panel);
+		return panel;
+	}
+
+	// the UIAction of a node in a panel (what a tap on it sends)
+	static UIAction Action(Transform node, string path)
+	{
+		return node.Find(path).gameObject.GetComponent<UIAction>();
+	}
+
+	static UIAction GridItem(UIGrid grid, int index)
+	{
+		return grid.transform.Find(string.Format("{0:D2}", index + 1)).GetComponent<UIAction>();
+	}
+}
