@@ -57,6 +57,67 @@ public class GearTests
 		Assert.Equal(0, Engine.ExceptionCount);
 	}
 
+	// job 13: enchant for gold (refused without gold, then without essences), OK keeps; for Lua, Cancel rolls back
+	// without refund; nothing past enchant 10
+	[Fact]
+	public void EnchantGear()
+	{
+		UIMainGearPanel panel = ToGearTab();
+		User user = Game.User;
+		Gear gear = user.GetUnit(panel.GetSelectedUnitDataID()).GetEquipGear(eGearType.Weapon);
+		DTGear dtGear = gear.GetDTGear();
+		DTGearEnchant cost = DataManager.GetDTGearEnchant(dtGear.Rank, dtGear.Attribute, 0);
+		Assert.True(0 < cost.NeedFireEssence);
+
+		panel.OnClickEnchant(Action(panel._GearNode, "Weapon/Btn/Btn_Upgrade"));
+		Game.Run(0.5f);
+		UIGearEnchantPopUp popup = panel._UIGearEnchantPopUp;
+		Assert.True(popup.gameObject.activeSelf);
+		popup.OnClickEnchant();
+		AssertRefused("txt_lackfund");
+		user.Gold = 100000;
+		popup.OnClickEnchant();
+		AssertRefused("txt_lackelement");
+		Assert.Equal(0, gear.GetEnchantCount());
+
+		user.EssenceFire = user.EssenceWater = user.EssenceWood = user.EssenceMetal = user.EssenceEarth = 1000;
+		decimal main = gear.GetAddStatValue(0);
+		popup.OnClickEnchant();
+		Assert.True(popup._EnchantCompletePopUp.gameObject.activeSelf);
+		popup._EnchantCompletePopUp.OnClickOk();
+		Game.Run(0.5f);
+		Assert.False(popup._EnchantCompletePopUp.gameObject.activeSelf);
+		Assert.Equal(1, gear.GetEnchantCount());
+		Assert.True(main < gear.GetAddStatValue(0));
+		Assert.Equal(100000 - cost.NeedGold, user.Gold);
+		Assert.Equal(1000 - cost.NeedFireEssence, user.EssenceFire);
+		Assert.Equal("+1", panel._GearNode.Find("Weapon/GearCard/upgradecount").GetComponent<UILabel>().text);
+		Assert.Equal(user.EssenceFire.ToString(), panel._EssenceFireLabel.text);
+
+		main = gear.GetAddStatValue(0);
+		int lua = user.Lua;
+		DTGearEnchant cost1 = DataManager.GetDTGearEnchant(dtGear.Rank, dtGear.Attribute, 1);
+		popup.OnClickLuaEnchant();
+		Assert.Equal(2, gear.GetEnchantCount());
+		popup._EnchantCompletePopUp.OnClickCancel();
+		Assert.Equal(1, gear.GetEnchantCount());
+		Assert.Equal(main, gear.GetAddStatValue(0));
+		Assert.Equal(lua - cost1.NeedLua, user.Lua);
+
+		while (!gear.IsMaxEnchant())
+		{
+			popup.OnClickEnchant();
+			popup._EnchantCompletePopUp.OnClickOk();
+		}
+		int gold = user.Gold;
+		popup.OnClickEnchant();
+		popup.OnClickLuaEnchant();
+		Assert.Equal(10, gear.GetEnchantCount());
+		Assert.Equal(gold, user.Gold);
+		Assert.False(popup._GoldEnchantEnableNode.activeSelf);
+		Assert.Equal(0, Engine.ExceptionCount);
+	}
+
 	// from a new device to the lobby's gear tab. A new user starts the tutorial, whose panel covers the lobby but
 	// the battle button; the prolog's hidden skip (tap its four corners in order) ends the tutorial, as the code allows.
 	static UIMainGearPanel ToGearTab()
@@ -78,6 +139,15 @@ public class GearTests
 		UIMainGearPanel panel = Game.Find<UIMainGearPanel>();
 		Assert.NotNull(panel);
 		return panel;
+	}
+
+	// a refusal: the confirm box with that text; its button closes it
+	static void AssertRefused(string textKey)
+	{
+		UIConfirm confirm = Game.Find<UIConfirm>();
+		Assert.NotNull(confirm);
+		Assert.Equal(DataManager.GetGameText(textKey), confirm._DescLabel.text);
+		confirm.OnClickConfirm();
 	}
 
 	// the UIAction of a node in a panel (what a tap on it sends)
