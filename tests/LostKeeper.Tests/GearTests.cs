@@ -118,6 +118,58 @@ public class GearTests
 		Assert.Equal(0, Engine.ExceptionCount);
 	}
 
+	// job 14: a gear at enchant 10 is promoted to DTGear.PromotionOutputID at enchant 0; refusals; Cancel rolls back
+	[Fact]
+	public void PromoteGear()
+	{
+		UIMainGearPanel panel = ToGearTab();
+		User user = Game.User;
+		Gear gear = user.GetUnit(panel.GetSelectedUnitDataID()).GetEquipGear(eGearType.Weapon);
+		DTGear dtGear = gear.GetDTGear();
+		EnchantToMax(gear);
+		user.Gold = 0;
+		panel = ReopenGearTab();
+		Assert.True(panel._GearNode.Find("Weapon/Btn/Btn_Promote").gameObject.activeSelf);
+		Assert.False(panel._GearNode.Find("Weapon/Btn/Btn_Upgrade").gameObject.activeSelf);
+
+		panel.OnClickPromotion(Action(panel._GearNode, "Weapon/Btn/Btn_Promote"));
+		Game.Run(0.5f);
+		UIGearPromotionPopUp popup = panel._UIGearPromotionPopUp;
+		Assert.True(popup.gameObject.activeSelf);
+		popup.OnClickPromotion();
+		AssertRefused("txt_lackfund");
+		user.Gold = 100000;
+		popup.OnClickPromotion();
+		AssertRefused("txt_lackelement");
+		Assert.Equal(dtGear.ID, gear.GetDataID());
+
+		DTGearPromotion cost = DataManager.GetDTGearPromotion(dtGear.Rank, dtGear.Attribute);
+		user.EssenceFire = user.EssenceWater = user.EssenceWood = user.EssenceMetal = user.EssenceEarth = 1000;
+		popup.OnClickPromotion();
+		Assert.True(popup._CompletePopUp.gameObject.activeSelf);
+		Assert.Equal(dtGear.PromotionOutputID, gear.GetDataID());
+		Assert.Equal(0, gear.GetEnchantCount());
+		popup._CompletePopUp.OnClickCancel();
+		Game.Run(0.5f);
+		Assert.False(popup._CompletePopUp.gameObject.activeSelf);
+		Assert.Equal(dtGear.ID, gear.GetDataID());
+		Assert.Equal(10, gear.GetEnchantCount());
+		Assert.Equal(100000 - cost.NeedGold, user.Gold);
+		Assert.Equal(1000 - cost.NeedFireEssence, user.EssenceFire);
+
+		decimal main = gear.GetAddStatValue(0);
+		popup.OnClickPromotion();
+		popup._CompletePopUp.OnClickOk();
+		Game.Run(0.5f);
+		Assert.False(popup.gameObject.activeSelf);
+		Assert.Equal(dtGear.PromotionOutputID, gear.GetDataID());
+		Assert.Equal(0, gear.GetEnchantCount());
+		Assert.Equal(main + (decimal)dtGear.PromotionMainValue, gear.GetAddStatValue(0));
+		Assert.Equal(gear.GetDTGear().Icon, panel._GearNode.Find("Weapon/GearCard/GearCard").GetComponent<UISprite>().spriteName);
+		Assert.True(panel._GearNode.Find("Weapon/Btn/Btn_Upgrade").gameObject.activeSelf);
+		Assert.Equal(0, Engine.ExceptionCount);
+	}
+
 	// from a new device to the lobby's gear tab. A new user starts the tutorial, whose panel covers the lobby but
 	// the battle button; the prolog's hidden skip (tap its four corners in order) ends the tutorial, as the code allows.
 	static UIMainGearPanel ToGearTab()
@@ -139,6 +191,29 @@ public class GearTests
 		UIMainGearPanel panel = Game.Find<UIMainGearPanel>();
 		Assert.NotNull(panel);
 		return panel;
+	}
+
+	// the lobby's gear tab again (after the user changed behind it)
+	static UIMainGearPanel ReopenGearTab()
+	{
+		Game.Lobby.OnClickHome();
+		Game.Lobby.OnClickGear();
+		Game.Run(0.5f);
+		return Game.Find<UIMainGearPanel>();
+	}
+
+	// enchant a gear to 10 (paid by the user)
+	static void EnchantToMax(Gear gear)
+	{
+		User user = Game.User;
+		user.Gold = 1000000;
+		user.EssenceFire = user.EssenceWater = user.EssenceWood = user.EssenceMetal = user.EssenceEarth = 10000;
+		while (gear.RequestEnchant(false))
+		{
+			gear.RequestEnchantConfirm();
+		}
+		Assert.True(gear.IsMaxEnchant());
+		user.EssenceFire = user.EssenceWater = user.EssenceWood = user.EssenceMetal = user.EssenceEarth = 0;
 	}
 
 	// a refusal: the confirm box with that text; its button closes it
