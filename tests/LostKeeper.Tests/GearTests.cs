@@ -170,6 +170,71 @@ public class GearTests
 		Assert.Equal(0, Engine.ExceptionCount);
 	}
 
+	// job 15: a Master gear at enchant 10 composed with a Piece of its attribute (none owned: not selectable);
+	// refused without gold; Cancel rolls back (gold and piece spent), OK makes it DTGear.ComposeOutputID
+	[Fact]
+	public void ComposeGear()
+	{
+		UIMainGearPanel panel = ToGearTab();
+		User user = Game.User;
+		Unit unit = user.GetUnit(panel.GetSelectedUnitDataID());
+		user.RequestAcquireGear(16);
+		Gear gear = user.GetGearByDataId(16);
+		unit.RequestEquipGear(gear.GetID());
+		EnchantToMax(gear);
+		user.Gold = 0;
+		DTGear dtGear = gear.GetDTGear();
+		panel = ReopenGearTab();
+		Assert.True(panel._GearNode.Find("Weapon/Btn/Btn_Compose").gameObject.activeSelf);
+
+		panel.OnClickCompose(Action(panel._GearNode, "Weapon/Btn/Btn_Compose"));
+		Game.Run(0.5f);
+		UIGearComposePopUp popup = panel._UIGearComposePopUp;
+		UIGearComposeMaterialSelectPopUp select = popup._UIGearComposeMaterialSelectPopUp;
+		Assert.True(popup.gameObject.activeSelf);
+		popup.OnClickSelectComposeItem();
+		Assert.True(select.gameObject.activeSelf);
+		UIAction piece = Action(select.transform, "MonPiece1");
+		Assert.Equal("0", select.transform.Find("MonPiece1/PieceCount").GetComponent<UILabel>().text);
+		select.OnClickSelect(piece);
+		Assert.True(select.gameObject.activeSelf);
+		select.OnClickCancel();
+
+		user.RequestAcquireItem(201, 2);
+		popup.OnClickSelectComposeItem();
+		select.OnClickSelect(piece);
+		Assert.False(select.gameObject.activeSelf);
+		popup.OnClickCompose();
+		AssertRefused("txt_lackfund");
+		Assert.Equal(dtGear.ID, gear.GetDataID());
+
+		DTGearCompose cost = DataManager.GetDTGearCompose(DataManager.GetDTItem(201).GearCompose);
+		user.Gold = 100000;
+		popup.OnClickCompose();
+		Assert.True(popup._CompletePopUp.gameObject.activeSelf);
+		Assert.Equal(dtGear.ComposeOutputID, gear.GetDataID());
+		Assert.Equal(0, gear.GetEnchantCount());
+		popup._CompletePopUp.OnClickCancel();
+		Game.Run(0.5f);
+		Assert.Equal(dtGear.ID, gear.GetDataID());
+		Assert.Equal(10, gear.GetEnchantCount());
+		Assert.Equal(0, gear.GetEquipComposeItemID());
+		Assert.Equal(100000 - cost.NeedGold, user.Gold);
+		Assert.Equal(1, user.GetItemCount(201));
+
+		popup.OnClickSelectComposeItem();
+		select.OnClickSelect(piece);
+		popup.OnClickCompose();
+		popup._CompletePopUp.OnClickOk();
+		Game.Run(0.5f);
+		Assert.False(popup.gameObject.activeSelf);
+		Assert.Equal(dtGear.ComposeOutputID, gear.GetDataID());
+		Assert.Equal(201, gear.GetEquipComposeItemID());
+		Assert.Equal(0, user.GetItemCount(201));
+		Assert.Equal("+0", panel._GearNode.Find("Weapon/GearCard/upgradecount").GetComponent<UILabel>().text);
+		Assert.Equal(0, Engine.ExceptionCount);
+	}
+
 	// from a new device to the lobby's gear tab. A new user starts the tutorial, whose panel covers the lobby but
 	// the battle button; the prolog's hidden skip (tap its four corners in order) ends the tutorial, as the code allows.
 	static UIMainGearPanel ToGearTab()
