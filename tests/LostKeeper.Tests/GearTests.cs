@@ -53,7 +53,9 @@ public class GearTests
 
 		panel.OnClickTip();
 		Game.Run(0.5f);
-		Assert.NotNull(Game.Find<UIHelpGearPanel>());
+		UIHelpGearPanel help = Game.Find<UIHelpGearPanel>();
+		Assert.NotNull(help);
+		Assert.Equal("1", help._CurPageLabel.text);
 		Assert.Equal(0, Engine.ExceptionCount);
 	}
 
@@ -232,6 +234,71 @@ public class GearTests
 		Assert.Equal(201, gear.GetEquipComposeItemID());
 		Assert.Equal(0, user.GetItemCount(201));
 		Assert.Equal("+0", panel._GearNode.Find("Weapon/GearCard/upgradecount").GetComponent<UILabel>().text);
+		Assert.Equal(0, Engine.ExceptionCount);
+	}
+
+	// job 16: a full gear inventory warns on entering a stage; "go to gear option" opens the option popup, which
+	// lists the unequipped gears: sell them for DTGear.SellPrice, disassemble them for essences (refused without
+	// the gold); an equipped gear is refused
+	[Fact]
+	public void SellAndDisassembleGear()
+	{
+		UIMainGearPanel panel = ToGearTab();
+		User user = Game.User;
+		while (0 < user.GetSpareGearInventorySlotCount())
+		{
+			user.RequestAcquireGear(2);
+		}
+		int spare = user.GetGearList().Count - 5;
+
+		Game.Lobby.OnClickBattle();
+		Game.Run(1f);
+		UIMainWorldMapPanel map = Game.Find<UIMainWorldMapPanel>();
+		map.OnClickStage(Action(map._StageHolderNode, "Stage1"));
+		Game.Run(0.5f);
+		map._UIWorldMapStagePanel.OnClickEnter();
+		UIInvenSlotWarningConfirm warning = map._UIWorldMapStagePanel._UIInvenSlotWarningConfirm;
+		Assert.True(warning.gameObject.activeSelf);
+		warning.OnClickGoToGearOption();
+		Game.Run(0.5f);
+		panel = Game.Find<UIMainGearPanel>();
+		UIGearOptionPopUp option = panel._UIGearOptionPopUp;
+		Assert.True(option.gameObject.activeSelf);
+		Assert.Equal(string.Format("{0}/{0}", user.GetGearInventorySlotCount()), option._GearCountLabel.text);
+		Assert.Equal(spare, option._Grid.transform.childCount);
+
+		option.OnClickGearItem(GridItem(option._Grid, 0));
+		option.OnClickGearItem(GridItem(option._Grid, 1));
+		Assert.Equal("2", option._SelectCountLabel.text);
+		Assert.Equal((2 * DataManager.GetDTGear(2).SellPrice).ToString(), option._SellGoldLabel.text);
+		int gold = user.Gold;
+		option.OnClickSell();
+		Game.Run(0.1f);
+		Assert.Equal(gold + 2 * DataManager.GetDTGear(2).SellPrice, user.Gold);
+		Assert.Equal(spare - 2, option._Grid.transform.childCount);
+		Assert.Equal(user.Gold.ToString(), Game.Lobby._GoldLabel.text);
+
+		DTGearDisassemble dis = DataManager.GetDTGearDisassemble(eGearRank.Normal, eAttribute.Water, 0);
+		user.Gold = dis.NeedGold - 1;
+		option.OnClickGearItem(GridItem(option._Grid, 0));
+		option.OnClickDisassemble();
+		AssertRefused("txt_lackfund");
+		user.Gold = dis.NeedGold;
+		int water = user.EssenceWater, gears = user.GetGearList().Count;
+		option.OnClickDisassemble();
+		Assert.NotNull(Game.Find<UIGearDisassembleEffect>());
+		Game.Run(0.1f);
+		Assert.Equal(0, user.Gold);
+		Assert.Equal(water + dis.AcquireWaterEssence, user.EssenceWater);
+		Assert.Equal(gears - 1, user.GetGearList().Count);
+		Assert.Equal(user.EssenceWater.ToString(), panel._EssenceWaterLabel.text);
+
+		long equipped = user.GetUnit(panel.GetSelectedUnitDataID()).GetEquipGear(eGearType.Weapon).GetID();
+		user.Gold = 100000;
+		Assert.False(user.RequestGearSell(new List<long> { equipped }));
+		Assert.False(user.RequestGearDisassemble(new List<long> { equipped }));
+		Assert.NotNull(user.GetGear(equipped));
+		Assert.Equal(100000, user.Gold);
 		Assert.Equal(0, Engine.ExceptionCount);
 	}
 
