@@ -15,6 +15,11 @@ public class GearTests
 		Gear newGear = Game.User.GetGearByDataId(2);
 		Gear oldGear = unit.GetEquipGear(eGearType.Weapon);
 
+		panel.OnHoldGearIcon(Action(panel._GearNode, "Weapon/BlankCard"));
+		UIGearTooltip tooltip = Game.Find<UIGearTooltip>();
+		Assert.Equal(oldGear.GetDTGear().Icon, tooltip.transform.Find("GearInfo/GearCard").GetComponent<UISprite>().spriteName);
+		panel.OnHoldOutGearIcon(Action(panel._GearNode, "Weapon/BlankCard"));
+
 		panel.OnClickGearIcon(Action(panel._GearNode, "Weapon/BlankCard"));
 		Game.Run(0.5f);
 		UIGearSelectPopUp select = panel._UIGearSelectPopUp;
