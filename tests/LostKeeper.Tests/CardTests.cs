@@ -1,0 +1,96 @@
+using UnityEngine;
+using Xunit;
+
+// skill cards (jobs 9, 10, 11) and the card book (job 29) from the lobby
+public class CardTests
+{
+	// a new device to the lobby; the prolog's hidden skip (four spots in order) skips the tutorial too
+	static UIMainPanel ToLobbySkippingTutorial()
+	{
+		Game.NewDevice();
+		Engine.LoadSceneNow(Scenes.First);
+		Assert.True(Game.RunUntil(() => Game.Find<UIIntroPanel>() != null, 60f));
+		Game.Run(0.1f);
+		UIIntroPanel intro = Game.Find<UIIntroPanel>();
+		intro.OnClickSkip1();
+		intro.OnClickSkip2();
+		intro.OnClickSkip3();
+		intro.OnClickSkip4();
+		Assert.True(Game.RunUntil(() => Game.Lobby != null && Game.Lobby.gameObject.activeInHierarchy, 60f));
+		return Game.Lobby;
+	}
+
+	// a drag of a UIAction as it reaches the panel: from a point to a point on the screen
+	static UIActionDragInfo Drag(UIAction action, float dx, float dy)
+	{
+		Vector3 start = new Vector3(200f, 400f, 0f);
+		return new UIActionDragInfo { uiAction = action, dragStartPos = start, dragPos = start + new Vector3(dx, dy, 0f) };
+	}
+
+	static Transform Slot(UIMainCardPanel panel, int index)
+	{
+		return panel._EquipCardNode.transform.FindChild("Slot" + (index + 1));
+	}
+
+	[Fact]
+	public void EquipCards_DragToSlots_SwapUnequip_AutoAndAllUnequip_Help()
+	{
+		UIMainPanel lobby = ToLobbySkippingTutorial();
+		Assert.Equal(eTutorialStep.None, Game.User.GetTutorialStep());
+		lobby.OnClickCard();
+		Game.Run(0.5f);
+		UIMainCardPanel panel = Game.Find<UIMainCardPanel>();
+		Unit unit = Game.User.GetUnit(1);	// the first unit (Fire) is selected; its cards 16, 31 were auto-equipped
+		Assert.Equal(new[] { 16, 31, 0, 0, 0 }, unit.GetEquipSkillCardList());
+		UISprite slot1 = Slot(panel, 0).FindChild("SmallCard").GetComponent<UISprite>();
+		Assert.True(slot1.enabled);
+		Assert.Equal("icon_card_016", slot1.spriteName);
+
+		// the center card of the carousel is equipped: dragging it down does not pick it up
+		UIAction center = panel._CardImageNode.transform.FindChild("BigHeroCard_3").FindChild("HeroFrame").GetComponent<UIAction>();
+		panel.OnDragCallBack(Drag(center, 0f, -200f));
+		Assert.False(panel._DragCursor.activeSelf);
+		panel.OnDragCompleteCallBack(Drag(center, 0f, -200f));
+
+		panel.OnClickAllUnEquipCard();
+		Assert.Equal(new[] { 0, 0, 0, 0, 0 }, unit.GetEquipSkillCardList());
+		Assert.False(slot1.enabled);
+		Assert.Equal(0, Game.User.GetSkillCard(16).GetEquipUnitDataId());
+
+		// drag card 16 down onto slot 3. The panel finds the slot under the finger by Physics.Raycast, which hits
+		// nothing here: the drop on a slot is its hit branch, Unit.RequestEquipSkillCard(slot, dragged card)
+		panel.OnDragCallBack(Drag(center, 0f, -200f));
+		Assert.True(panel._DragCursor.activeSelf);
+		Assert.Equal("icon_card_016", panel._DragCursor.GetComponent<UISprite>().spriteName);
+		unit.RequestEquipSkillCard(2, 16);
+		panel.OnDragCompleteCallBack(Drag(center, 0f, -200f));
+		Assert.False(panel._DragCursor.activeSelf);
+		Assert.Equal(new[] { 0, 0, 16, 0, 0 }, unit.GetEquipSkillCardList());
+		Assert.True(center.transform.parent.FindChild("HeroCondition").FindChild("txt_batched").gameObject.activeSelf);
+
+		panel.OnClickAutoEquipCard();
+		Assert.Equal(new[] { 16, 31, 0, 0, 0 }, unit.GetEquipSkillCardList());
+
+		// drag slot 1 onto slot 2 (the raycast's hit branch swaps), then slot 2 off the slots (unequips)
+		UIAction slotAction1 = Slot(panel, 0).GetComponent<UIAction>(), slotAction2 = Slot(panel, 1).GetComponent<UIAction>();
+		panel.OnDragCardIconCallBack(Drag(slotAction1, 0f, 50f));
+		Assert.True(panel._DragCursor.activeSelf);
+		unit.RequestSwapSkillCardEquipIndex(0, 1);
+		Assert.Equal(new[] { 31, 16, 0, 0, 0 }, unit.GetEquipSkillCardList());
+		panel.OnDragCardIconCallBack(Drag(slotAction2, 0f, 300f));
+		panel.OnDragCardIconCompleteCallBack(Drag(slotAction2, 0f, 300f));
+		Assert.Equal(new[] { 31, 0, 0, 0, 0 }, unit.GetEquipSkillCardList());
+		Assert.Equal(0, Game.User.GetSkillCard(16).GetEquipUnitDataId());
+		Assert.Equal("icon_card_031", slot1.spriteName);
+		Assert.False(Slot(panel, 1).FindChild("SmallCard").GetComponent<UISprite>().enabled);
+		Assert.False(panel._DragCursor.activeSelf);
+
+		panel.OnClickTip();
+		Game.Run(0.5f);
+		UIHelpCardPanel help = Game.Find<UIHelpCardPanel>();
+		Assert.Equal("1", help._CurPageLabel.text);
+		help.OnClickTipNext();
+		Assert.Equal("2", help._CurPageLabel.text);
+		Assert.Equal(0, Engine.ExceptionCount);
+	}
+}
