@@ -93,4 +93,66 @@ public class CardTests
 		Assert.Equal("2", help._CurPageLabel.text);
 		Assert.Equal(0, Engine.ExceptionCount);
 	}
+
+	static UIMainCardPanel OpenCardPanel()
+	{
+		ToLobbySkippingTutorial().OnClickCard();
+		Game.Run(0.5f);
+		return Game.Find<UIMainCardPanel>();
+	}
+
+	static UIAction CenterCard(UIMainCardPanel panel)
+	{
+		return panel._CardImageNode.transform.FindChild("BigHeroCard_3").FindChild("HeroFrame").GetComponent<UIAction>();
+	}
+
+	static void AssertConfirm(string textKey)
+	{
+		UIConfirm confirm = Game.Find<UIConfirm>();
+		Assert.Equal(DataManager.GetGameText(textKey), confirm._DescLabel.text);
+		confirm.OnClickConfirm();
+	}
+
+	[Fact]
+	public void AwakeCard_FromTheCardInfo_TakesPiecesAndGold()
+	{
+		UIMainCardPanel panel = OpenCardPanel();
+		User user = Game.User;
+
+		// hold the center card (16, equipped on unit 1): its info, then its awaken button
+		panel.OnHoldCard(CenterCard(panel));
+		Game.Run(0.5f);
+		UICardInfoPopUpPanel info = Game.Find<UICardInfoPopUpPanel>();
+		Assert.Equal(DataManager.GetDTSkillCard(16).CardName, info._CardNameLabel.text);
+		info.OnClickAwakeCard();
+		Game.Run(0.5f);
+		Assert.Null(Game.Find<UICardInfoPopUpPanel>());
+		UICardAwakeTab awake = panel._UiCardUpgradePopUp._UICardAwakeTab;
+		Assert.True(awake.gameObject.activeInHierarchy);
+		Assert.Equal("3000", awake._NeedGoldLabel.text);	// DTSkillCardAwakeMaterial 1: 5 pieces 201 + 3000 gold
+
+		awake.OnClickAwake();
+		AssertConfirm("txt_lackpiece");
+		user.RequestAcquireItem(201, 5);
+		awake.OnClickAwake();
+		AssertConfirm("txt_lackfund");
+		user.Gold = 3000;
+		awake.OnClickAwake();
+
+		Assert.Null(user.GetSkillCard(16));
+		Assert.NotNull(user.GetSkillCard(56));
+		Assert.Equal(0, user.Gold);
+		Assert.Equal(0, user.GetItemCount(201));
+		Assert.Equal(56, user.GetUnit(1).GetEquipSkillCardList()[0]);
+		Assert.True(awake._AwakeHolder.activeSelf);
+		Assert.Equal(DataManager.GetDTSkillCard(56).CardName, awake._AwakeCardNameLabel.text);
+		Assert.Equal(DataManager.GetDTSkillCard(56).CardName, CenterCard(panel).transform.parent.FindChild("CardName").GetComponent<UILabel>().text);
+		Assert.Equal("0", Game.Lobby._GoldLabel.text);
+
+		// a later copy of the original card raises the awakened one
+		user.RequestAcquireSkillCard(16, 1, true);
+		Assert.Null(user.GetSkillCard(16));
+		Assert.Equal(2, user.GetSkillCard(56).GetLevel());
+		Assert.Equal(0, Engine.ExceptionCount);
+	}
 }
