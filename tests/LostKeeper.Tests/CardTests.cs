@@ -155,4 +155,51 @@ public class CardTests
 		Assert.Equal(2, user.GetSkillCard(56).GetLevel());
 		Assert.Equal(0, Engine.ExceptionCount);
 	}
+
+	[Fact]
+	public void CombineCards_MainCardGainsTheMaterialsPassive_ForGold()
+	{
+		UIMainCardPanel panel = OpenCardPanel();
+		User user = Game.User;
+		user.RequestAcquireSkillCard(17, 1, true);	// a Fire card that is not equipped; 31 is equipped on unit 1
+
+		panel.OnClickCardAwake();	// the center card, 16
+		panel._UiCardUpgradePopUp.OnClickCombinationTab();
+		UICardCombinationTab tab = panel._UiCardUpgradePopUp._UICardCombinationTab;
+		Assert.True(tab.gameObject.activeInHierarchy);
+		Assert.Equal(DataManager.GetDTSkillCard(16).CardName, tab._MainCardNameLabel.text);
+		tab.OnClickSelectMaterialCard();
+		UICardCombinationMaterialSelectPopUp select = tab._UICardCombinationMaterialSelectPopUp;
+		Assert.True(select.gameObject.activeSelf);
+		UICardItem item17 = select._Grid.transform.FindChild("01").GetComponent<UICardItem>();
+		UICardItem item31 = select._Grid.transform.FindChild("02").GetComponent<UICardItem>();
+		Assert.Equal("icon_card_017", item17._Icon.spriteName);
+		Assert.True(item31._EquipConditionNode.activeSelf);
+
+		select.OnClickSelectCard(item31.GetComponent<UIAction>());	// equipped: refused
+		Assert.True(select.gameObject.activeSelf);
+		Assert.True(tab._SelectMaterialHolder.activeSelf);
+		select.OnClickSelectCard(item17.GetComponent<UIAction>());
+		Assert.False(select.gameObject.activeSelf);
+		Assert.Equal(DataManager.GetDTSkillCard(17).CardName, tab._MaterialCardNameLabel.text);
+		Assert.Equal(Config.CARD_COMBINATION_COST.ToString(), tab._CostLabel.text);
+
+		tab.OnClickCombination();
+		AssertConfirm("txt_lackfund");
+		Assert.Equal(0, user.GetSkillCard(16).GetCombinationPassiveSkillID());
+		user.Gold = Config.CARD_COMBINATION_COST + 5;
+		tab.OnClickCombination();
+
+		SkillCard main = user.GetSkillCard(16);
+		Assert.Equal(117, main.GetCombinationPassiveSkillID());
+		Assert.Equal(1, main.GetCombinationPassiveSkillLevel());
+		Assert.Null(user.GetSkillCard(17));
+		Assert.Equal(5, user.Gold);
+		UICardCombinationCompletePopUp complete = tab._UICardCombinationCompletePopUp;
+		Assert.True(complete.gameObject.activeSelf);
+		Assert.Equal(DataManager.GetDTPassiveSkill(117).Name, complete._MainCardAttachedPassiveNameLabel.text);
+		complete.OnClickHide();
+		Assert.False(panel._UiCardUpgradePopUp.gameObject.activeSelf);
+		Assert.Equal(0, Engine.ExceptionCount);
+	}
 }
