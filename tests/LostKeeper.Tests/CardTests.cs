@@ -202,4 +202,50 @@ public class CardTests
 		Assert.False(panel._UiCardUpgradePopUp.gameObject.activeSelf);
 		Assert.Equal(0, Engine.ExceptionCount);
 	}
+
+	[Fact]
+	public void CardBook_ClaimsACompleteSetOnce_HoldOpensTheCardInfo()
+	{
+		ToLobbySkippingTutorial();
+		User user = Game.User;
+		user.RequestAcquireSkillCard(1, 1, true);	// book 3 (Water): cards 1, 2, 3, 100 Lua
+		user.RequestAcquireSkillCard(2, 1, true);
+		UIMainHomePanel home = Game.Find<UIMainHomePanel>();
+		home.OnClickCardBook();
+		Game.Run(0.5f);
+		UICardBookPanel book = Game.Find<UICardBookPanel>();
+		UICardBookItem water = book._Grid.transform.FindChild("03").GetComponent<UICardBookItem>();
+		Assert.Equal(DataManager.GetDTCardBook(3).Name, water._NameLabel.text);
+		Assert.Equal(Color.white, water._CardIconList[0].color);
+		Assert.Equal(Color.gray, water._CardIconList[2].color);
+		Assert.False(water._CompleteBtnCollider.enabled);
+		book.OnClickComplete(water._ClickUIAction);	// not complete: nothing
+		Assert.Equal(5000, user.Lua);
+
+		// hold an owned card: its info, without the awaken button; a missing card: nothing
+		book.OnHoldCardIcon(water._CardIconList[2].GetComponent<UIAction>());
+		Assert.Null(Game.Find<UICardInfoPopUpPanel>());
+		book.OnHoldCardIcon(water._CardIconList[0].GetComponent<UIAction>());
+		UICardInfoPopUpPanel info = Game.Find<UICardInfoPopUpPanel>();
+		Assert.Equal(DataManager.GetDTSkillCard(1).CardName, info._CardNameLabel.text);
+		Assert.False(info._AwakeBtn.activeSelf);
+		info.OnClickCloseBtn();
+		Game.Run(0.5f);
+		book.OnClickClose();
+		Game.Run(1f);
+
+		user.RequestAcquireSkillCard(3, 1, true);
+		home.OnClickCardBook();
+		Game.Run(0.5f);
+		book = Game.Find<UICardBookPanel>();
+		water = book._Grid.transform.FindChild("03").GetComponent<UICardBookItem>();
+		Assert.True(water._CompleteBtnCollider.enabled);
+		book.OnClickComplete(water._ClickUIAction);
+		Assert.Equal(5100, user.Lua);
+		Assert.Equal("5100", Game.Lobby._LuaLabel.text);
+		Assert.True(water._FinishBtnNode.activeSelf);
+		book.OnClickComplete(water._ClickUIAction);	// once only
+		Assert.Equal(5100, user.Lua);
+		Assert.Equal(0, Engine.ExceptionCount);
+	}
 }
