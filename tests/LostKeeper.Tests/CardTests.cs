@@ -32,14 +32,36 @@ public class CardTests
 		return panel._EquipCardNode.transform.FindChild("Slot" + (index + 1));
 	}
 
+	static UIMainCardPanel OpenCardPanel()
+	{
+		ToLobbySkippingTutorial().OnClickCard();
+		Game.Run(0.5f);
+		return Game.Find<UIMainCardPanel>();
+	}
+
+	// the carousel's center card: the UIAction of its frame
+	static UIAction CenterCard(UIMainCardPanel panel)
+	{
+		return panel._CardImageNode.transform.FindChild("BigHeroCard_3").FindChild("HeroFrame").GetComponent<UIAction>();
+	}
+
+	static string CenterCardName(UIMainCardPanel panel)
+	{
+		return CenterCard(panel).transform.parent.FindChild("CardName").GetComponent<UILabel>().text;
+	}
+
+	static void AssertConfirm(string textKey)
+	{
+		UIConfirm confirm = Game.Find<UIConfirm>();
+		Assert.Equal(DataManager.GetGameText(textKey), confirm._DescLabel.text);
+		confirm.OnClickConfirm();
+	}
+
 	[Fact]
 	public void EquipCards_DragToSlots_SwapUnequip_AutoAndAllUnequip_Help()
 	{
-		UIMainPanel lobby = ToLobbySkippingTutorial();
+		UIMainCardPanel panel = OpenCardPanel();
 		Assert.Equal(eTutorialStep.None, Game.User.GetTutorialStep());
-		lobby.OnClickCard();
-		Game.Run(0.5f);
-		UIMainCardPanel panel = Game.Find<UIMainCardPanel>();
 		Unit unit = Game.User.GetUnit(1);	// the first unit (Fire) is selected; its cards 16, 31 were auto-equipped
 		Assert.Equal(new[] { 16, 31, 0, 0, 0 }, unit.GetEquipSkillCardList());
 		UISprite slot1 = Slot(panel, 0).FindChild("SmallCard").GetComponent<UISprite>();
@@ -47,7 +69,7 @@ public class CardTests
 		Assert.Equal("icon_card_016", slot1.spriteName);
 
 		// the center card of the carousel is equipped: dragging it down does not pick it up
-		UIAction center = panel._CardImageNode.transform.FindChild("BigHeroCard_3").FindChild("HeroFrame").GetComponent<UIAction>();
+		UIAction center = CenterCard(panel);
 		panel.OnDragCallBack(Drag(center, 0f, -200f));
 		Assert.False(panel._DragCursor.activeSelf);
 		panel.OnDragCompleteCallBack(Drag(center, 0f, -200f));
@@ -57,15 +79,21 @@ public class CardTests
 		Assert.False(slot1.enabled);
 		Assert.Equal(0, Game.User.GetSkillCard(16).GetEquipUnitDataId());
 
-		// drag card 16 down onto slot 3. The panel finds the slot under the finger by Physics.Raycast, which hits
+		// swipe the carousel left: card 31 comes to the center
+		panel.OnDragCallBack(Drag(panel._CardImageNode.GetComponent<UIAction>(), -150f, 0f));
+		panel.OnDragCompleteCallBack(Drag(panel._CardImageNode.GetComponent<UIAction>(), -150f, 0f));
+		Assert.Equal("2", panel._CardScrollCurCountLabel.text);
+		Assert.Equal(DataManager.GetDTSkillCard(31).CardName, CenterCardName(panel));
+
+		// drag it down onto slot 3. The panel finds the slot under the finger by Physics.Raycast, which hits
 		// nothing here: the drop on a slot is its hit branch, Unit.RequestEquipSkillCard(slot, dragged card)
 		panel.OnDragCallBack(Drag(center, 0f, -200f));
 		Assert.True(panel._DragCursor.activeSelf);
-		Assert.Equal("icon_card_016", panel._DragCursor.GetComponent<UISprite>().spriteName);
-		unit.RequestEquipSkillCard(2, 16);
+		Assert.Equal("icon_card_031", panel._DragCursor.GetComponent<UISprite>().spriteName);
+		unit.RequestEquipSkillCard(2, 31);
 		panel.OnDragCompleteCallBack(Drag(center, 0f, -200f));
 		Assert.False(panel._DragCursor.activeSelf);
-		Assert.Equal(new[] { 0, 0, 16, 0, 0 }, unit.GetEquipSkillCardList());
+		Assert.Equal(new[] { 0, 0, 31, 0, 0 }, unit.GetEquipSkillCardList());
 		Assert.True(center.transform.parent.FindChild("HeroCondition").FindChild("txt_batched").gameObject.activeSelf);
 
 		panel.OnClickAutoEquipCard();
@@ -85,6 +113,11 @@ public class CardTests
 		Assert.False(Slot(panel, 1).FindChild("SmallCard").GetComponent<UISprite>().enabled);
 		Assert.False(panel._DragCursor.activeSelf);
 
+		// the second hero (unit 3, Wood) shows its own card and slots
+		panel.OnClickUnitIcon(panel._UnitNode.transform.FindChild("Hero2").GetComponent<UIAction>());
+		Assert.Equal(DataManager.GetDTSkillCard(8).CardName, CenterCardName(panel));
+		Assert.Equal("icon_card_008", slot1.spriteName);
+
 		panel.OnClickTip();
 		Game.Run(0.5f);
 		UIHelpCardPanel help = Game.Find<UIHelpCardPanel>();
@@ -92,25 +125,6 @@ public class CardTests
 		help.OnClickTipNext();
 		Assert.Equal("2", help._CurPageLabel.text);
 		Assert.Equal(0, Engine.ExceptionCount);
-	}
-
-	static UIMainCardPanel OpenCardPanel()
-	{
-		ToLobbySkippingTutorial().OnClickCard();
-		Game.Run(0.5f);
-		return Game.Find<UIMainCardPanel>();
-	}
-
-	static UIAction CenterCard(UIMainCardPanel panel)
-	{
-		return panel._CardImageNode.transform.FindChild("BigHeroCard_3").FindChild("HeroFrame").GetComponent<UIAction>();
-	}
-
-	static void AssertConfirm(string textKey)
-	{
-		UIConfirm confirm = Game.Find<UIConfirm>();
-		Assert.Equal(DataManager.GetGameText(textKey), confirm._DescLabel.text);
-		confirm.OnClickConfirm();
 	}
 
 	[Fact]
@@ -146,7 +160,7 @@ public class CardTests
 		Assert.Equal(56, user.GetUnit(1).GetEquipSkillCardList()[0]);
 		Assert.True(awake._AwakeHolder.activeSelf);
 		Assert.Equal(DataManager.GetDTSkillCard(56).CardName, awake._AwakeCardNameLabel.text);
-		Assert.Equal(DataManager.GetDTSkillCard(56).CardName, CenterCard(panel).transform.parent.FindChild("CardName").GetComponent<UILabel>().text);
+		Assert.Equal(DataManager.GetDTSkillCard(56).CardName, CenterCardName(panel));
 		Assert.Equal("0", Game.Lobby._GoldLabel.text);
 
 		// a later copy of the original card raises the awakened one
@@ -210,11 +224,15 @@ public class CardTests
 		User user = Game.User;
 		user.RequestAcquireSkillCard(1, 1, true);	// book 3 (Water): cards 1, 2, 3, 100 Lua
 		user.RequestAcquireSkillCard(2, 1, true);
-		UIMainHomePanel home = Game.Find<UIMainHomePanel>();
-		home.OnClickCardBook();
-		Game.Run(0.5f);
-		UICardBookPanel book = Game.Find<UICardBookPanel>();
-		UICardBookItem water = book._Grid.transform.FindChild("03").GetComponent<UICardBookItem>();
+		UICardBookPanel book = null;
+		System.Func<UICardBookItem> openBook = () =>
+		{
+			Game.Find<UIMainHomePanel>().OnClickCardBook();
+			Game.Run(0.5f);
+			book = Game.Find<UICardBookPanel>();
+			return book._Grid.transform.FindChild("03").GetComponent<UICardBookItem>();
+		};
+		UICardBookItem water = openBook();
 		Assert.Equal(DataManager.GetDTCardBook(3).Name, water._NameLabel.text);
 		Assert.Equal(Color.white, water._CardIconList[0].color);
 		Assert.Equal(Color.gray, water._CardIconList[2].color);
@@ -235,10 +253,7 @@ public class CardTests
 		Game.Run(1f);
 
 		user.RequestAcquireSkillCard(3, 1, true);
-		home.OnClickCardBook();
-		Game.Run(0.5f);
-		book = Game.Find<UICardBookPanel>();
-		water = book._Grid.transform.FindChild("03").GetComponent<UICardBookItem>();
+		water = openBook();
 		Assert.True(water._CompleteBtnCollider.enabled);
 		book.OnClickComplete(water._ClickUIAction);
 		Assert.Equal(5100, user.Lua);
@@ -246,6 +261,17 @@ public class CardTests
 		Assert.True(water._FinishBtnNode.activeSelf);
 		book.OnClickComplete(water._ClickUIAction);	// once only
 		Assert.Equal(5100, user.Lua);
+
+		// and once only after the next start too (the save keeps the book)
+		Application.Quit();
+		Engine.Frame();
+		Game.Restart();
+		Engine.LoadSceneNow(Scenes.First);
+		Assert.True(Game.RunUntil(() => Game.Lobby != null && Game.Lobby.gameObject.activeInHierarchy, 60f));
+		water = openBook();
+		Assert.True(water._FinishBtnNode.activeSelf);
+		book.OnClickComplete(water._ClickUIAction);
+		Assert.Equal(5100, Game.User.Lua);
 		Assert.Equal(0, Engine.ExceptionCount);
 	}
 }
