@@ -135,19 +135,37 @@ public static class Scenes
 		return stage;
 	}
 
+	// the skill/event tester (job 41): one tester per prefab, ticked on by the developer once SkillTestScene has loaded
+	// the data (each OnEnable plays it again). Inspector: the hero of unit 1, monster 1 at Pos1, and the prefab of the
+	// data's skill (DTSkill.UnitSkillPrefab), of trap 1, of potion 11 and the gold treasure box
 	static void BuildSkillTest()
 	{
 		UIRoot();
-		Stage();
-		new GameObject("SkillTestScene", typeof(SkillTestScene));
-		new GameObject("TesterSkillTarget", typeof(TesterSkillTarget));
+		StageManager stage = Stage();
+		Transform scene = new GameObject("SkillTestScene", typeof(SkillTestScene)).transform;
+		GameObject monster = Object.Instantiate(Resources.Load<GameObject>("character/monster/mon_001"));
+		monster.transform.SetParent(stage._MonsterTransNode.FindChild("Pos1"), false);
+		BattleMonster target = monster.transform.FindChild("root").GetComponent<BattleMonster>();
+		foreach (string prefab in new[] { "skill/SkillTemplate", "event/trap/trap_fire", "event/potion/potion_spring", "event/treasure/treasure_box_gold_remodel" })
+		{
+			GameObject go = Node(prefab.Substring(prefab.LastIndexOf('/') + 1), scene);
+			go.SetActive(false);
+			TesterSkillTarget tester = go.AddComponent<TesterSkillTarget>();
+			tester._UnitPrefab = Resources.Load<GameObject>("character/unit_01_battle");
+			tester._SkillPrefab = Resources.Load<GameObject>(prefab);
+			tester._TargetMonster = target;
+		}
 	}
 
+	// the monster tester (job 42): its Inspector names monster 3 (the data's first with a skill 1) and the stage's battle root and Pos1 as the spawn node
 	static void BuildMonsterTest()
 	{
 		Transform root = UIRoot();
 		new GameObject("InputManager", typeof(InputManager));
-		Stage();
-		Panel<UIMonsterTestPanel>(root);
+		StageManager stage = Stage();
+		UIMonsterTestPanel panel = Panel<UIMonsterTestPanel>(root);
+		panel._MonsterDataID = 3;
+		panel._BattleRootNode = stage._BattleRootNode;
+		panel._SpawnMonsterNode = stage._MonsterTransNode.FindChild("Pos1");
 	}
 }
