@@ -12,7 +12,7 @@ public static class Scenes
 		Engine.RegisterScene(First, BuildLogo);
 		Engine.RegisterScene("sc_login", () => Build<LoginScene>(true));
 		Engine.RegisterScene(LoginScene.PROLOG_SCENE_NAME, BuildProlog);
-		Engine.RegisterScene("sc_game", () => Build<GameSceneManager>(true));
+		Engine.RegisterScene("sc_game", BuildGame);
 		Engine.RegisterScene("sc_battle", BuildBattle);
 		Engine.RegisterScene("sc_epilogue", BuildEpilogue);
 		Engine.RegisterScene("sc_changelanguage", () => Build<ChangeLanguageScene>(false));
@@ -80,6 +80,18 @@ public static class Scenes
 		prolog._StoryStartID = 1;
 		prolog._StoryEndID = 5;
 		go.SetActive(true);
+	}
+
+	static void BuildGame()
+	{
+		// the world map prefab's sub-story, ruin and maze buttons carry their stage ids (IDBox)
+		UIMainWorldMapPanel map = Resources.Load<GameObject>("prefabs/ui/UIMainWorldMapPanel").GetComponent<UIMainWorldMapPanel>();
+		foreach (int id in new[] { 101, 102, 103, 104 })
+			map._SubStageHolderNode.FindChild("SubStage" + id).GetComponent<IDBox>().ID = id;
+		foreach (int id in new[] { 201, 202 })
+			map._RuinStageHolderNode.FindChild("Ruin" + id).GetComponent<IDBox>().ID = id;
+		map._MazeStageHolderNode.FindChild("Maze301").GetComponent<IDBox>().ID = 301;
+		Build<GameSceneManager>(true);
 	}
 
 	static void BuildEpilogue()

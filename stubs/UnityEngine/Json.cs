@@ -57,6 +57,20 @@ namespace UnityEngine
 			return JsonSerializer.Serialize(obj, obj.GetType(), prettyPrint ? _pretty : _options);
 		}
 
+		// JsonUtility.FromJsonOverwrite's rule: the fields the JSON names are set, the others kept
+		internal static void Overwrite(string json, object target)
+		{
+			using (JsonDocument doc = JsonDocument.Parse(json))
+			{
+				foreach (FieldInfo f in Serialization.SerializedFields(target.GetType()))
+				{
+					JsonElement value;
+					if (doc.RootElement.TryGetProperty(f.Name, out value))
+						f.SetValue(target, value.Deserialize(f.FieldType, _options));
+				}
+			}
+		}
+
 		public static T FromJson<T>(string json)
 		{
 			if (string.IsNullOrEmpty(json))

@@ -142,6 +142,10 @@ namespace UnityEngine
 			Type comp = ComponentType(last);
 			if (comp != null)
 				go.AddComponent(comp);
+			// the serialized values the prefab's art would hold, when the repository has them (<path>.prefab.json)
+			string values = Path.Combine(Resources.Root, path + ".prefab.json");
+			if (comp != null && File.Exists(values))
+				JsonUtility.Overwrite(File.ReadAllText(values), go.GetComponent(comp));
 			return go;
 		}
 

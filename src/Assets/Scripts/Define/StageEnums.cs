@@ -35,7 +35,7 @@ public enum eStageEvent
 public enum eDungeonEventType
 {
 	None = 0,
-	Room,
+	Room = None,		// 방 (진행 중인 이벤트 없음) : StageManager 는 None, UIBattlePanel 은 Room 으로 본다
 	Monster,
 	BossMonster,
 	Group,
