@@ -84,8 +84,8 @@ public static class Scenes
 
 	static void BuildGame()
 	{
-		// the world map prefab's sub-story, ruin and maze buttons carry their stage ids (IDBox)
-		UIMainWorldMapPanel map = Resources.Load<GameObject>("prefabs/ui/UIMainWorldMapPanel").GetComponent<UIMainWorldMapPanel>();
+		// the world map prefab's sub-story, ruin and maze buttons carry their stage ids (IDBox); loaded as UIManager loads it
+		UIMainWorldMapPanel map = (Resources.Load("prefabs/ui/UIMainWorldMapPanel") as GameObject).GetComponent<UIMainWorldMapPanel>();
 		foreach (int id in new[] { 101, 102, 103, 104 })
 			map._SubStageHolderNode.FindChild("SubStage" + id).GetComponent<IDBox>().ID = id;
 		foreach (int id in new[] { 201, 202 })
