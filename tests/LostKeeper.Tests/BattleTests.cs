@@ -199,7 +199,7 @@ public class BattleTests : IDisposable
 		Assert.True(popup._DungeonListNode.FindChild("Dungeon2/Lock").gameObject.activeSelf);
 		popup.OnClickEnter();
 
-		UIBattlePanel panel = ToBattle();
+		ToBattle();
 		Assert.Equal(2, StageManager.Inst.StageDataID);
 		Assert.Equal(21, StageManager.Inst.DungeonDataID);
 		Assert.Equal(0, Engine.ExceptionCount);
@@ -262,6 +262,7 @@ public class BattleTests : IDisposable
 		Assert.Equal(2f, Time.timeScale);
 
 		Play(() => Game.Find<UIRewardPanel>() != null);
+		Assert.Contains(1, user.GetUseComboList());		// the chained cards made the combo of two (DTCombo 1), kept as found
 		UIRewardPanel reward = Game.Find<UIRewardPanel>();
 		Assert.Equal(1, user.ClearLastStageDungeonCount);
 		RewardResultInfo result = StageManager.Inst.GetRewardResultInfo();
