@@ -72,17 +72,16 @@ namespace UnityEngine
 
 		static Object Load(string path, Type type)
 		{
-			string key = path + "|" + (type == null ? "" : type.Name);
+			// one asset a path, whichever way it is asked for
 			Object found;
-			if (_cache.TryGetValue(key, out found) && found != null)
-				return found;
-			found = LoadFile(path);
-			if (found == null)
-				found = Placeholder.Create(path, type ?? GuessType(path));
-			if (found != null && type != null && !type.IsInstanceOfType(found))
-				found = null;
-			_cache[key] = found;
-			return found;
+			if (!_cache.TryGetValue(path, out found) || found == null)
+			{
+				found = LoadFile(path);
+				if (found == null)
+					found = Placeholder.Create(path, type ?? GuessType(path));
+				_cache[path] = found;
+			}
+			return found != null && type != null && !type.IsInstanceOfType(found) ? null : found;
 		}
 
 		static Object LoadFile(string path)

@@ -1,24 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 // the battle half of the world map (jobs 17-21, the battle menu of 35): a user past the tutorial (the prolog's hidden
 // skip), progress set through User's own Request* methods, then the world map's and the battle panel's handlers
-public class BattleTests : IDisposable
+public class BattleTests
 {
-	// a new device is a new process: World (a static the engine reset keeps) starts with a new User, as a new save only
-	// adds the first heroes to the User it finds (InitialzieUser(null) keeps its progress and its queued new heroes)
-	public BattleTests() { NewWorld(); }
-
-	public void Dispose() { NewWorld(); }
-
-	static void NewWorld()
-	{
-		typeof(SSingleton<World>).GetField("m_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-	}
-
 	// a new device through the prolog's four hidden hot-spots (skips the tutorial), to the lobby
 	static UIMainPanel ToLobbySkipped()
 	{
