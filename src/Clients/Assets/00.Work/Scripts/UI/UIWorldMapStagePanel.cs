@@ -280,8 +280,7 @@ public class UIWorldMapStagePanel : UIBase
 						stamina = dtMaze.Stamina;
 					}
 					isClear = user.IsClearStageMaze(id);
-					// 이전 미궁을 클리어 해야 다음 미궁 (유적과 같은 방식)
-					canEnter = null != dtMaze && user.CanEnterStage(_stageID, _stageGrade) && (0 == i || user.IsClearStageMaze(idList[i - 1]));
+					canEnter = null != dtMaze && user.CanEnterStage(_stageID, _stageGrade);
 				}
 				break;
 			}
@@ -406,23 +405,6 @@ public class UIWorldMapStagePanel : UIBase
 		DTStage dtStage = DataManager.GetDTStage(_stageID);
 		if(null == dtStage)
 			return;
-
-		// 유적/미궁 입장 스태미너 체크
-		int needStamina = 0;
-		switch(dtStage.StageType)
-		{
-		case eStageType.Ruin:
-			needStamina = DataManager.GetDTRuin(_dungeonHolderList[_selectedIndex].id).Stamina;
-			break;
-		case eStageType.Maze:
-			needStamina = DataManager.GetDTMaze(_dungeonHolderList[_selectedIndex].id).Stamina;
-			break;
-		}
-		if(user.Stamina < needStamina)
-		{
-			SBehaviourSingleton<UIManager>.Inst.OpenUIConfirm(eConfirmType.Confirm, "txt_lackmana");
-			return;
-		}
 
 		// 장비 인벤이 가득 찼으면 경고 (획득 장비를 잃는다)
 		if(user.GetSpareGearInventorySlotCount() <= 0)
