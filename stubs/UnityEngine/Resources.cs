@@ -220,14 +220,20 @@ namespace UnityEngine
 				depth++;
 			if (depth > MaxDepth)
 				return;
-			foreach (FieldInfo f in Serialization.SerializedFields(c.GetType()))
+			WireFields(c, c);
+		}
+
+		// the fields of the component, or of a [Serializable] struct it holds (wired as in the inspector)
+		static void WireFields(Component c, object owner)
+		{
+			foreach (FieldInfo f in Serialization.SerializedFields(owner.GetType()))
 			{
 				if (f.IsDefined(typeof(HideInInspector), false))
 					continue;
 				Type ft = f.FieldType;
 				if (ft.IsArray && Wireable(ft.GetElementType()))
 				{
-					Array array = f.GetValue(c) as Array;
+					Array array = f.GetValue(owner) as Array;
 					if (array == null)
 						array = Array.CreateInstance(ft.GetElementType(), ArrayLength);
 					for (int i = 0; i < array.Length; ++i)
@@ -235,10 +241,16 @@ namespace UnityEngine
 						if (array.GetValue(i) as Object == null)
 							array.SetValue(Make(c, f.Name + i, ft.GetElementType()), i);
 					}
-					f.SetValue(c, array);
+					f.SetValue(owner, array);
 				}
-				else if (Wireable(ft) && f.GetValue(c) as Object == null)
-					f.SetValue(c, Make(c, f.Name, ft));
+				else if (Wireable(ft) && f.GetValue(owner) as Object == null)
+					f.SetValue(owner, Make(c, f.Name, ft));
+				else if (ft.IsValueType && !ft.IsPrimitive && !ft.IsEnum && ft.IsDefined(typeof(SerializableAttribute), false) && ft.Assembly != typeof(Object).Assembly)
+				{
+					object inner = f.GetValue(owner);
+					WireFields(c, inner);
+					f.SetValue(owner, inner);
+				}
 			}
 		}
 
