@@ -223,43 +223,51 @@ namespace UnityEngine
 				depth++;
 			if (depth > MaxDepth)
 				return;
-			foreach (FieldInfo f in Serialization.SerializedFields(c.GetType()))
+			WireFields(c, c, "", 0);
+		}
+
+		// the fields of the component, or of a [Serializable] struct or class it holds, alone or in an array (wired as
+		// in the inspector)
+		static void WireFields(Component c, object owner, string prefix, int depth)
+		{
+			foreach (FieldInfo f in Serialization.SerializedFields(owner.GetType()))
 			{
 				if (f.IsDefined(typeof(HideInInspector), false))
 					continue;
 				Type ft = f.FieldType;
-				if (ft.IsArray && Wireable(ft.GetElementType()))
+				string name = prefix + f.Name;
+				if (ft.IsArray && (Wireable(ft.GetElementType()) || IsHolder(ft.GetElementType()) && depth < 3))
 				{
-					Array array = f.GetValue(c) as Array;
-					if (array == null)
-						array = Array.CreateInstance(ft.GetElementType(), ArrayLength);
-					for (int i = 0; i < array.Length; ++i)
-					{
-						if (array.GetValue(i) as Object == null)
-							array.SetValue(Make(c, f.Name + i, ft.GetElementType()), i);
-					}
-					f.SetValue(c, array);
-				}
-				else if (ft.IsArray && !typeof(Object).IsAssignableFrom(ft.GetElementType()) && ft.GetElementType().IsDefined(typeof(SerializableAttribute), false))
-				{
-					// an array of [Serializable] structs/classes: the references inside each element are wired the same way
 					Type et = ft.GetElementType();
-					Array array = f.GetValue(c) as Array ?? Array.CreateInstance(et, ArrayLength);
+					Array array = f.GetValue(owner) as Array ?? Array.CreateInstance(et, ArrayLength);
 					for (int i = 0; i < array.Length; ++i)
 					{
-						object e = array.GetValue(i) ?? Activator.CreateInstance(et, true);
-						foreach (FieldInfo ef in Serialization.SerializedFields(et))
+						if (IsHolder(et))
 						{
-							if (Wireable(ef.FieldType) && ef.GetValue(e) as Object == null)
-								ef.SetValue(e, Make(c, f.Name + i + ef.Name, ef.FieldType));
+							object e = array.GetValue(i) ?? Activator.CreateInstance(et, true);
+							WireFields(c, e, name + i, depth + 1);
+							array.SetValue(e, i);
 						}
-						array.SetValue(e, i);
+						else if (array.GetValue(i) as Object == null)
+							array.SetValue(Make(c, name + i, et), i);
 					}
-					f.SetValue(c, array);
+					f.SetValue(owner, array);
 				}
-				else if (Wireable(ft) && f.GetValue(c) as Object == null)
-					f.SetValue(c, Make(c, f.Name, ft));
+				else if (Wireable(ft) && f.GetValue(owner) as Object == null)
+					f.SetValue(owner, Make(c, name, ft));
+				else if (IsHolder(ft) && depth < 3)
+				{
+					object inner = f.GetValue(owner) ?? Activator.CreateInstance(ft, true);
+					WireFields(c, inner, name, depth + 1);
+					f.SetValue(owner, inner);
+				}
 			}
+		}
+
+		static bool IsHolder(Type t)
+		{
+			return !t.IsPrimitive && !t.IsEnum && !typeof(Object).IsAssignableFrom(t) && t.Assembly != typeof(Object).Assembly
+				&& t.IsDefined(typeof(SerializableAttribute), false);
 		}
 
 		static bool Wireable(Type t)

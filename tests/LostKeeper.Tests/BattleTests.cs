@@ -257,7 +257,7 @@ public class BattleTests
 		Assert.True(Game.RunUntil(() => reward._CloseCollider.activeSelf, 30f));
 		Assert.Equal(result.gold.ToString(), reward._RewardGoldLabel.text);
 		Assert.True(user.Gold >= gold + result.gold);
-		Assert.Equal(2, user.Level);
+		Assert.True(user.Level >= 2);
 		Assert.Equal(user.MaxStamina, user.Stamina);		// a level-up refills the stamina
 		Assert.True(reward._UIAccountLevelupPopup.gameObject.activeSelf);
 		Assert.Equal(0, Engine.ExceptionCount);

@@ -50,6 +50,28 @@ public class CardTests
 		return CenterCard(panel).transform.parent.FindChild("CardName").GetComponent<UILabel>().text;
 	}
 
+	// swipes the carousel left until the card is at its center
+	static void SwipeTo(UIMainCardPanel panel, int cardId)
+	{
+		UIAction carousel = panel._CardImageNode.GetComponent<UIAction>();
+		for (int i = 0; i < 5 && CenterCardName(panel) != DataManager.GetDTSkillCard(cardId).CardName; ++i)
+		{
+			panel.OnDragCallBack(Drag(carousel, -150f, 0f));
+			panel.OnDragCompleteCallBack(Drag(carousel, -150f, 0f));
+		}
+		Assert.Equal(DataManager.GetDTSkillCard(cardId).CardName, CenterCardName(panel));
+	}
+
+	static UICardItem Item(UICardCombinationMaterialSelectPopUp select, string icon)
+	{
+		foreach (UICardItem item in select._Grid.GetComponentsInChildren<UICardItem>())
+		{
+			if (item._Icon.spriteName == icon)
+				return item;
+		}
+		return null;
+	}
+
 	static void AssertConfirm(string textKey)
 	{
 		UIConfirm confirm = Game.Find<UIConfirm>();
@@ -62,11 +84,11 @@ public class CardTests
 	{
 		UIMainCardPanel panel = OpenCardPanel();
 		Assert.Equal(eTutorialStep.None, Game.User.GetTutorialStep());
-		Unit unit = Game.User.GetUnit(1);	// the first unit (Fire) is selected; its cards 16, 31 were auto-equipped
-		Assert.Equal(new[] { 16, 31, 0, 0, 0 }, unit.GetEquipSkillCardList());
+		Unit unit = Game.User.GetUnit(1);	// the first unit (Fire) is selected; its cards 18, 16, 31 were auto-equipped
+		Assert.Equal(new[] { 18, 16, 31, 0, 0 }, unit.GetEquipSkillCardList());
 		UISprite slot1 = Slot(panel, 0).FindChild("SmallCard").GetComponent<UISprite>();
 		Assert.True(slot1.enabled);
-		Assert.Equal("icon_card_016", slot1.spriteName);
+		Assert.Equal("icon_card_018", slot1.spriteName);
 
 		// the center card of the carousel is equipped: dragging it down does not pick it up
 		UIAction center = CenterCard(panel);
@@ -79,10 +101,9 @@ public class CardTests
 		Assert.False(slot1.enabled);
 		Assert.Equal(0, Game.User.GetSkillCard(16).GetEquipUnitDataId());
 
-		// swipe the carousel left: card 31 comes to the center
-		panel.OnDragCallBack(Drag(panel._CardImageNode.GetComponent<UIAction>(), -150f, 0f));
-		panel.OnDragCompleteCallBack(Drag(panel._CardImageNode.GetComponent<UIAction>(), -150f, 0f));
-		Assert.Equal("2", panel._CardScrollCurCountLabel.text);
+		// swipe the carousel left twice: card 31 comes to the center
+		SwipeTo(panel, 31);
+		Assert.Equal("3", panel._CardScrollCurCountLabel.text);
 		Assert.Equal(DataManager.GetDTSkillCard(31).CardName, CenterCardName(panel));
 
 		// drag it down onto slot 3. The panel finds the slot under the finger by Physics.Raycast, which hits
@@ -97,19 +118,19 @@ public class CardTests
 		Assert.True(center.transform.parent.FindChild("HeroCondition").FindChild("txt_batched").gameObject.activeSelf);
 
 		panel.OnClickAutoEquipCard();
-		Assert.Equal(new[] { 16, 31, 0, 0, 0 }, unit.GetEquipSkillCardList());
+		Assert.Equal(new[] { 18, 16, 31, 0, 0 }, unit.GetEquipSkillCardList());
 
 		// drag slot 1 onto slot 2 (the raycast's hit branch swaps), then slot 2 off the slots (unequips)
 		UIAction slotAction1 = Slot(panel, 0).GetComponent<UIAction>(), slotAction2 = Slot(panel, 1).GetComponent<UIAction>();
 		panel.OnDragCardIconCallBack(Drag(slotAction1, 0f, 50f));
 		Assert.True(panel._DragCursor.activeSelf);
 		unit.RequestSwapSkillCardEquipIndex(0, 1);
-		Assert.Equal(new[] { 31, 16, 0, 0, 0 }, unit.GetEquipSkillCardList());
+		Assert.Equal(new[] { 16, 18, 31, 0, 0 }, unit.GetEquipSkillCardList());
 		panel.OnDragCardIconCallBack(Drag(slotAction2, 0f, 300f));
 		panel.OnDragCardIconCompleteCallBack(Drag(slotAction2, 0f, 300f));
-		Assert.Equal(new[] { 31, 0, 0, 0, 0 }, unit.GetEquipSkillCardList());
-		Assert.Equal(0, Game.User.GetSkillCard(16).GetEquipUnitDataId());
-		Assert.Equal("icon_card_031", slot1.spriteName);
+		Assert.Equal(new[] { 16, 0, 31, 0, 0 }, unit.GetEquipSkillCardList());
+		Assert.Equal(0, Game.User.GetSkillCard(18).GetEquipUnitDataId());
+		Assert.Equal("icon_card_016", slot1.spriteName);
 		Assert.False(Slot(panel, 1).FindChild("SmallCard").GetComponent<UISprite>().enabled);
 		Assert.False(panel._DragCursor.activeSelf);
 
@@ -132,6 +153,7 @@ public class CardTests
 	{
 		UIMainCardPanel panel = OpenCardPanel();
 		User user = Game.User;
+		SwipeTo(panel, 16);
 
 		// hold the center card (16, equipped on unit 1): its info, then its awaken button
 		panel.OnHoldCard(CenterCard(panel));
@@ -157,7 +179,7 @@ public class CardTests
 		Assert.NotNull(user.GetSkillCard(56));
 		Assert.Equal(0, user.Gold);
 		Assert.Equal(0, user.GetItemCount(201));
-		Assert.Equal(56, user.GetUnit(1).GetEquipSkillCardList()[0]);
+		Assert.Equal(56, user.GetUnit(1).GetEquipSkillCardList()[1]);
 		Assert.True(awake._AwakeHolder.activeSelf);
 		Assert.Equal(DataManager.GetDTSkillCard(56).CardName, awake._AwakeCardNameLabel.text);
 		Assert.Equal(DataManager.GetDTSkillCard(56).CardName, CenterCardName(panel));
@@ -176,6 +198,7 @@ public class CardTests
 		UIMainCardPanel panel = OpenCardPanel();
 		User user = Game.User;
 		user.RequestAcquireSkillCard(17, 1, true);	// a Fire card that is not equipped; 31 is equipped on unit 1
+		SwipeTo(panel, 16);
 
 		panel.OnClickCardAwake();	// the center card, 16
 		panel._UiCardUpgradePopUp.OnClickCombinationTab();
@@ -185,9 +208,8 @@ public class CardTests
 		tab.OnClickSelectMaterialCard();
 		UICardCombinationMaterialSelectPopUp select = tab._UICardCombinationMaterialSelectPopUp;
 		Assert.True(select.gameObject.activeSelf);
-		UICardItem item17 = select._Grid.transform.FindChild("01").GetComponent<UICardItem>();
-		UICardItem item31 = select._Grid.transform.FindChild("02").GetComponent<UICardItem>();
-		Assert.Equal("icon_card_017", item17._Icon.spriteName);
+		UICardItem item17 = Item(select, "icon_card_017");
+		UICardItem item31 = Item(select, "icon_card_031");
 		Assert.True(item31._EquipConditionNode.activeSelf);
 
 		select.OnClickSelectCard(item31.GetComponent<UIAction>());	// equipped: refused

@@ -57,7 +57,7 @@ public class DataTests
 			Assert.Equal(eLanguageType.EN, Language);
 			Assert.Equal("Sera", DataManager.GetDTUnit(1).UnitName);
 			Assert.Equal("Gold Draw x10", DataManager.GetDTGatcha(eGatchaType.Gatcha_Gold10).Name);
-			Assert.Equal(new[] { 8, 16, 31 }, Config.DEFAULT_CARD_LIST);
+			Assert.Equal(new[] { 8, 16, 31, 18 }, Config.DEFAULT_CARD_LIST);
 
 			Language = eLanguageType.Korean;
 			DataManager.ReLoadGameData();

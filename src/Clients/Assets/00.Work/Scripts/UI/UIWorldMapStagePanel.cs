@@ -356,18 +356,18 @@ public class UIWorldMapStagePanel : UIBase
 		case eStageType.SubStory:
 			if(false == user.CanEnterStageDungeon(_stageID, id, _stageGrade))
 				return;
-			_isEntering = true;
 			user.RequestEnterStageDungeon(_stageID, id, _stageGrade);
 			break;
 		case eStageType.Ruin:
-			_isEntering = true;
 			user.RequestEnterStageRuin(_stageID, id);
 			break;
 		case eStageType.Maze:
-			_isEntering = true;
 			user.RequestEnterStageMaze(_stageID, id);
 			break;
 		}
+
+		// 입장이 시작됐다 (유적/미궁은 스태미너가 모자라면 User 가 거절한다)
+		_isEntering = GameManager.GameState.Stage == SBehaviourSingleton<GameManager>.Inst.GameStage;
 	}
 
 	#endregion
