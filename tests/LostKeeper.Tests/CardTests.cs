@@ -4,22 +4,6 @@ using Xunit;
 // skill cards (jobs 9, 10, 11) and the card book (job 29) from the lobby
 public class CardTests
 {
-	// a new device to the lobby; the prolog's hidden skip (four spots in order) skips the tutorial too
-	static UIMainPanel ToLobbySkippingTutorial()
-	{
-		Game.NewDevice();
-		Engine.LoadSceneNow(Scenes.First);
-		Assert.True(Game.RunUntil(() => Game.Find<UIIntroPanel>() != null, 60f));
-		Game.Run(0.1f);
-		UIIntroPanel intro = Game.Find<UIIntroPanel>();
-		intro.OnClickSkip1();
-		intro.OnClickSkip2();
-		intro.OnClickSkip3();
-		intro.OnClickSkip4();
-		Assert.True(Game.RunUntil(() => Game.Lobby != null && Game.Lobby.gameObject.activeInHierarchy, 60f));
-		return Game.Lobby;
-	}
-
 	// a drag of a UIAction as it reaches the panel: from a point to a point on the screen
 	static UIActionDragInfo Drag(UIAction action, float dx, float dy)
 	{
@@ -34,7 +18,7 @@ public class CardTests
 
 	static UIMainCardPanel OpenCardPanel()
 	{
-		ToLobbySkippingTutorial().OnClickCard();
+		Game.ToLobbySkippingTutorial().OnClickCard();
 		Game.Run(0.5f);
 		return Game.Find<UIMainCardPanel>();
 	}
@@ -242,7 +226,7 @@ public class CardTests
 	[Fact]
 	public void CardBook_ClaimsACompleteSetOnce_HoldOpensTheCardInfo()
 	{
-		ToLobbySkippingTutorial();
+		Game.ToLobbySkippingTutorial();
 		User user = Game.User;
 		user.RequestAcquireSkillCard(1, 1, true);	// book 3 (Water): cards 1, 2, 3, 100 Lua
 		user.RequestAcquireSkillCard(2, 1, true);

@@ -55,6 +55,24 @@ public static class Game
 		return Lobby;
 	}
 
+	// a new device to the lobby out of the tutorial: the prolog's hidden skip (its four hot-spots in order) ends it
+	// with skipTutorial, as the code allows
+	public static UIMainPanel ToLobbySkippingTutorial()
+	{
+		NewDevice();
+		Engine.LoadSceneNow(Scenes.First);
+		Assert.True(RunUntil(() => Find<UIIntroPanel>() != null, 60f));
+		Run(0.1f);
+		UIIntroPanel intro = Find<UIIntroPanel>();
+		intro.OnClickSkip1();
+		intro.OnClickSkip2();
+		intro.OnClickSkip3();
+		intro.OnClickSkip4();
+		Assert.True(RunUntil(() => Lobby != null && Lobby.gameObject.activeInHierarchy, 60f));
+		Assert.Equal(eTutorialStep.None, User.GetTutorialStep());
+		return Lobby;
+	}
+
 	public static UIMainPanel Lobby
 	{
 		get

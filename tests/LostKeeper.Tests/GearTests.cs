@@ -307,23 +307,10 @@ public class GearTests
 		Assert.Equal(0, Engine.ExceptionCount);
 	}
 
-	// from a new device to the lobby's gear tab. A new user starts the tutorial, whose panel covers the lobby but
-	// the battle button; the prolog's hidden skip (tap its four corners in order) ends the tutorial, as the code allows.
+	// from a new device to the lobby's gear tab, out of the tutorial (whose panel covers the lobby but the battle button)
 	static UIMainGearPanel ToGearTab()
 	{
-		Game.NewDevice();
-		Engine.LoadSceneNow(Scenes.First);
-		Assert.True(Game.RunUntil(() => Game.Find<UIIntroPanel>() != null, 60f));
-		Game.Run(0.1f);
-		UIIntroPanel intro = Game.Find<UIIntroPanel>();
-		intro.OnClickSkip1();
-		intro.OnClickSkip2();
-		intro.OnClickSkip3();
-		intro.OnClickSkip4();
-		Assert.True(Game.RunUntil(() => Game.Lobby != null && Game.Lobby.gameObject.activeInHierarchy, 60f));
-		Assert.Equal(eTutorialStep.None, Game.User.GetTutorialStep());
-		Assert.Null(Game.Find<UITutorialPanel>());
-		Game.Lobby.OnClickGear();
+		Game.ToLobbySkippingTutorial().OnClickGear();
 		Game.Run(0.5f);
 		UIMainGearPanel panel = Game.Find<UIMainGearPanel>();
 		Assert.NotNull(panel);

@@ -5,23 +5,6 @@ using Xunit;
 // the lobby (job 4), hero and card details (5), the formation (6), hero level-up (7) and property (8), the Back key (36)
 public class LobbyTests
 {
-	// the prolog's hidden skip (four hot-spots in order) ends it with skipTutorial: the lobby opens out of the tutorial
-	static UIMainPanel toLobbySkippingTutorial()
-	{
-		Game.NewDevice();
-		Engine.LoadSceneNow(Scenes.First);
-		Assert.True(Game.RunUntil(() => Game.Find<UIIntroPanel>() != null, 60f));
-		Game.Run(0.5f);
-		UIIntroPanel intro = Game.Find<UIIntroPanel>();
-		intro.OnClickSkip1();
-		intro.OnClickSkip2();
-		intro.OnClickSkip3();
-		intro.OnClickSkip4();
-		Assert.True(Game.RunUntil(() => Game.Lobby != null && Game.Lobby.gameObject.activeInHierarchy, 120f));
-		Assert.Equal(eTutorialStep.None, Game.User.GetTutorialStep());
-		return Game.Lobby;
-	}
-
 	// the confirm popup's text, or null when none shows
 	static string confirmText()
 	{
@@ -39,7 +22,7 @@ public class LobbyTests
 	[Fact]
 	public void LobbyShowsTheTopBar_TheFormationHeroes_Tips_Badges_AndTheTabs()
 	{
-		UIMainPanel lobby = toLobbySkippingTutorial();
+		UIMainPanel lobby = Game.ToLobbySkippingTutorial();
 		User user = Game.User;
 		Game.Run(1.5f);
 		Assert.Equal("0", lobby._GoldLabel.text);
@@ -91,7 +74,7 @@ public class LobbyTests
 	[Fact]
 	public void HoldingAHeroOrACard_ShowsItsDetails_WithEquipPropertyAndExpand()
 	{
-		UIMainPanel lobby = toLobbySkippingTutorial();
+		UIMainPanel lobby = Game.ToLobbySkippingTutorial();
 		UIMainHomePanel home = Game.Find<UIMainHomePanel>();
 		home.OnHoldUnit(home._unitPrefabInfoList[1].unitUIAction);
 		Game.Run(0.2f);
@@ -142,7 +125,7 @@ public class LobbyTests
 	[Fact]
 	public void Formation_RegistersAHero_RefusesOneAway_LevelsFrontAndBackForGold_AndShowsHelp()
 	{
-		toLobbySkippingTutorial();
+		Game.ToLobbySkippingTutorial();
 		User user = Game.User;
 		user.RequestAcquireUnit(2, true);
 		UIFormationPanel panel = openFormation();
@@ -220,7 +203,7 @@ public class LobbyTests
 	[Fact]
 	public void HeroLevelUp_UsesStatuesByTapAndHold_AndRefusesAtMaxLevel()
 	{
-		toLobbySkippingTutorial();
+		Game.ToLobbySkippingTutorial();
 		User user = Game.User;
 		user.RequestAcquireItem(101, 10);
 		UIFormationPanel panel = openFormation();
@@ -262,7 +245,7 @@ public class LobbyTests
 	[Fact]
 	public void HeroProperty_ConsumesPoints_AndResetsForGold()
 	{
-		toLobbySkippingTutorial();
+		Game.ToLobbySkippingTutorial();
 		User user = Game.User;
 		UIFormationPanel panel = openFormation();
 		panel.OnClickUnitUpgrade();
@@ -309,7 +292,7 @@ public class LobbyTests
 		Game.PressBack();
 		Assert.Null(confirmText());
 
-		toLobbySkippingTutorial();
+		Game.ToLobbySkippingTutorial();
 		Game.Find<UIMainHomePanel>().OnClickGameOption();
 		Game.Run(0.2f);
 		Assert.NotNull(Game.Find<UIGameOptionPanel>());

@@ -194,22 +194,10 @@ public class ShopTests
 		Assert.Equal(0, Engine.ExceptionCount);
 	}
 
-	// from the start to the shop; the prolog's hidden skip (Skip1..4 in turn) ends the tutorial, whose overlay
-	// would cover the lobby's shop button until the first stage is cleared
+	// from the start to the shop, out of the tutorial (whose overlay would cover the shop button)
 	static UIMainShopPanel ToShop()
 	{
-		Game.NewDevice();
-		Engine.LoadSceneNow(Scenes.First);
-		Assert.True(Game.RunUntil(() => Game.Find<UIIntroPanel>() != null, 60f));
-		Game.Run(0.1f);
-		UIIntroPanel intro = Game.Find<UIIntroPanel>();
-		intro.OnClickSkip1();
-		intro.OnClickSkip2();
-		intro.OnClickSkip3();
-		intro.OnClickSkip4();
-		Assert.True(Game.RunUntil(() => Game.Lobby != null && Game.Lobby.gameObject.activeInHierarchy, 60f));
-		Assert.Equal(eTutorialStep.None, Game.User.GetTutorialStep());
-		Game.Lobby.OnClickShop();
+		Game.ToLobbySkippingTutorial().OnClickShop();
 		Game.Run(0.1f);
 		UIMainShopPanel shop = Game.Find<UIMainShopPanel>();
 		Assert.NotNull(shop);
