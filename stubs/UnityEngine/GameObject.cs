@@ -11,6 +11,7 @@ namespace UnityEngine
 		internal bool _activeSelf = true;
 		internal bool _isAsset;
 		internal bool _elastic;
+		internal bool _complete;
 		internal bool _keepOnLoad;
 		Transform _transform;
 
@@ -91,7 +92,7 @@ namespace UnityEngine
 		public Component GetComponent(Type type)
 		{
 			Component c = FindComponent(type);
-			if (c == null && _elastic && Placeholder.CanAdd(type))
+			if (c == null && _elastic && Placeholder.CanAdd(type) && !(_complete && Placeholder.IsScript(type)))
 				c = AddComponent(type);
 			return c;
 		}

@@ -58,16 +58,13 @@ namespace UnityEngine
 		}
 
 		// JsonUtility.FromJsonOverwrite's rule: the fields the JSON names are set, the others kept
-		internal static void Overwrite(string json, object target)
+		internal static void Overwrite(JsonElement json, object target)
 		{
-			using (JsonDocument doc = JsonDocument.Parse(json))
+			foreach (FieldInfo f in Serialization.SerializedFields(target.GetType()))
 			{
-				foreach (FieldInfo f in Serialization.SerializedFields(target.GetType()))
-				{
-					JsonElement value;
-					if (doc.RootElement.TryGetProperty(f.Name, out value))
-						f.SetValue(target, value.Deserialize(f.FieldType, _options));
-				}
+				JsonElement value;
+				if (json.TryGetProperty(f.Name, out value))
+					f.SetValue(target, value.Deserialize(f.FieldType, _options));
 			}
 		}
 

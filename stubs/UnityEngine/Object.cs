@@ -103,6 +103,7 @@ namespace UnityEngine
 			go.layer = src.layer;
 			go.tag = src.tag;
 			go._elastic = src._elastic;
+			go._complete = src._complete;
 			map[src] = go;
 			map[src.transform] = go.transform;
 			Transform t = go.transform;

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Text;
+using System.Text.Json;
 
 namespace UnityEngine
 {
@@ -134,17 +135,28 @@ namespace UnityEngine
 				return new AnimationClip() { name = last };
 			if (type != typeof(GameObject) && type != typeof(Object))
 				return null;
-			// a prefab: it carries the component whose class has the path's last name
+			// a prefab: it carries the component whose class has the path's last name, or the components that
+			// <path>.prefab.json names with the serialized values the prefab's art would hold
 			GameObject go = new GameObject(last, true);
 			go._isAsset = true;
 			go._elastic = true;
 			Type comp = ComponentType(last);
 			if (comp != null)
 				go.AddComponent(comp);
-			// the serialized values the prefab's art would hold, when the repository has them (<path>.prefab.json)
-			string values = Path.Combine(Resources.Root, path + ".prefab.json");
-			if (comp != null && File.Exists(values))
-				JsonUtility.Overwrite(File.ReadAllText(values), go.GetComponent(comp));
+			string file = Path.Combine(Resources.Root, path + ".prefab.json");
+			if (File.Exists(file))
+			{
+				using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file)))
+				{
+					foreach (JsonProperty p in doc.RootElement.EnumerateObject())
+					{
+						Type t = ComponentType(p.Name);
+						JsonUtility.Overwrite(p.Value, go.GetComponent(t) ?? go.AddComponent(t));
+					}
+				}
+			}
+			// its components are known: a prefab's root is given no other game script
+			go._complete = go._components.Exists(c => IsScript(c.GetType()));
 			return go;
 		}
 
@@ -204,6 +216,8 @@ namespace UnityEngine
 			}
 			return !has;
 		}
+
+		public static bool IsScript(Type t) { return t.Assembly.GetName().Name == "Assembly-CSharp"; }
 
 		public static Transform BlankChild(Transform parent, string name)
 		{
