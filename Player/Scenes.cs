@@ -149,10 +149,11 @@ public static class Scenes
 
 	// the skill/event tester (job 41): one tester per prefab, ticked on by the developer once SkillTestScene has loaded
 	// the data (each OnEnable plays it again). Inspector: the hero of unit 1, monster 1 at Pos1, and the prefab of the
-	// data's skill (DTSkill.UnitSkillPrefab), of trap 1, of potion 11 and the gold treasure box
+	// data's skill (DTSkill.UnitSkillPrefab), of trap 1, of potion 11 and the gold treasure box. The developer's user holds unit 1
 	static void BuildSkillTest()
 	{
 		UIRoot();
+		World.Inst.GetUser().RequestAcquireUnit(1);
 		StageManager stage = Stage();
 		Transform scene = new GameObject("SkillTestScene", typeof(SkillTestScene)).transform;
 		GameObject monster = Object.Instantiate(Resources.Load<GameObject>("character/monster/mon_001"));

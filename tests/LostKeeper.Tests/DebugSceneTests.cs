@@ -6,7 +6,8 @@ using Xunit;
 // the developers' debug scenes (jobs 41, 42) through the Player's scene builders
 public class DebugSceneTests
 {
-	// the developer ticks each tester on: the hero stands at the first spawn node and its prefab plays on the monster
+	// the developer ticks each tester on: the hero of unit 1 at the first spawn node plays the skill on the monster (its hit
+	// lands), the trap and potion shows apply their hit and end, the treasure box takes gear 2 (InitGear) and stays
 	[Fact]
 	public void TheSkillTestScene_SpawnsTheHero_AndPlaysEachTestersPrefabOnTheMonster()
 	{
@@ -14,15 +15,26 @@ public class DebugSceneTests
 		Engine.LoadSceneNow("sc_skilltest");
 		Engine.Frame();
 		Transform scene = Game.Find<SkillTestScene>().transform;
-		foreach (string prefab in new[] { "SkillTemplate", "trap_fire", "potion_spring", "treasure_box_gold_remodel" })
+		BattleMonster monster = Game.Find<BattleMonster>();
+		scene.FindChild("SkillTemplate").gameObject.SetActive(true);
+		Game.Run(1.5f);
+		Assert.Equal(1000000000 - 1, monster.HP);
+		Assert.Null(Game.Find<SkillTemplate>());
+
+		var shows = new List<object>();
+		foreach (string prefab in new[] { "trap_fire", "potion_spring", "treasure_box_gold_remodel" })
 		{
 			scene.FindChild(prefab).gameObject.SetActive(true);
-			Game.Run(1f);
+			shows.Add(Game.Find<TrapShow>() ?? Game.Find<PotionShow>() ?? (object)Game.Find<TreasureShow>());
+			Game.Run(1.5f);
 		}
 
-		StageManager stage = Game.Find<StageManager>();
-		Assert.Equal(4, stage._UnitSpawnNodeList[0].GetComponentsInChildren<BattleUnit>().Length);
-		Assert.Equal(1000000000, Game.Find<BattleMonster>().HP);
+		TrapShow trap = (TrapShow)shows[0];
+		PotionShow potion = (PotionShow)shows[1];
+		Assert.True(trap._HitApplyInfo.IsApplyed && trap == null);
+		Assert.True(potion._HitApplyInfo.IsApplyed && potion == null);
+		Assert.True((TreasureShow)shows[2] != null);
+		Assert.Equal(4, Game.Find<StageManager>()._UnitSpawnNodeList[0].GetComponentsInChildren<BattleUnit>().Length);
 		Assert.Equal(0, Engine.ExceptionCount);
 	}
 

@@ -14,6 +14,8 @@ public class TesterSkillTarget : MonoBehaviour {
 		Transform charTransform = go.transform.FindChild("root");
 		_ownerUnit = charTransform.GetComponent<BattleUnit>();
 		_ownerUnit.ParentNode = go;
+		_ownerUnit.InitializeUnit(0, 1);	// 유닛 1 (unit_01_battle) 스탯
+		_TargetMonster.InitTesterMonster();	// 몬스터 1 (mon_001) 테스트 스탯
 	}
 
 	void Update () {
