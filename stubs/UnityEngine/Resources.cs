@@ -52,7 +52,7 @@ namespace UnityEngine
 	{
 		public Shader shader { get; set; }
 		public Vector2 mainTextureOffset { get; set; }
-		public Vector2 mainTextureScale { get; set; }
+		public Vector2 mainTextureScale { get; set; } = new Vector2(1f, 1f);
 		readonly Dictionary<string, Texture> _textures = new Dictionary<string, Texture>();
 
 		public void SetTexture(string propertyName, Texture texture) { _textures[propertyName] = texture; }
