@@ -7,10 +7,12 @@ using Xunit;
 // skip), progress set through User's own Request* methods, then the world map's and the battle panel's handlers
 public class BattleTests
 {
-	// a new device through the prolog's four hidden hot-spots (skips the tutorial), to the lobby
-	static UIMainPanel ToLobbySkipped()
+	// a new device (signed in to Google Play as the account, if any) through the prolog's four hidden hot-spots (skips
+	// the tutorial), to the lobby
+	static UIMainPanel ToLobbySkipped(string account = "")
 	{
 		Game.NewDevice();
+		GooglePlayGames.PlayGamesPlatform.DeviceAccount = account;
 		Engine.LoadSceneNow(Scenes.First);
 		Assert.True(Game.RunUntil(() => Game.Find<UIIntroPanel>() != null, 60f));
 		Game.Run(1f);
@@ -56,10 +58,13 @@ public class BattleTests
 		return ToBattle();
 	}
 
-	static UIBattlePanel EnterRuin(int index)
+	static UIBattlePanel EnterRuin(int index, bool maze = false)
 	{
 		UIMainWorldMapPanel map = OpenMap();
-		map.OnClickRuin(Button(map._RuinStageHolderNode, "Ruin201"));
+		if (maze)
+			map.OnClickMaze(Button(map._MazeStageHolderNode, "Maze301"));
+		else
+			map.OnClickRuin(Button(map._RuinStageHolderNode, "Ruin201"));
 		UIWorldMapStagePanel popup = map._UIWorldMapStagePanel;
 		popup.OnClickDungeon(popup._DungeonListNode.FindChild("Dungeon" + (index + 1)).GetComponent<UIAction>());
 		popup.OnClickEnter();
@@ -103,7 +108,7 @@ public class BattleTests
 
 	// a player's taps until done: walks every room then the boss room, casts and chains every skill card shown,
 	// fights group battles, and opens (or leaves) treasure boxes
-	static void Play(Func<bool> done, Action<UITreasureBoxPanel> onBox = null)
+	static void Play(Func<bool> done, Action<UITreasureBoxPanel> onBox = null, Func<UIBattlePanel, bool> onTap = null)
 	{
 		for (int step = 0; !done(); ++step)
 		{
@@ -115,22 +120,25 @@ public class BattleTests
 			UITreasureBoxPanel box = Game.Find<UITreasureBoxPanel>();
 			if (box != null && box._CancelNode.activeSelf)
 				(onBox ?? OpenOrLeave)(box);
-			else if (panel == null)
+			else if (panel == null || (onTap != null && onTap(panel)))
 				continue;
 			else if (panel._GroupEventSelectNode.activeSelf)
 				panel.OnClickGroupBattleStart();
 			else if (StageManager.Inst.GetStageState() == eStageState.Battle)
 				TapCards(panel);
 			else if (panel._ExploreNode.activeSelf && !panel._BlockNode.activeSelf)
-			{
-				switch (NextMove(StageManager.Inst.GetDungeon()))
-				{
-					case eMoveStage.Forward: panel.OnClickMoveForward(); break;
-					case eMoveStage.Back: panel.OnClickMoveBack(); break;
-					case eMoveStage.Left: panel.OnClickMoveLeft(); break;
-					case eMoveStage.Right: panel.OnClickMoveRight(); break;
-				}
-			}
+				Move(panel, NextMove(StageManager.Inst.GetDungeon()));
+		}
+	}
+
+	static void Move(UIBattlePanel panel, eMoveStage move)
+	{
+		switch (move)
+		{
+			case eMoveStage.Forward: panel.OnClickMoveForward(); break;
+			case eMoveStage.Back: panel.OnClickMoveBack(); break;
+			case eMoveStage.Left: panel.OnClickMoveLeft(); break;
+			case eMoveStage.Right: panel.OnClickMoveRight(); break;
 		}
 	}
 
@@ -155,15 +163,27 @@ public class BattleTests
 		}
 	}
 
-	// four heroes at the top level in the formation
-	static void Strengthen()
+	// four heroes at the top level in the formation, in legend gear (enchanted to the top for the hard stages)
+	static void Strengthen(bool enchant = false)
 	{
-		Game.User.RequestAcquireUnit(2);
-		Game.User.RequestAcquireUnit(4);
-		Game.User.GetFormation().RequestRegisterFormationUnit(2, 0);
-		Game.User.GetFormation().RequestRegisterFormationUnit(4, 3);
-		foreach (Unit unit in Game.User.GetUnitList())
+		User user = Game.User;
+		user.RequestAcquireUnit(2);
+		user.RequestAcquireUnit(4);
+		user.GetFormation().RequestRegisterFormationUnit(2, 0);
+		user.GetFormation().RequestRegisterFormationUnit(4, 3);
+		user.Lua = user.EssenceFire = user.EssenceWater = user.EssenceWood = user.EssenceMetal = user.EssenceEarth = 1000000;
+		foreach (Unit unit in user.GetUnitList())
+		{
 			unit.RequestAcquireExp(1000000);
+			for (int id = 81; id <= 100; id += 5)
+			{
+				user.RequestAcquireGear(id);
+				Gear gear = user.GetGearList()[user.GetGearList().Count - 1];
+				unit.RequestEquipGear(gear.GetID());
+				while (enchant && gear.RequestEnchant(true))
+					gear.RequestEnchantConfirm();
+			}
+		}
 	}
 
 	[Fact]
@@ -246,10 +266,32 @@ public class BattleTests
 		Assert.Equal(0f, Time.timeScale);
 		menu.OnClickTabCombo();
 		Assert.True(menu._UIBattleMenuComboTab.gameObject.activeSelf);
+		menu.OnClickTabTip();
+		Assert.True(menu._UIBattleMenuTipTab.gameObject.activeSelf);
+		Assert.False(menu._UIBattleMenuComboTab.gameObject.activeSelf);
+		menu._UIBattleMenuTipTab.OnClickTipNext();
+		Assert.Equal("2", menu._UIBattleMenuTipTab._CurPageLabel.text);
+		Assert.True(menu._UIBattleMenuTipTab._TipList[1].activeSelf);
+		Assert.False(menu._UIBattleMenuTipTab._TipList[0].activeSelf);
 		menu.OnClickClose();
 		Assert.Equal(2f, Time.timeScale);
 
-		Play(() => Game.Find<UIRewardPanel>() != null);
+		string tooltip = null;
+		Play(() => Game.Find<UIRewardPanel>() != null, null, p =>
+		{
+			int unit = Array.FindIndex(p._UnitHolderNodeList, u => u.transform.FindChild("Skillslot1").gameObject.activeInHierarchy);
+			if (tooltip != null || StageManager.Inst.GetStageState() != eStageState.Battle || unit < 0)
+				return false;
+			GameObject card = p._UnitHolderNodeList[unit].transform.FindChild("Skillslot1").gameObject;
+			p.OnHoldSkillCard(card.GetComponent<UIAction>());		// the hold tooltip: the card's skill explained
+			SkillCard skillCard = StageManager.Inst.GetBattleUnit(unit).GetUsableSkillCard(0);
+			tooltip = Game.Find<UITextTooltip>()._TextLabel.text;
+			Assert.Equal(skillCard.GetDTSkill().GetSkillExplain(skillCard.GetLevel()), tooltip);
+			p.OnHoldOutSkillCard(card.GetComponent<UIAction>());
+			Assert.Null(Game.Find<UITextTooltip>());
+			return true;
+		});
+		Assert.NotNull(tooltip);
 		Assert.Contains(1, user.GetUseComboList());		// the chained cards made the combo of two (DTCombo 1), kept as found
 		UIRewardPanel reward = Game.Find<UIRewardPanel>();
 		Assert.Equal(1, user.ClearLastStageDungeonCount);
@@ -372,6 +414,232 @@ public class BattleTests
 		}
 		Assert.Equal(new[] { eTreasureType.Bronze, eTreasureType.Silver, eTreasureType.Gold }, boxes);
 		Assert.True(user.IsClearStageRuin(1));
+		Assert.Equal(0, Engine.ExceptionCount);
+	}
+
+	[Fact]
+	public void Potions_ComeFromTheInventory_ThreeAStoryRun_UsedOnlyWhenTheyHelp_ConsumedForGood()
+	{
+		ToLobbySkipped();
+		User user = Game.User;
+		ClearStories(1);
+		Strengthen();
+		for (int item = 1; item <= 4; ++item)
+			user.RequestAcquireItem(item, 4);
+		user.Stamina = 5;
+		UIBattlePanel panel = EnterStory(2);
+		Func<int, string> count = i => panel._PotionNode.FindChild("PotionCount_" + i).GetComponent<UILabel>().text;
+		Action<int> tap = i => panel.OnClickPotion(panel._PotionNode.FindChild("PotionIcon_" + i).GetComponent<UIAction>());
+		Assert.True(panel._PotionNode.gameObject.activeSelf);
+		for (int i = 1; i <= 3; ++i)
+		{
+			Assert.Equal("3", count(i));		// 4 owned, 3 a story run
+			tap(i);		// nobody hurt, burned or down: refused
+			Assert.Equal("3", count(i));
+			Assert.Equal(4, user.GetItemCount(i));
+		}
+
+		BattleUnit hero = StageManager.Inst.GetBattleUnit(1);
+		DamageInfo hit = new DamageInfo { damage = hero.HPMAX / 2, skillType = eSkillType.NormalAttack };
+		hero.OnDamage(hit);
+		tap(1);
+		Assert.Equal(hero.HPMAX - hero.HPMAX / 2 + hero.HPMAX * DataManager.GetDTItem(1).TypeValue / 100, hero.HP);
+		Modifier burn = Modifier.CreateModifierByTrap(hero, eModifierType.Burn, 30f, 1);		// as a trap burns
+		burn.InitializeModifier();
+		hero.ApplyModifier(burn);
+		tap(2);
+		Assert.False(hero.IsModifierState(eModifierType.Burn));
+		hit.damage = hero.HPMAX * 2;
+		hero.OnDamage(hit);
+		Assert.True(hero.IsDead());
+		tap(3);
+		Assert.False(hero.IsDead());
+		Assert.Equal(hero.HPMAX * DataManager.GetDTItem(3).TypeValue / 100, hero.HP);
+		tap(4);
+		Assert.Equal(5 + DataManager.GetDTItem(4).TypeValue, user.Stamina);
+		Assert.Equal(4, user.GetAchievement().GetProgressInfo(eAchievementType.Potion_Use).curValue);
+		for (int i = 1; i <= 4; ++i)
+		{
+			Assert.Equal("2", count(i));
+			Assert.Equal(3, user.GetItemCount(i));
+		}
+		for (int n = 0; n < 3; ++n)		// the third heal of the run is refused
+		{
+			hit.damage = 10;
+			hero.OnDamage(hit);
+			tap(1);
+		}
+		Assert.Equal("0", count(1));
+		Assert.Equal(1, user.GetItemCount(1));
+		Assert.True(hero.HP < hero.HPMAX);
+
+		panel.OnClickMenu();		// quitting keeps nothing, the potions stay used
+		Game.Find<UIBattleMenuPanel>().OnClickExit();
+		Game.Find<UIConfirm>().OnClickOk();
+		Assert.True(Game.RunUntil(() => Engine.ActiveSceneName == "sc_game" && Game.Lobby != null, 20f));
+		Assert.Equal(1, user.GetItemCount(1));
+		Assert.Equal(3, user.GetItemCount(4));
+		Assert.Equal(0, Engine.ExceptionCount);
+	}
+
+	// the maze's five floors, every room searched (a seed that reveals every kind of hidden event, three hidden groups
+	// and a locked room): a group is skipped or fought for a gold box, the boxes at the clear counts, the clear at the end
+	[Fact]
+	public void Maze_SearchEveryRoom_GroupsSkippedOrFought_LockedRoom_BoxesAtTheClearCounts_ClearedAtTheEnd()
+	{
+		ToLobbySkipped("keeper");
+		User user = Game.User;
+		ClearStories(20);
+		UnityEngine.Random.InitState(41);
+		Strengthen();
+		user.RequestAcquireItem(1, 6);
+		user.Stamina = 200;
+		UIBattlePanel panel = EnterRuin(0, true);
+		Assert.Equal(190, user.Stamina);
+		Assert.Equal("5", panel._PotionNode.FindChild("PotionCount_1").GetComponent<UILabel>().text);		// 5 a maze run
+		HashSet<eDungeonEventType> found = new HashSet<eDungeonEventType>();
+		List<eTreasureType> boxes = new List<eTreasureType>(), groupBoxes = new List<eTreasureType>();
+		int groups = 0, skipped = -1, lockCost = -1;
+		Func<UIBattlePanel, bool> onTap = p =>
+		{
+			Dungeon dungeon = StageManager.Inst.GetDungeon();
+			int room = dungeon.GetCurRoomIndex();
+			if (skipped >= 0)
+			{
+				Assert.True(dungeon.IsClearHiddenEventType(skipped));		// skipped: no battle, the room is done
+				Assert.NotEqual(eStageState.Battle, StageManager.Inst.GetStageState());
+				skipped = -1;
+			}
+			if (p._GroupEventSelectNode.activeSelf)
+			{
+				if (groups++ == 0)
+				{
+					p.OnClickGroupBattleEscape();
+					skipped = room;
+				}
+				else
+					p.OnClickGroupBattleStart();
+				return true;
+			}
+			if (!p._ExploreNode.activeSelf || p._BlockNode.activeSelf)
+				return false;
+			if (p._ExploreSearchOn.activeSelf)
+			{
+				found.Add(dungeon.GetHiddenEventType(room));
+				p.OnClickSearch();
+				return true;
+			}
+			eMoveStage move = NextMove(dungeon);
+			if (lockCost < 0 && dungeon.GetMoveRoom(move).isLock)
+			{
+				int stamina = user.Stamina;
+				user.Stamina = 1;
+				Move(p, move);
+				UIConfirm confirm = Game.Find<UIConfirm>();
+				Assert.Equal(DataManager.GetGameText("txt_lackmana"), confirm._DescLabel.text);
+				confirm.OnClickOk();
+				Assert.True(dungeon.GetMoveRoom(move).isLock);
+				user.Stamina = stamina;
+				Move(p, move);
+				lockCost = stamina - user.Stamina;
+				return true;
+			}
+			return false;
+		};
+		for (int dungeon = 3011; dungeon <= 3015; ++dungeon)
+		{
+			Assert.Equal(dungeon, StageManager.Inst.DungeonDataID);
+			Assert.Equal((dungeon - 3010).ToString(), panel._StageCurRoundLabel.text);
+			Play(() => panel._DungeonClearMenuNode.activeSelf || Game.Find<UIRewardPanel>() != null, box =>
+			{
+				if (StageManager.Inst.GetStageState() == eStageState.DungeonSuccess)
+					boxes.Add(Game.Find<TreasureShow>().GetTreasureType());
+				else if (StageManager.Inst.GetCurDungeonEventType() == eDungeonEventType.Group)
+					groupBoxes.Add(Game.Find<TreasureShow>().GetTreasureType());
+				OpenOrLeave(box);
+			}, onTap);
+			if (dungeon < 3015)
+				panel.OnClickNextDungeon();
+		}
+		Assert.True(found.SetEquals(new[] { eDungeonEventType.None, eDungeonEventType.Monster, eDungeonEventType.Group, eDungeonEventType.Trap,
+			eDungeonEventType.Potion, eDungeonEventType.Gold, eDungeonEventType.Buff, eDungeonEventType.Card, eDungeonEventType.Treasure }));
+		Assert.Equal(3, groups);
+		Assert.Equal(new[] { eTreasureType.Gold, eTreasureType.Gold }, groupBoxes);
+		Assert.Equal(Config.LOCK_ROOM_CONSUME_STAMINA, lockCost);
+		Assert.Equal(new[] { eTreasureType.Bronze, eTreasureType.Bronze, eTreasureType.Silver, eTreasureType.Bronze, eTreasureType.Gold }, boxes);
+		Assert.True(user.IsClearStageMaze(1));
+		string scores = System.IO.File.ReadAllText(System.IO.Path.Combine(Game.SaveFolder, "googleplay", "keeper", "leaderboards.json"));
+		Assert.Contains("\"leaderboard_maze_clear_damage_301\":" + StageManager.Inst.GetClearTotalDamage(), scores);
+		Assert.Equal(0, user.GetAchievement().GetProgressInfo(eAchievementType.Maze_Clear, 2).curValue);		// the achievement is maze 2's
+		Assert.Equal(0, Engine.ExceptionCount);
+	}
+
+	// maze 2 (the one of the achievement "Maze_Clear"): a floor cleared, then the escape banks it
+	[Fact]
+	public void Maze_EscapeAfterAFloor_NotCleared_TheFloorsCountForTheAchievement()
+	{
+		ToLobbySkipped();
+		User user = Game.User;
+		ClearStories(20);
+		UnityEngine.Random.InitState(1);
+		Strengthen();
+		UIBattlePanel panel = EnterRuin(1, true);
+		Play(() => panel._DungeonClearMenuNode.activeSelf, OpenOrLeave);
+		panel.OnClickEscapeDungeon();
+		Assert.True(Game.RunUntil(() => Game.Find<UIRewardPanel>() != null, 10f));
+		Assert.False(user.IsClearStageMaze(2));
+		Assert.Equal(1, user.GetAchievement().GetProgressInfo(eAchievementType.Maze_Clear, 2).curValue);
+		Assert.Equal(0, Engine.ExceptionCount);
+	}
+
+	[Fact]
+	public void SubStoryAndHard_OnTheHardMap_AfterTheirPrerequisites_ClearsRecordedAsHard()
+	{
+		ToLobbySkipped();
+		User user = Game.User;
+		ClearStories(60);
+		while (0 < user.DequeueAcquireNewUnit())
+		{
+		}
+		for (int stage = 1; stage <= 10; ++stage)
+		{
+			Assert.False(user.CanEnterStage(101, eStageGrade.Hard));		// after hard stage 10
+			foreach (int dungeon in DataManager.GetDTStage(stage).HardDungeonIDList)
+				Assert.True(user.RequestClearStageDungeon(stage, dungeon, eStageGrade.Hard));
+		}
+		Assert.True(user.CanEnterStage(101, eStageGrade.Hard));
+		Assert.False(user.CanEnterStage(102, eStageGrade.Hard));		// after 101
+		Assert.False(user.CanEnterStage(103, eStageGrade.Hard));		// its group after hard stage 30
+		UnityEngine.Random.InitState(1);
+		Strengthen(true);
+		UIMainWorldMapPanel map = OpenMap();
+		Assert.False(map._SubStageHolderNode.FindChild("SubStage101").gameObject.activeSelf);
+		map.OnClickChangeStageGrade();
+		Assert.True(map._SubStageHolderNode.FindChild("SubStage101").gameObject.activeSelf);
+		Assert.False(map._SubStageHolderNode.FindChild("SubStage102").gameObject.activeSelf);
+		map.OnClickSubStage(Button(map._SubStageHolderNode, "SubStage101"));
+		UIWorldMapStagePanel popup = map._UIWorldMapStagePanel;
+		Assert.True(popup._DungeonListNode.FindChild("Dungeon2/Lock").gameObject.activeSelf);
+		popup.OnClickEnter();
+		Assert.True(Game.RunUntil(() => Game.Find<UIStoryPanel>() != null, 20f));		// its open story
+		Game.Find<UIStoryPanel>().OnClickSkip();
+		ToBattle();
+		Assert.Equal(1011, StageManager.Inst.DungeonDataID);
+		Play(() => Game.Find<UIRewardPanel>() != null);
+		Assert.True(user.IsClearStageDungeon(101, 1011, eStageGrade.Hard));
+		Assert.True(user.CanEnterStageDungeon(101, 1012, eStageGrade.Hard));
+
+		Game.Find<UIRewardPanel>().OnClickClose();
+		Assert.True(Game.RunUntil(() => Game.Find<UIMainWorldMapPanel>() != null, 20f));
+		Game.Run(5f);
+		map = Game.Find<UIMainWorldMapPanel>();
+		map.OnClickStage(Button(map._StageHolderNode, "Stage11"));
+		map._UIWorldMapStagePanel.OnClickEnter();
+		ToBattle();
+		Assert.Equal(115, StageManager.Inst.DungeonDataID);
+		Play(() => Game.Find<UIRewardPanel>() != null);
+		Assert.Equal(11, user.ClearLastHardStageID);
+		Assert.Equal(60, user.ClearLastStageID);
 		Assert.Equal(0, Engine.ExceptionCount);
 	}
 }
