@@ -7,25 +7,6 @@ using Xunit;
 // skip), progress set through User's own Request* methods, then the world map's and the battle panel's handlers
 public class BattleTests
 {
-	// a new device (signed in to Google Play as the account, if any) through the prolog's four hidden hot-spots (skips
-	// the tutorial), to the lobby
-	static UIMainPanel ToLobbySkipped(string account = "")
-	{
-		Game.NewDevice();
-		GooglePlayGames.PlayGamesPlatform.DeviceAccount = account;
-		Engine.LoadSceneNow(Scenes.First);
-		Assert.True(Game.RunUntil(() => Game.Find<UIIntroPanel>() != null, 60f));
-		Game.Run(1f);
-		UIIntroPanel intro = Game.Find<UIIntroPanel>();
-		intro.OnClickSkip1();
-		intro.OnClickSkip2();
-		intro.OnClickSkip3();
-		intro.OnClickSkip4();
-		Assert.True(Game.RunUntil(() => Game.Lobby != null && Game.Lobby.gameObject.activeInHierarchy, 120f), "the lobby did not open");
-		Assert.Equal(eTutorialStep.None, Game.User.GetTutorialStep());
-		return Game.Lobby;
-	}
-
 	// the normal stories cleared up to the stage, as the clears would record them
 	static void ClearStories(int lastStageId)
 	{
@@ -189,7 +170,7 @@ public class BattleTests
 	[Fact]
 	public void ChooseAndEnterAStage_FromTheWorldMap()
 	{
-		ToLobbySkipped();
+		Game.ToLobbySkippingTutorial();
 		ClearStories(1);
 		UIMainWorldMapPanel map = OpenMap();
 
@@ -216,7 +197,7 @@ public class BattleTests
 	[Fact]
 	public void RuinAndMazeEntry_FollowThePrerequisiteStage_AndCostStamina()
 	{
-		ToLobbySkipped();
+		Game.ToLobbySkippingTutorial();
 		User user = Game.User;
 		ClearStories(10);
 		Assert.False(user.CanEnterStage(101, eStageGrade.Normal));		// sub-stories only in hard
@@ -248,7 +229,7 @@ public class BattleTests
 	[Fact]
 	public void PlayADungeon_ClearIt_TheRewardsAndTheWorldMapReveal()
 	{
-		ToLobbySkipped();
+		Game.ToLobbySkippingTutorial();
 		User user = Game.User;
 		ClearStories(1);
 		Strengthen();
@@ -317,7 +298,7 @@ public class BattleTests
 	[Fact]
 	public void QuitByTheMenu_OrLoseTheBattle_BackToTheLobbyWithNothingKept()
 	{
-		ToLobbySkipped();
+		Game.ToLobbySkippingTutorial();
 		User user = Game.User;
 		ClearStories(19);
 		int gold = user.Gold;
@@ -343,7 +324,7 @@ public class BattleTests
 	[Fact]
 	public void TreasureBox_OpensForStamina_OrShowsTheNoStaminaTweenAndThePotion_ThenEscape()
 	{
-		ToLobbySkipped();
+		Game.ToLobbySkippingTutorial();
 		User user = Game.User;
 		ClearStories(10);
 		Strengthen();
@@ -387,7 +368,7 @@ public class BattleTests
 	[Fact]
 	public void Ruin_NextDungeons_BoxesAtTheClearCounts_ClearRecordedAtTheEnd()
 	{
-		ToLobbySkipped();
+		Game.ToLobbySkippingTutorial();
 		User user = Game.User;
 		ClearStories(10);
 		Strengthen();
@@ -420,7 +401,7 @@ public class BattleTests
 	[Fact]
 	public void Potions_ComeFromTheInventory_ThreeAStoryRun_UsedOnlyWhenTheyHelp_ConsumedForGood()
 	{
-		ToLobbySkipped();
+		Game.ToLobbySkippingTutorial();
 		User user = Game.User;
 		ClearStories(1);
 		Strengthen();
@@ -487,7 +468,7 @@ public class BattleTests
 	[Fact]
 	public void Maze_SearchEveryRoom_GroupsSkippedOrFought_LockedRoom_BoxesAtTheClearCounts_ClearedAtTheEnd()
 	{
-		ToLobbySkipped("keeper");
+		Game.ToLobbySkippingTutorial("keeper");
 		User user = Game.User;
 		ClearStories(20);
 		UnityEngine.Random.InitState(41);
@@ -578,7 +559,7 @@ public class BattleTests
 	[Fact]
 	public void Maze_EscapeAfterAFloor_NotCleared_TheFloorsCountForTheAchievement()
 	{
-		ToLobbySkipped();
+		Game.ToLobbySkippingTutorial();
 		User user = Game.User;
 		ClearStories(20);
 		UnityEngine.Random.InitState(1);
@@ -595,7 +576,7 @@ public class BattleTests
 	[Fact]
 	public void SubStoryAndHard_OnTheHardMap_AfterTheirPrerequisites_ClearsRecordedAsHard()
 	{
-		ToLobbySkipped();
+		Game.ToLobbySkippingTutorial();
 		User user = Game.User;
 		ClearStories(60);
 		while (0 < user.DequeueAcquireNewUnit())

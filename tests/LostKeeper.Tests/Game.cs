@@ -57,9 +57,10 @@ public static class Game
 
 	// a new device to the lobby out of the tutorial: the prolog's hidden skip (its four hot-spots in order) ends it
 	// with skipTutorial, as the code allows
-	public static UIMainPanel ToLobbySkippingTutorial()
+	public static UIMainPanel ToLobbySkippingTutorial(string googleAccount = "")
 	{
 		NewDevice();
+		GooglePlayGames.PlayGamesPlatform.DeviceAccount = googleAccount;
 		Engine.LoadSceneNow(Scenes.First);
 		Assert.True(RunUntil(() => Find<UIIntroPanel>() != null, 60f));
 		Run(0.1f);
