@@ -38,10 +38,12 @@ public static class Game
 		NewProcess();
 	}
 
-	// what a new process of the app starts without: the objects, the one user, the options (the loaded tables stay)
+	// what a new process of the app starts without: the objects, the one user, the options (the loaded tables stay);
+	// its random numbers are seeded so that a test plays the same every run
 	static void NewProcess()
 	{
 		Engine.Reset();
+		UnityEngine.Random.InitState(0);	// every run plays the same: the starting gears' rolls, the fights
 		BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Static;
 		typeof(SSingleton<World>).GetField("m_instance", flags).SetValue(null, null);
 		typeof(GameOption).GetField("_instance", flags).SetValue(null, Activator.CreateInstance(typeof(GameOption), true));
