@@ -7,7 +7,7 @@ public class Unit
 	//같은 속성 장비 보너스 (%)
 	public static int GEAR_ATTRIBUTE_BONUS_PERCENT = 10;
 	//특성 오픈 레벨 간격 : Index n 은 1 + n*간격 레벨에 오픈
-	public static int PROPERTY_OPEN_LEVEL_STEP = 5;
+	public static int PROPERTY_OPEN_LEVEL_STEP = 4;
 	//특성 초기화 비용 : 사용한 포인트당 골드
 	public static int RESET_PROPERTY_COST_PER_POINT = 100;
 
