@@ -137,13 +137,6 @@ namespace UnityEngine
 
 		internal static void Quit() { _quitPending = true; }
 
-		// sends OnApplicationPause/OnApplicationFocus to every script (the Player's host events)
-		public static void SendApplicationMessage(string message, bool value)
-		{
-			foreach (MonoBehaviour b in _behaviours.ToArray())
-				Call(b, message, value);
-		}
-
 		// destroys everything and restarts the clocks (tests)
 		public static void Reset()
 		{
