@@ -103,30 +103,15 @@ namespace UnityEngine
 
 	public static class Application
 	{
-		static string _dataPath;
 		static string _persistentDataPath;
 
-		// the checkout's src/Assets unless the host sets another
-		public static string dataPath
-		{
-			get
-			{
-				if (_dataPath == null)
-					_dataPath = FindAssets();
-				return _dataPath;
-			}
-			set { _dataPath = value; }
-		}
+		// the host (the Player) sets the paths
+		public static string dataPath { get; set; }
 
 		public static string persistentDataPath
 		{
 			get
 			{
-				if (_persistentDataPath == null)
-				{
-					string env = Environment.GetEnvironmentVariable("LOSTKEEPER_DATA");
-					_persistentDataPath = string.IsNullOrEmpty(env) ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".lostkeeper") : env;
-				}
 				Directory.CreateDirectory(_persistentDataPath);
 				return _persistentDataPath;
 			}
@@ -155,20 +140,6 @@ namespace UnityEngine
 				case "zh": return culture.Name.Contains("Hant") || culture.Name.EndsWith("TW") ? SystemLanguage.ChineseTraditional : SystemLanguage.ChineseSimplified;
 				default: return SystemLanguage.English;
 			}
-		}
-
-		static string FindAssets()
-		{
-			foreach (string start in new string[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
-			{
-				for (DirectoryInfo d = new DirectoryInfo(start); d != null; d = d.Parent)
-				{
-					string candidate = Path.Combine(d.FullName, "src", "Assets");
-					if (Directory.Exists(candidate))
-						return candidate;
-				}
-			}
-			return Path.Combine(Directory.GetCurrentDirectory(), "src", "Assets");
 		}
 
 		// no browser here: the address is logged
