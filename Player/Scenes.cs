@@ -22,12 +22,12 @@ public static class Scenes
 		Engine.RegisterScene("sc_monstertest", BuildMonsterTest);
 	}
 
-	static T Build<T>(bool input) where T : MonoBehaviour
+	static void Build<T>(bool input) where T : MonoBehaviour
 	{
-		Transform root = UIRoot();
+		UIRoot();
 		if (input)
 			new GameObject("InputManager", typeof(InputManager));
-		return new GameObject(typeof(T).Name, typeof(T)).GetComponent<T>();
+		new GameObject(typeof(T).Name, typeof(T));
 	}
 
 	// the NGUI root: a camera with UICamera under it, and the UIManager that takes the camera's parent as the UI root
