@@ -101,21 +101,14 @@ namespace UnityEngine
 					Call(b, "Update");
 			}
 			StepCoroutines(false);
-			foreach (KeyValuePair<Object, float> pair in _destroyQueue.ToArray())
-			{
-				if (pair.Value > 0f && pair.Value <= Time.time)
-				{
-					_destroyQueue.Remove(pair);
-					_destroyQueue.Add(new KeyValuePair<Object, float>(pair.Key, 0f));
-				}
-			}
 
 			_inEndOfFrame = true;
 			StepCoroutines(true);
 			_inEndOfFrame = false;
 			foreach (KeyValuePair<Object, float> pair in _destroyQueue.ToArray())
 			{
-				if (pair.Value <= 0f)
+				// at the end of the frame, or of the frame its delay runs out in
+				if (pair.Value <= Time.time)
 				{
 					_destroyQueue.Remove(pair);
 					DestroyImmediate(pair.Key);
