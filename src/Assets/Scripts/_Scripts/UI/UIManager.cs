@@ -512,29 +512,6 @@ public class UIManager :  SBehaviourSingleton<UIManager>
 		return comp;
 	}
 	
-	public T OpenPopUpPanel<T>(params object[] args) where T : UIBasePanel
-	{
-		T comp = null;
-		string name = typeof(T).Name;
-			
-		GameObject prefab = FindUIPrefab( name );
-		if( prefab == null )
-		{
-			return null;
-		}
-		
-		comp = GameObjectHelper.AddChild<T>( UI_Root, prefab );
-		_stackPanel.Push( comp );
-		
-		comp.Open( args );
-		
-		Vector3 pos = comp.transform.localPosition;
-		pos.z = -100.0f;
-		comp.transform.localPosition = pos;
-			
-		return comp;
-	}
-	
 	//상위의 Panel만 Close할 수 있도록...!!
 	public void ClosePopUpPanel( UIBasePanel targetPanel )
 	{
