@@ -272,7 +272,7 @@ public class CardTests
 		Application.Quit();
 		Engine.Frame();
 		Game.Restart();
-		Engine.LoadSceneNow(Scenes.First);
+		Game.Start();
 		Assert.True(Game.RunUntil(() => Game.Lobby != null && Game.Lobby.gameObject.activeInHierarchy, 60f));
 		water = openBook();
 		Assert.True(water._FinishBtnNode.activeSelf);

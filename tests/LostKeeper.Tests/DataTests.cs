@@ -75,7 +75,7 @@ public class DataTests
 	public void TheDataTestScene_LogsTheFirstUnitAndTheTestSound()
 	{
 		Game.NewDevice();
-		string log = Capture(() =>
+		string log = Game.Capture(() =>
 		{
 			Engine.LoadSceneNow("sc_test");
 			Engine.Frame();
@@ -101,7 +101,7 @@ public class DataTests
 			string row2 = rows.First(r => r.Contains("ID=\"2\""));
 			File.WriteAllText(units, string.Join("\n", rows).Replace(" HP=\"620\"", "").Replace(row2, row2 + "\n" + row2));
 
-			string log = Capture(() => Assert.True(DataManager.MakeData()));
+			string log = Game.Capture(() => Assert.True(DataManager.MakeData()));
 			Assert.Contains("Duplicate Key - Table:DTUnit Key:2", log);
 			Assert.Equal(0, DataManager.GetDTUnit(1).HP);
 			Assert.Equal(480, DataManager.GetDTUnit(2).HP);
@@ -146,24 +146,5 @@ public class DataTests
 		Game.NewDevice();
 		Language = language;
 		DataManager.ReLoadGameData();
-	}
-
-	static string Capture(Action action)
-	{
-		TextWriter console = Console.Out;
-		bool enabled = Debug.enabled;
-		StringWriter log = new StringWriter();
-		Console.SetOut(log);
-		Debug.enabled = true;
-		try
-		{
-			action();
-		}
-		finally
-		{
-			Debug.enabled = enabled;
-			Console.SetOut(console);
-		}
-		return log.ToString();
 	}
 }

@@ -49,10 +49,18 @@ public static class Game
 		typeof(GameOption).GetField("_instance", flags).SetValue(null, Activator.CreateInstance(typeof(GameOption), true));
 	}
 
+	// the app starts: the first scene, then Next on the login scene's access notice
+	public static void Start()
+	{
+		Engine.LoadSceneNow(Scenes.First);
+		Assert.True(RunUntil(() => Find<UIAccessPanel>() != null, 60f), "the access notice did not open");
+		Find<UIAccessPanel>().OnClickNext();
+	}
+
 	// from the first scene to the lobby (through the prolog on a new save)
 	public static UIMainPanel ToLobby()
 	{
-		Engine.LoadSceneNow(Scenes.First);
+		Start();
 		Assert.True(RunUntil(() => Lobby != null && Lobby.gameObject.activeInHierarchy, 120f), "the lobby did not open");
 		return Lobby;
 	}
@@ -63,7 +71,7 @@ public static class Game
 	{
 		NewDevice();
 		GooglePlayGames.PlayGamesPlatform.DeviceAccount = googleAccount;
-		Engine.LoadSceneNow(Scenes.First);
+		Start();
 		Assert.True(RunUntil(() => Find<UIIntroPanel>() != null, 60f));
 		Run(0.1f);
 		UIIntroPanel intro = Find<UIIntroPanel>();
@@ -94,6 +102,26 @@ public static class Game
 	public static bool RunUntil(Func<bool> condition, float seconds = 30f)
 	{
 		return Engine.RunUntil(condition, (int)(seconds / Engine.FixedStep) + 1);
+	}
+
+	// what the game logs while the action runs
+	public static string Capture(Action action)
+	{
+		TextWriter console = Console.Out;
+		bool enabled = Debug.enabled;
+		StringWriter log = new StringWriter();
+		Console.SetOut(log);
+		Debug.enabled = true;
+		try
+		{
+			action();
+		}
+		finally
+		{
+			Debug.enabled = enabled;
+			Console.SetOut(console);
+		}
+		return log.ToString();
 	}
 
 	// the Back key, down for one frame

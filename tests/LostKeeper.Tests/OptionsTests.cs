@@ -103,7 +103,7 @@ public class OptionsTests
 
 		// the next start reads them
 		Game.Restart();
-		Engine.LoadSceneNow(Scenes.First);
+		Game.Start();
 		Assert.True(Game.RunUntil(() => Game.Lobby != null, 60f));
 		Game.Run(0.5f);
 		Assert.Equal(0.2f, SoundManager.Inst.transform.FindChild("bgmAudioSource").GetComponent<AudioSource>().volume, 3);

@@ -57,7 +57,7 @@ public class ProgressTests
 	public void PrologSkip_TakesTheFourHotSpotsInOrder_AndTheSaveKeepsTheSkip()
 	{
 		NewDevice();
-		Engine.LoadSceneNow(Scenes.First);
+		Game.Start();
 		Assert.True(Game.RunUntil(() => Game.Find<UIIntroPanel>() != null, 30f));
 		UIIntroPanel intro = Game.Find<UIIntroPanel>();
 		intro.OnClickSkip1();
@@ -79,7 +79,7 @@ public class ProgressTests
 		Application.Quit();
 		Engine.Frame();
 		Game.Restart();
-		Engine.LoadSceneNow(Scenes.First);
+		Game.Start();
 		Assert.True(Game.RunUntil(() => Game.Lobby != null, 60f));
 		Assert.True(Game.User.IsSkipTutorial());
 		Assert.Equal(eTutorialStep.None, Game.User.GetTutorialStep());

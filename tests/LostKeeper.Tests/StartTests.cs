@@ -5,11 +5,18 @@ using Xunit;
 // the start (job 1, 2) and the save (job 34) through the Player's scenes
 public class StartTests
 {
+	// the login scene waits at the access notice; its Next asks for the permission check and the start goes on
 	[Fact]
-	public void NewSaveGoesThroughTheProlog_ToTheLobbyWithTheFirstHeroes()
+	public void NewSaveWaitsForTheAccessNotice_ThenGoesThroughTheProlog_ToTheLobbyWithTheFirstHeroes()
 	{
 		Game.NewDevice();
-		UIMainPanel lobby = Game.ToLobby();
+		Engine.LoadSceneNow(Scenes.First);
+		Assert.True(Game.RunUntil(() => Game.Find<UIAccessPanel>() != null, 60f));
+		Game.Run(3f);
+		Assert.Equal("sc_login", Engine.ActiveSceneName);
+		string log = Game.Capture(() => Game.Find<UIAccessPanel>().OnClickNext());
+		Assert.Contains("[OBB] RequestPermissionCheck", log);
+		Assert.True(Game.RunUntil(() => Game.Lobby != null && Game.Lobby.gameObject.activeInHierarchy, 120f));
 
 		Assert.Equal("sc_game", Engine.ActiveSceneName);
 		Assert.Equal(1, PlayerPrefs.GetInt("Prolog"));
@@ -33,7 +40,7 @@ public class StartTests
 		Assert.True(File.Exists(Path.Combine(Game.SaveFolder, "data2.bytes")));
 
 		Game.Restart();
-		Engine.LoadSceneNow(Scenes.First);
+		Game.Start();
 		Assert.True(Game.RunUntil(() => Engine.ActiveSceneName == LoginScene.PROLOG_SCENE_NAME || Game.Lobby != null, 60f));
 		Assert.Equal("sc_game", Engine.ActiveSceneName);
 		Assert.Equal(gold, Game.User.Gold);

@@ -8,6 +8,7 @@ public class LoginScene : MonoBehaviour
     public const string PROLOG_SCENE_NAME = "sc_prolog";
 
     private bool _isLoginResult = false;
+    private UIAccessPanel _accessPanel;
 
     // Use this for initialization
     void Start()
@@ -22,7 +23,7 @@ public class LoginScene : MonoBehaviour
         SSingleton<EventManager>.Inst.AddUIEventHandler(ProcessUIEventHandler);
 
         // 권한 안내 (다음 버튼: UIAccessPanel.OnClickNext, 로그인을 기다리지 않는다)
-        SBehaviourSingleton<UIManager>.Inst.OpenRootPanel<UIAccessPanel>();
+        _accessPanel = SBehaviourSingleton<UIManager>.Inst.OpenRootPanel<UIAccessPanel>();
 
         StartCoroutine(playLogin());
     }
@@ -47,6 +48,12 @@ public class LoginScene : MonoBehaviour
         }
 
         SSingleton<EventManager>.Inst.RemoveUIEventHandler(ProcessUIEventHandler);
+
+        // 권한 안내를 다음 버튼으로 닫을 때까지 기다린다.
+        while (_accessPanel.gameObject.activeSelf)
+        {
+            yield return null;
+        }
 
         if (PlayerPrefs.GetInt("Prolog") != 1)
         {
