@@ -130,6 +130,20 @@ namespace UnityEngine
 
 		internal static void Quit() { _quitPending = true; }
 
+		// the host's call for the app leaving the screen (false) or coming back (true): OnApplicationFocus and
+		// OnApplicationPause go to the live scripts, as Unity sends them
+		public static void SetFocus(bool focus)
+		{
+			foreach (MonoBehaviour b in _behaviours.ToArray())
+			{
+				if (IsRunning(b))
+				{
+					Call(b, "OnApplicationFocus", focus);
+					Call(b, "OnApplicationPause", !focus);
+				}
+			}
+		}
+
 		// destroys everything and restarts the clocks (tests)
 		public static void Reset()
 		{

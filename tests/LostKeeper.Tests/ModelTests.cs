@@ -48,21 +48,26 @@ public class ModelTests
 		Assert.Equal(0, Engine.ExceptionCount);
 	}
 
-	// signed out the save goes under the guest key only; signed in under the account's key and mirrored as the guest,
-	// and the guest's link keeps the account's copy up to date after a sign-out
+	// signed out the save goes under the guest key only (its link to no account is ""); the first sign-in takes the
+	// guest's game, saves under the account's key and mirrors it as the guest, and the guest's link keeps the
+	// account's copy up to date after a sign-out
 	[Fact]
-	public void TheSaveKeys_GuestSignedOut_AccountAndGuestMirrorSignedIn()
+	public void TheSaveKeys_GuestSignedOut_TheFirstSignInTakesTheGuestsGame_AccountAndGuestMirrorSignedIn()
 	{
 		try
 		{
 			Game.NewDevice();
 			Game.ToLobby();
+			Game.User.Gold = 555;
 			Manager.WriteSaveFile();
+			Manager.WriteSaveFile();	// the second reads the guest's link back
 			Assert.Equal(new[] { "lostkeeperguest" }, Manager.LoadSaveDataList().Keys.ToArray());
 
-			Game.NewDevice();
 			GooglePlayGames.PlayGamesPlatform.DeviceAccount = "tester";
-			Game.ToLobby();
+			Game.Restart();
+			Game.Start();
+			Assert.True(Game.RunUntil(() => Game.Lobby != null, 60f));
+			Assert.Equal(555, Game.User.Gold);
 			Manager.WriteSaveFile();
 			Dictionary<string, string> saves = Manager.LoadSaveDataList();
 			Assert.Equal(new[] { "lostkeeperguest", "tester" }, saves.Keys.OrderBy(k => k).ToArray());

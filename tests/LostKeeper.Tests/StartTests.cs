@@ -26,8 +26,9 @@ public class StartTests
 		Assert.Equal(0, Engine.ExceptionCount);
 	}
 
+	// the app leaving the screen writes the save without quitting
 	[Fact]
-	public void QuitWritesTheSave_AndTheNextStartLoadsIt()
+	public void FocusLossWritesTheSave_AndTheNextStartLoadsIt()
 	{
 		Game.NewDevice();
 		Game.ToLobby();
@@ -35,8 +36,9 @@ public class StartTests
 		user.RequestAcquireGear(2);
 		int gold = user.Gold, lua = user.Lua, gears = user.GetGearList().Count, units = user.GetUnitList().Count;
 
-		Application.Quit();
+		Engine.SetFocus(false);
 		Engine.Frame();
+		Assert.False(Engine.QuitRequested);
 		Assert.True(File.Exists(Path.Combine(Game.SaveFolder, "data2.bytes")));
 
 		Game.Restart();

@@ -727,7 +727,7 @@ public class GameManager : SBehaviourSingleton<GameManager>
 			// 기존 파일의 게스트 계정에 연결된 계정이 없거나 혹은 일치한 경우 데이터에 작성한다.
 			// 만약 예외상황 게스트로 로그인된 상태에서 로그아웃 상태로 게스트 데이터 접근 후 로그인 저장시 게스트 데이터 부분 무시후 작성되지 않게 된다.
 			if( preGuestData == null			// 연결된 계정정보가 없다.
-				|| preGuestData.ConnectedAccountName == null 
+				|| string.IsNullOrEmpty( preGuestData.ConnectedAccountName ) 
 				|| preGuestData.ConnectedAccountName == connectedAccountName )
 			{
 				saveDatalist[ "lostkeeperguest" ] = encryptJosnSaveData;
@@ -739,7 +739,7 @@ public class GameManager : SBehaviourSingleton<GameManager>
 			saveDatalist[ "lostkeeperguest" ] = encryptJosnSaveData;
 
 			// 연결된 계정 정보도 함께 저장.
-			if( connectedAccountName != null ) 
+			if( string.IsNullOrEmpty( connectedAccountName ) == false ) 
 			{
 				saveDatalist[ connectedAccountName ] = encryptJosnSaveData;
 			}
@@ -843,7 +843,7 @@ public class GameManager : SBehaviourSingleton<GameManager>
 				SaveData guestSavaData = JsonUtility.FromJson<SaveData>( decryptGuestSaveData );
 
 				// 연결할 계정이 없거나 로그인 계정으로 실행중인 경우 게스트 데이터로 하여 시작한다.
-				if( guestSavaData.ConnectedAccountName == null || guestSavaData.ConnectedAccountName == key )
+				if( string.IsNullOrEmpty( guestSavaData.ConnectedAccountName ) || guestSavaData.ConnectedAccountName == key )
 				{
 					key = "lostkeeperguest";
 				}
