@@ -159,8 +159,17 @@ namespace UnityEngine
 		public Collider() { enabled = true; }
 	}
 
-	public class BoxCollider : Collider
+	public class BoxCollider : Collider, ICopyState
 	{
+		public Vector3 center { get; set; }
+		public Vector3 size { get; set; } = Vector3.one;
+
+		void ICopyState.CopyStateTo(Component target)
+		{
+			BoxCollider box = (BoxCollider)target;
+			box.center = center;
+			box.size = size;
+		}
 	}
 
 	public class ParticleSystem : Component

@@ -1,4 +1,4 @@
-// Stand-in for Unity's math value types (Vector2, Vector3, Quaternion, Color, Color32, Rect, Ray, Mathf, Random).
+// Stand-in for Unity's math value types (Vector2, Vector3, Quaternion, Color, Color32, Rect, Ray, Mathf, Random) and Physics.Raycast.
 using System;
 
 namespace UnityEngine
@@ -210,14 +210,51 @@ namespace UnityEngine
 
 	public struct RaycastHit
 	{
-		public Collider collider { get { return null; } }
+		public Collider collider { get; internal set; }
 	}
 
 	public static class Physics
 	{
-		// nothing renders here, so no collider is ever hit
-		public static bool Raycast(Ray ray, out RaycastHit hit) { hit = new RaycastHit(); return false; }
-		public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance) { hit = new RaycastHit(); return false; }
+		public static bool Raycast(Ray ray, out RaycastHit hit) { return Raycast(ray, out hit, float.PositiveInfinity); }
+
+		// the nearest active, enabled box collider the ray goes through
+		public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance)
+		{
+			hit = new RaycastHit();
+			float nearest = maxDistance, distance;
+			foreach (Component c in Engine.LiveComponents())
+			{
+				BoxCollider box = c as BoxCollider;
+				if (box != null && box.enabled && box.gameObject.activeInHierarchy && Enters(box, ray, out distance) && distance < nearest)
+				{
+					nearest = distance;
+					hit.collider = box;
+				}
+			}
+			return hit.collider != null;
+		}
+
+		// the ray in the box's local space, where center and size are (a ray that starts inside enters at once)
+		static bool Enters(BoxCollider box, Ray ray, out float near)
+		{
+			Vector3 o = box.transform.InverseTransformPoint(ray.origin);
+			Vector3 d = box.transform.InverseTransformPoint(ray.origin + ray.direction) - o;
+			o = o - box.center;
+			Vector3 half = box.size * 0.5f;
+			float far = float.PositiveInfinity;
+			near = 0f;
+			return Slab(o.x, d.x, half.x, ref near, ref far) && Slab(o.y, d.y, half.y, ref near, ref far) && Slab(o.z, d.z, half.z, ref near, ref far);
+		}
+
+		static bool Slab(float o, float d, float half, ref float near, ref float far)
+		{
+			if (d == 0f)
+				return -half <= o && o <= half;
+			float t1 = (-half - o) / d, t2 = (half - o) / d;
+			near = Math.Max(near, Math.Min(t1, t2));
+			far = Math.Min(far, Math.Max(t1, t2));
+			return near <= far;
+		}
 	}
 
 	public static class Mathf
