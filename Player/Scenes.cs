@@ -91,7 +91,26 @@ public static class Scenes
 		foreach (int id in new[] { 201, 202 })
 			map._RuinStageHolderNode.FindChild("Ruin" + id).GetComponent<IDBox>().ID = id;
 		map._MazeStageHolderNode.FindChild("Maze301").GetComponent<IDBox>().ID = 301;
+		// the drop targets, each in its place with its collider: the card panel's equip slots in a row, the formation's
+		// front and back rows, the explore panel's ruins in a column
+		Transform slots = Resources.Load<GameObject>("prefabs/ui/UIMainCardPanel").GetComponent<UIMainCardPanel>()._EquipCardNode.transform;
+		for (int i = 0; i < UIMainCardPanel.MAX_EQUIP_CARD_COUNT; ++i)
+			DropTarget(slots.FindChild("Slot" + (i + 1)), -2.2f + 1.1f * i, -2f);
+		UIFormationPanel formation = Resources.Load<GameObject>("prefabs/ui/UIFormationPanel").GetComponent<UIFormationPanel>();
+		DropTarget(formation._FrontLeftFormationUnitNode.transform, -0.6f, -2f);
+		DropTarget(formation._FrontRightFormationUnitNode.transform, 0.6f, -2f);
+		DropTarget(formation._BackLeftFormationUnitNode.transform, -0.6f, -3.2f);
+		DropTarget(formation._BackRightFormationUnitNode.transform, 0.6f, -3.2f);
+		for (int i = 0; i < UIWorldMapExplorePanel.MAX_EXPLORE_RUIN_STAGE_COUNT; ++i)
+			DropTarget(map._UIWorldMapExplorePanel._ExploreInfoListNode.transform.FindChild("Dungeon_" + (i + 1)), 1f, 2.4f - 1.2f * i);
 		Build<GameSceneManager>(true);
+	}
+
+	// a flat unit box, as NGUI's widget colliders (128 pixels of the UI camera), at x, y under its parent
+	static void DropTarget(Transform target, float x, float y)
+	{
+		target.localPosition = new Vector3(x, y, 0f);
+		target.GetComponent<BoxCollider>().size = new Vector3(1f, 1f, 0f);
 	}
 
 	static void BuildEpilogue()

@@ -11,6 +11,12 @@ public class CardTests
 		return new UIActionDragInfo { uiAction = action, dragStartPos = start, dragPos = start + new Vector3(dx, dy, 0f) };
 	}
 
+	// a drag of a UIAction let go over a target: its place on the UI camera's screen
+	static UIActionDragInfo Over(UIAction action, Transform target)
+	{
+		return new UIActionDragInfo { uiAction = action, dragPos = UICamera.mainCamera.WorldToScreenPoint(target.position) };
+	}
+
 	static Transform Slot(UIMainCardPanel panel, int index)
 	{
 		return panel._EquipCardNode.transform.FindChild("Slot" + (index + 1));
@@ -85,30 +91,33 @@ public class CardTests
 		Assert.False(slot1.enabled);
 		Assert.Equal(0, Game.User.GetSkillCard(16).GetEquipUnitDataId());
 
+		// the center card (18) is dragged down and let go over slot 5
+		panel.OnDragCallBack(Drag(center, 0f, -200f));
+		panel.OnDragCompleteCallBack(Over(center, Slot(panel, 4)));
+		Assert.Equal(new[] { 0, 0, 0, 0, 18 }, unit.GetEquipSkillCardList());
+
 		// swipe the carousel left twice: card 31 comes to the center
 		SwipeTo(panel, 31);
 		Assert.Equal("3", panel._CardScrollCurCountLabel.text);
 		Assert.Equal(DataManager.GetDTSkillCard(31).CardName, CenterCardName(panel));
 
-		// drag it down onto slot 3. The panel finds the slot under the finger by Physics.Raycast, which hits
-		// nothing here: the drop on a slot is its hit branch, Unit.RequestEquipSkillCard(slot, dragged card)
+		// drag it down and let it go over slot 3
 		panel.OnDragCallBack(Drag(center, 0f, -200f));
 		Assert.True(panel._DragCursor.activeSelf);
 		Assert.Equal("icon_card_031", panel._DragCursor.GetComponent<UISprite>().spriteName);
-		unit.RequestEquipSkillCard(2, 31);
-		panel.OnDragCompleteCallBack(Drag(center, 0f, -200f));
+		panel.OnDragCompleteCallBack(Over(center, Slot(panel, 2)));
 		Assert.False(panel._DragCursor.activeSelf);
-		Assert.Equal(new[] { 0, 0, 31, 0, 0 }, unit.GetEquipSkillCardList());
+		Assert.Equal(new[] { 0, 0, 31, 0, 18 }, unit.GetEquipSkillCardList());
 		Assert.True(center.transform.parent.FindChild("HeroCondition").FindChild("txt_batched").gameObject.activeSelf);
 
 		panel.OnClickAutoEquipCard();
 		Assert.Equal(new[] { 18, 16, 31, 0, 0 }, unit.GetEquipSkillCardList());
 
-		// drag slot 1 onto slot 2 (the raycast's hit branch swaps), then slot 2 off the slots (unequips)
+		// drag slot 1 over slot 2 (swaps), then slot 2 off the slots (unequips)
 		UIAction slotAction1 = Slot(panel, 0).GetComponent<UIAction>(), slotAction2 = Slot(panel, 1).GetComponent<UIAction>();
-		panel.OnDragCardIconCallBack(Drag(slotAction1, 0f, 50f));
+		panel.OnDragCardIconCallBack(Over(slotAction1, Slot(panel, 1)));
 		Assert.True(panel._DragCursor.activeSelf);
-		unit.RequestSwapSkillCardEquipIndex(0, 1);
+		panel.OnDragCardIconCompleteCallBack(Over(slotAction1, Slot(panel, 1)));
 		Assert.Equal(new[] { 16, 18, 31, 0, 0 }, unit.GetEquipSkillCardList());
 		panel.OnDragCardIconCallBack(Drag(slotAction2, 0f, 300f));
 		panel.OnDragCardIconCompleteCallBack(Drag(slotAction2, 0f, 300f));

@@ -19,6 +19,12 @@ public class LobbyTests
 		return Game.Find<UIFormationPanel>();
 	}
 
+	// a drag of a UIAction let go over a target: its place on the UI camera's screen
+	static UIActionDragInfo dropOver(UIAction action, GameObject target)
+	{
+		return new UIActionDragInfo { uiAction = action, dragPos = UICamera.mainCamera.WorldToScreenPoint(target.transform.position) };
+	}
+
 	[Fact]
 	public void LobbyShowsTheTopBar_TheFormationHeroes_Tips_Badges_AndTheTabs()
 	{
@@ -132,27 +138,30 @@ public class LobbyTests
 		Assert.Null(Game.Find<UIMainHomePanel>());
 		Formation formation = user.GetFormation();
 
-		// hero 2 comes to the centre of the card wheel, then is dragged down to a slot
+		// hero 2 comes to the centre of the card wheel, then is dragged down and let go over the front left slot
 		panel._CardScrollBar.value = 0.5f;
 		panel.OnCardScrollChanged();
 		UIAction centre = panel._CardNode.transform.FindChild("BigHeroCard_3").FindChild("HeroFrame").GetComponent<UIAction>();
 		panel.OnDragCallBack(new UIActionDragInfo { uiAction = centre, dragStartPos = new Vector3(360, 600, 0), dragPos = new Vector3(360, 300, 0) });
 		Assert.True(panel._DragCursor.activeSelf);
-		// the drop lands through a raycast on the slot, which hits nothing here: the drop's own call stands in for it
-		formation.RequestRegisterFormationUnit(2, 0);
-		panel.OnDragCompleteCallBack(new UIActionDragInfo { uiAction = centre, dragStartPos = new Vector3(360, 600, 0), dragPos = new Vector3(360, 300, 0) });
+		panel.OnDragCompleteCallBack(dropOver(centre, panel._FrontLeftFormationUnitNode));
 		panel.UpdateContents();
 		Assert.False(panel._DragCursor.activeSelf);
 		Assert.Equal(2, formation.GetFormationUnit(0).GetDataID());
 		Assert.True(panel._FrontLeftFormationUnitNode.transform.FindChild("SmallHeroCard").GetComponent<UISprite>().enabled);
 		Assert.True(panel._CardNode.transform.FindChild("BigHeroCard_3").FindChild("HeroCondition").FindChild("txt_batched").gameObject.activeSelf);
 
-		// a hero dragged off its slot to nowhere leaves it
+		// from there it is dragged over the back right slot, then off its slot to nowhere, which leaves it
 		UIAction slot = panel._FrontLeftFormationUnitNode.GetComponent<UIAction>();
+		panel.OnDragUnitCallBack(dropOver(slot, panel._BackRightFormationUnitNode));
+		panel.OnDragUnitCompleteCallBack(dropOver(slot, panel._BackRightFormationUnitNode));
+		Assert.Null(formation.GetFormationUnit(0));
+		Assert.Equal(2, formation.GetFormationUnit(3).GetDataID());
+		slot = panel._BackRightFormationUnitNode.GetComponent<UIAction>();
 		panel.OnDragUnitCallBack(new UIActionDragInfo { uiAction = slot, dragStartPos = new Vector3(100, 300, 0), dragPos = new Vector3(100, 900, 0) });
 		panel.OnDragUnitCompleteCallBack(new UIActionDragInfo { uiAction = slot, dragStartPos = new Vector3(100, 300, 0), dragPos = new Vector3(100, 900, 0) });
-		Assert.Null(formation.GetFormationUnit(0));
-		Assert.False(panel._FrontLeftFormationUnitNode.transform.FindChild("SmallHeroCard").GetComponent<UISprite>().enabled);
+		Assert.Null(formation.GetFormationUnit(3));
+		Assert.False(panel._BackRightFormationUnitNode.transform.FindChild("SmallHeroCard").GetComponent<UISprite>().enabled);
 
 		// a hero away on a ruin expedition cannot be picked up for a slot
 		user.GetExploreRuinStageInfoList().Add(new ExploreRuinStageInfo { ruinStageID = 1, unitDataID = 2, startTimeTick = System.DateTime.Now.Ticks });
@@ -160,7 +169,7 @@ public class LobbyTests
 		Assert.True(panel._CardNode.transform.FindChild("BigHeroCard_3").FindChild("HeroCondition").FindChild("txt_Exploration").gameObject.activeSelf);
 		panel.OnDragCallBack(new UIActionDragInfo { uiAction = centre, dragStartPos = new Vector3(360, 600, 0), dragPos = new Vector3(360, 300, 0) });
 		Assert.False(panel._DragCursor.activeSelf);
-		formation.RequestRegisterFormationUnit(2, 0);
+		panel.OnDragCompleteCallBack(dropOver(centre, panel._FrontLeftFormationUnitNode));
 		Assert.Null(formation.GetFormationUnit(0));
 
 		// front/back level-up: gold first, then the account level caps it

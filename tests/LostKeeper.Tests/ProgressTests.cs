@@ -92,14 +92,18 @@ public class ProgressTests
 		NewDevice();
 		UIMainPanel lobby = Game.ToLobby();
 		User user = Game.User;
-		ClearStages(10, eStageGrade.Normal);	// ruin 201 opens after stage 10, hero 2 joined at stage 5
+		ClearStages(30, eStageGrade.Normal);	// ruins 201 and 202 open after stages 10 and 30, hero 2 joined at stage 5
 		UIWorldMapExplorePanel panel = OpenExplore(lobby);
 		Transform ruin = panel._ExploreInfoListNode.transform.FindChild("Dungeon_1");
 		UIAction go = Button(ruin, "Btn"), lua = Button(ruin, "Btn2"), free = Button(ruin, "ClearIcon");
+		UIAction go2 = Button(panel._ExploreInfoListNode.transform.FindChild("Dungeon_2"), "Btn");
 
+		Drop(panel, 1, 2);		// over ruin 202, then over ruin 201, where it stays
+		Assert.True(go2.gameObject.activeSelf);
 		Drop(panel, 0, 2);
 		Game.Run(1.1f);
 		Assert.True(go.gameObject.activeSelf);
+		Assert.False(go2.gameObject.activeSelf);
 		panel.OnClickExplore(go);
 		Game.Run(1.1f);
 		Assert.Equal("12:00", ruin.FindChild("Time").GetComponent<UILabel>().text);
@@ -362,10 +366,14 @@ public class ProgressTests
 		return parent.FindChild(name).gameObject.GetComponent<UIAction>();
 	}
 
-	// the drop of a dragged hero on a ruin: Physics.Raycast hits nothing here, so the call the hit makes
+	// a hero dragged from the list and let go over a ruin: its place on the UI camera's screen
 	static void Drop(UIWorldMapExplorePanel panel, int ruinIndex, int unitDataID)
 	{
-		typeof(UIWorldMapExplorePanel).GetMethod("changeReserveExploreUnit", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(panel, new object[] { ruinIndex, unitDataID });
+		UIAction hero = Button(panel._ExploreUnitListNode.transform, "HeroIcon" + (Game.User.GetUnitList().FindIndex(u => u.GetDataID() == unitDataID) + 1));
+		Transform ruin = panel._ExploreInfoListNode.transform.FindChild("Dungeon_" + (ruinIndex + 1));
+		UIActionDragInfo drag = new UIActionDragInfo { uiAction = hero, dragPos = UICamera.mainCamera.WorldToScreenPoint(ruin.position) };
+		panel.OnDragCallBack(drag);
+		panel.OnDragCompleteCallBack(drag);
 	}
 
 	// the expedition started hours ago: its start tick moved back through the save data
