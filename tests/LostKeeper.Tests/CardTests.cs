@@ -11,12 +11,6 @@ public class CardTests
 		return new UIActionDragInfo { uiAction = action, dragStartPos = start, dragPos = start + new Vector3(dx, dy, 0f) };
 	}
 
-	// a drag of a UIAction let go over a target: its place on the UI camera's screen
-	static UIActionDragInfo Over(UIAction action, Transform target)
-	{
-		return new UIActionDragInfo { uiAction = action, dragPos = UICamera.mainCamera.WorldToScreenPoint(target.position) };
-	}
-
 	static Transform Slot(UIMainCardPanel panel, int index)
 	{
 		return panel._EquipCardNode.transform.FindChild("Slot" + (index + 1));
@@ -93,7 +87,7 @@ public class CardTests
 
 		// the center card (18) is dragged down and let go over slot 5
 		panel.OnDragCallBack(Drag(center, 0f, -200f));
-		panel.OnDragCompleteCallBack(Over(center, Slot(panel, 4)));
+		panel.OnDragCompleteCallBack(Game.Over(center, Slot(panel, 4)));
 		Assert.Equal(new[] { 0, 0, 0, 0, 18 }, unit.GetEquipSkillCardList());
 
 		// swipe the carousel left twice: card 31 comes to the center
@@ -105,7 +99,7 @@ public class CardTests
 		panel.OnDragCallBack(Drag(center, 0f, -200f));
 		Assert.True(panel._DragCursor.activeSelf);
 		Assert.Equal("icon_card_031", panel._DragCursor.GetComponent<UISprite>().spriteName);
-		panel.OnDragCompleteCallBack(Over(center, Slot(panel, 2)));
+		panel.OnDragCompleteCallBack(Game.Over(center, Slot(panel, 2)));
 		Assert.False(panel._DragCursor.activeSelf);
 		Assert.Equal(new[] { 0, 0, 31, 0, 18 }, unit.GetEquipSkillCardList());
 		Assert.True(center.transform.parent.FindChild("HeroCondition").FindChild("txt_batched").gameObject.activeSelf);
@@ -115,9 +109,9 @@ public class CardTests
 
 		// drag slot 1 over slot 2 (swaps), then slot 2 off the slots (unequips)
 		UIAction slotAction1 = Slot(panel, 0).GetComponent<UIAction>(), slotAction2 = Slot(panel, 1).GetComponent<UIAction>();
-		panel.OnDragCardIconCallBack(Over(slotAction1, Slot(panel, 1)));
+		panel.OnDragCardIconCallBack(Game.Over(slotAction1, Slot(panel, 1)));
 		Assert.True(panel._DragCursor.activeSelf);
-		panel.OnDragCardIconCompleteCallBack(Over(slotAction1, Slot(panel, 1)));
+		panel.OnDragCardIconCompleteCallBack(Game.Over(slotAction1, Slot(panel, 1)));
 		Assert.Equal(new[] { 16, 18, 31, 0, 0 }, unit.GetEquipSkillCardList());
 		panel.OnDragCardIconCallBack(Drag(slotAction2, 0f, 300f));
 		panel.OnDragCardIconCompleteCallBack(Drag(slotAction2, 0f, 300f));

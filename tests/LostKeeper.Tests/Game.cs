@@ -104,6 +104,12 @@ public static class Game
 		return Engine.RunUntil(condition, (int)(seconds / Engine.FixedStep) + 1);
 	}
 
+	// a drag of a UIAction let go over a target: the target's place on the UI camera's screen
+	public static UIActionDragInfo Over(UIAction action, Transform target)
+	{
+		return new UIActionDragInfo { uiAction = action, dragPos = UICamera.mainCamera.WorldToScreenPoint(target.position) };
+	}
+
 	// what the game logs while the action runs
 	public static string Capture(Action action)
 	{

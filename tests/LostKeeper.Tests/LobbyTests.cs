@@ -19,12 +19,6 @@ public class LobbyTests
 		return Game.Find<UIFormationPanel>();
 	}
 
-	// a drag of a UIAction let go over a target: its place on the UI camera's screen
-	static UIActionDragInfo dropOver(UIAction action, GameObject target)
-	{
-		return new UIActionDragInfo { uiAction = action, dragPos = UICamera.mainCamera.WorldToScreenPoint(target.transform.position) };
-	}
-
 	[Fact]
 	public void LobbyShowsTheTopBar_TheFormationHeroes_Tips_Badges_AndTheTabs()
 	{
@@ -144,7 +138,7 @@ public class LobbyTests
 		UIAction centre = panel._CardNode.transform.FindChild("BigHeroCard_3").FindChild("HeroFrame").GetComponent<UIAction>();
 		panel.OnDragCallBack(new UIActionDragInfo { uiAction = centre, dragStartPos = new Vector3(360, 600, 0), dragPos = new Vector3(360, 300, 0) });
 		Assert.True(panel._DragCursor.activeSelf);
-		panel.OnDragCompleteCallBack(dropOver(centre, panel._FrontLeftFormationUnitNode));
+		panel.OnDragCompleteCallBack(Game.Over(centre, panel._FrontLeftFormationUnitNode.transform));
 		panel.UpdateContents();
 		Assert.False(panel._DragCursor.activeSelf);
 		Assert.Equal(2, formation.GetFormationUnit(0).GetDataID());
@@ -153,8 +147,8 @@ public class LobbyTests
 
 		// from there it is dragged over the back right slot, then off its slot to nowhere, which leaves it
 		UIAction slot = panel._FrontLeftFormationUnitNode.GetComponent<UIAction>();
-		panel.OnDragUnitCallBack(dropOver(slot, panel._BackRightFormationUnitNode));
-		panel.OnDragUnitCompleteCallBack(dropOver(slot, panel._BackRightFormationUnitNode));
+		panel.OnDragUnitCallBack(Game.Over(slot, panel._BackRightFormationUnitNode.transform));
+		panel.OnDragUnitCompleteCallBack(Game.Over(slot, panel._BackRightFormationUnitNode.transform));
 		Assert.Null(formation.GetFormationUnit(0));
 		Assert.Equal(2, formation.GetFormationUnit(3).GetDataID());
 		slot = panel._BackRightFormationUnitNode.GetComponent<UIAction>();
@@ -169,7 +163,7 @@ public class LobbyTests
 		Assert.True(panel._CardNode.transform.FindChild("BigHeroCard_3").FindChild("HeroCondition").FindChild("txt_Exploration").gameObject.activeSelf);
 		panel.OnDragCallBack(new UIActionDragInfo { uiAction = centre, dragStartPos = new Vector3(360, 600, 0), dragPos = new Vector3(360, 300, 0) });
 		Assert.False(panel._DragCursor.activeSelf);
-		panel.OnDragCompleteCallBack(dropOver(centre, panel._FrontLeftFormationUnitNode));
+		panel.OnDragCompleteCallBack(Game.Over(centre, panel._FrontLeftFormationUnitNode.transform));
 		Assert.Null(formation.GetFormationUnit(0));
 
 		// front/back level-up: gold first, then the account level caps it

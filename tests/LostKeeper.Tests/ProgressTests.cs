@@ -371,7 +371,7 @@ public class ProgressTests
 	{
 		UIAction hero = Button(panel._ExploreUnitListNode.transform, "HeroIcon" + (Game.User.GetUnitList().FindIndex(u => u.GetDataID() == unitDataID) + 1));
 		Transform ruin = panel._ExploreInfoListNode.transform.FindChild("Dungeon_" + (ruinIndex + 1));
-		UIActionDragInfo drag = new UIActionDragInfo { uiAction = hero, dragPos = UICamera.mainCamera.WorldToScreenPoint(ruin.position) };
+		UIActionDragInfo drag = Game.Over(hero, ruin);
 		panel.OnDragCallBack(drag);
 		panel.OnDragCompleteCallBack(drag);
 	}
