@@ -374,6 +374,21 @@ public class BattleTests
 		Strengthen();
 		UIBattlePanel panel = EnterRuin(0);
 		List<eTreasureType> boxes = new List<eTreasureType>();
+		string trap = null;
+		int hp = 0;
+		Func<UIBattlePanel, bool> watch = p =>		// the first trap other than trap_fire: its hit lands on the heroes
+		{
+			TrapShow show = Game.Find<TrapShow>();
+			BattleUnit hero = StageManager.Inst.GetBattleUnit(0);
+			if (show == null)
+				hp = hero.HP;
+			else if (trap == null && !show.name.Contains("trap_fire") && show._HitApplyInfo.IsApplyed)
+			{
+				trap = show.name;		// met in the open: half the share of the HPs that its data (DungeonEvent 5) gives
+				Assert.Equal(hp - (int)(hero.HPMAX * DataManager.GetDTDungeonEvent(5).EffectValue * 0.5f), hero.HP);
+			}
+			return false;
+		};
 		for (int dungeon = 2011; dungeon <= 2013; ++dungeon)
 		{
 			Assert.Equal(dungeon, StageManager.Inst.DungeonDataID);
@@ -389,11 +404,12 @@ public class BattleTests
 					}
 				}
 				OpenOrLeave(box);
-			});
+			}, watch);
 			if (dungeon < 2013)
 				panel.OnClickNextDungeon();
 		}
 		Assert.Equal(new[] { eTreasureType.Bronze, eTreasureType.Silver, eTreasureType.Gold }, boxes);
+		Assert.Equal("trap_ice(Clone)", trap);
 		Assert.True(user.IsClearStageRuin(1));
 		Assert.Equal(0, Engine.ExceptionCount);
 	}

@@ -38,7 +38,7 @@ public class ProgressTests
 				box.OnClickCallBack();
 			else if (reward != null)
 				reward.OnClickClose();
-			else if (tutorial == null && Game.Find<UIBattlePanel>() != null && StageManager.Inst.GetStageState() == eStageState.None && i % 4 == 3)
+			else if (tutorial == null && Game.Find<UIBattlePanel>() != null && Game.Find<UIBattlePanel>()._ExploreNode.activeSelf && i % 4 == 3)
 				Game.Find<UIBattlePanel>().OnClickMoveForward();	// after the ambush the player walks on by himself
 		}
 
