@@ -139,25 +139,36 @@ namespace UnityEngine
 			// <path>.prefab.json names with the serialized values the prefab's art would hold
 			GameObject go = new GameObject(last, true);
 			go._isAsset = true;
-			go._elastic = true;
 			Type comp = ComponentType(last);
 			if (comp != null)
 				go.AddComponent(comp);
 			string file = Path.Combine(Resources.Root, path + ".prefab.json");
-			if (File.Exists(file))
-			{
-				using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file)))
-				{
-					foreach (JsonProperty p in doc.RootElement.EnumerateObject())
-					{
-						Type t = ComponentType(p.Name);
-						JsonUtility.Overwrite(p.Value, go.GetComponent(t) ?? go.AddComponent(t));
-					}
-				}
-			}
+			using (JsonDocument doc = JsonDocument.Parse(File.Exists(file) ? File.ReadAllText(file) : "{}"))
+				Apply(go, doc.RootElement);
 			// its components are known: a prefab's root is given no other game script
 			go._complete = go._components.Exists(c => IsScript(c.GetType()));
 			return go;
+		}
+
+		// an object of the prefab as <path>.prefab.json gives it: its components by class name with their values, then
+		// its children by name (or path) in the same form; the references the values leave null are wired after them
+		static void Apply(GameObject go, JsonElement json)
+		{
+			go._elastic = false;
+			foreach (JsonProperty p in json.EnumerateObject())
+			{
+				Type t = ComponentType(p.Name);
+				if (t != null)
+					JsonUtility.Overwrite(p.Value, go.FindComponent(t) ?? go.AddComponent(t));
+			}
+			go._elastic = true;
+			foreach (Component c in go._components)
+				Wire(c);
+			foreach (JsonProperty p in json.EnumerateObject())
+			{
+				if (ComponentType(p.Name) == null)
+					Apply(go.transform.Find(p.Name).gameObject, p.Value);
+			}
 		}
 
 		static Type ComponentType(string name)

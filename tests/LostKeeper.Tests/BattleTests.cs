@@ -258,8 +258,21 @@ public class BattleTests
 		Assert.Equal(2f, Time.timeScale);
 
 		string tooltip = null;
+		string combo = null;
 		Play(() => Game.Find<UIRewardPanel>() != null, null, p =>
 		{
+			if (combo == null && user.GetUseComboList().Contains(1))
+			{
+				p.OnClickMenu();		// the combo found is listed in the menu's combo tab
+				menu = Game.Find<UIBattleMenuPanel>();
+				menu.OnClickTabCombo();
+				UIComboItem item = menu._UIBattleMenuComboTab._Grid.transform.FindChild("01").GetComponent<UIComboItem>();
+				combo = item._NameLabel.text;
+				Assert.True(item._ComboHolderList[1].holder.activeSelf);		// of two skills
+				Assert.False(item._ComboHolderList[2].holder.activeSelf);
+				menu.OnClickClose();
+				return true;
+			}
 			int unit = Array.FindIndex(p._UnitHolderNodeList, u => u.transform.FindChild("Skillslot1").gameObject.activeInHierarchy);
 			if (tooltip != null || StageManager.Inst.GetStageState() != eStageState.Battle || unit < 0)
 				return false;
@@ -273,7 +286,7 @@ public class BattleTests
 			return true;
 		});
 		Assert.NotNull(tooltip);
-		Assert.Contains(1, user.GetUseComboList());		// the chained cards made the combo of two (DTCombo 1), kept as found
+		Assert.Equal(DataManager.GetDTCombo(1).Name, combo);		// the chained cards made the combo of two (DTCombo 1), kept as found
 		UIRewardPanel reward = Game.Find<UIRewardPanel>();
 		Assert.Equal(1, user.ClearLastStageDungeonCount);
 		RewardResultInfo result = StageManager.Inst.GetRewardResultInfo();
