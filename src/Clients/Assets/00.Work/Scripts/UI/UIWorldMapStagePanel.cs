@@ -112,12 +112,7 @@ public class UIWorldMapStagePanel : UIBase
 	/// <summary> 던전 클리어 연출 : 클리어한 던전 표시 후 다음 던전 열림 </summary>
 	public IEnumerator PlayClearDungeonAnim(eStageGrade grade, int stageId, int dungeonIndex)
 	{
-		_stageGrade = grade;
-		_stageID = stageId;
-		_isEntering = false;
-		_StageClearNode.SetActive(false);
-
-		updateStageInfo();
+		setAnimStage(grade, stageId);
 
 		if(0 <= dungeonIndex && dungeonIndex < MAX_DUNGEON_COUNT)
 		{
@@ -148,12 +143,7 @@ public class UIWorldMapStagePanel : UIBase
 	/// <summary> 스테이지 클리어 연출 : 마지막 던전 클리어 후 스테이지 클리어 표시 </summary>
 	public IEnumerator PlayClearStageAnim(eStageGrade grade, int stageId, int dungeonIndex)
 	{
-		_stageGrade = grade;
-		_stageID = stageId;
-		_isEntering = false;
-		_StageClearNode.SetActive(false);
-
-		updateStageInfo();
+		setAnimStage(grade, stageId);
 
 		if(0 <= dungeonIndex && dungeonIndex < MAX_DUNGEON_COUNT)
 		{
@@ -174,12 +164,7 @@ public class UIWorldMapStagePanel : UIBase
 	/// <summary> 새 스테이지 등장 연출 </summary>
 	public IEnumerator PlayNewStageAnim(eStageGrade grade, int stageId)
 	{
-		_stageGrade = grade;
-		_stageID = stageId;
-		_isEntering = false;
-		_StageClearNode.SetActive(false);
-
-		updateStageInfo();
+		setAnimStage(grade, stageId);
 
 		yield return StartCoroutine(playAnim(_NewStageAnim));
 
@@ -192,6 +177,17 @@ public class UIWorldMapStagePanel : UIBase
 	#endregion
 
 	#region private method
+
+	// 연출할 스테이지 정보 표시 (스테이지 클리어 표시는 끈다)
+	void setAnimStage(eStageGrade grade, int stageId)
+	{
+		_stageGrade = grade;
+		_stageID = stageId;
+		_isEntering = false;
+		_StageClearNode.SetActive(false);
+
+		updateStageInfo();
+	}
 
 	IEnumerator playAnim(Animation anim)
 	{
