@@ -2,6 +2,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 
 public static class Player
@@ -31,5 +32,33 @@ public static class Player
 		bool ok = DataManager.MakeData() && TextManager.MakeTextData() && new ConfigLoader().MakeSerializeFile();
 		Console.WriteLine(ok ? "data built in " + Path.Combine(Application.dataPath, "Resources", "Data") : "data build failed");
 		return ok;
+	}
+
+	// a line from the console, for the phone's taps and keys: `Type.Method` taps the button that calls that public
+	// method of the live object of that type; a KeyCode name presses that key (Escape: Android's Back)
+	public static void Tap(string line)
+	{
+		if (Enum.IsDefined(typeof(KeyCode), line))
+		{
+			Engine.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), line));
+			return;
+		}
+		int dot = line.LastIndexOf('.');
+		Type type = dot > 0 ? typeof(GameManager).Assembly.GetType(line.Substring(0, dot)) : null;
+		MethodInfo method = type == null ? null : type.GetMethod(line.Substring(dot + 1), BindingFlags.Public | BindingFlags.Instance, null, Type.EmptyTypes, null);
+		UnityEngine.Object target = method == null ? null : UnityEngine.Object.FindObjectOfType(type);
+		if (target == null)
+		{
+			Console.WriteLine(line + ": nothing to tap");
+			return;
+		}
+		try
+		{
+			method.Invoke(target, null);
+		}
+		catch (TargetInvocationException e)
+		{
+			Debug.LogException(e.InnerException);
+		}
 	}
 }

@@ -5,7 +5,8 @@ using Xunit;
 // the start (job 1, 2) and the save (job 34) through the Player's scenes
 public class StartTests
 {
-	// the login scene waits at the access notice; its Next asks for the permission check and the start goes on
+	// the login scene waits at the access notice; its Next, typed at the Player's console as the README gives it,
+	// asks for the permission check and the start goes on
 	[Fact]
 	public void NewSaveWaitsForTheAccessNotice_ThenGoesThroughTheProlog_ToTheLobbyWithTheFirstHeroes()
 	{
@@ -14,7 +15,7 @@ public class StartTests
 		Assert.True(Game.RunUntil(() => Game.Find<UIAccessPanel>() != null, 60f));
 		Game.Run(3f);
 		Assert.Equal("sc_login", Engine.ActiveSceneName);
-		string log = Game.Capture(() => Game.Find<UIAccessPanel>().OnClickNext());
+		string log = Game.Capture(() => Player.Tap("UIAccessPanel.OnClickNext"));
 		Assert.Contains("[OBB] RequestPermissionCheck", log);
 		Assert.True(Game.RunUntil(() => Game.Lobby != null && Game.Lobby.gameObject.activeInHierarchy, 120f));
 
