@@ -52,13 +52,6 @@ public static class Player
 			Console.WriteLine(line + ": nothing to tap");
 			return;
 		}
-		try
-		{
-			method.Invoke(target, null);
-		}
-		catch (TargetInvocationException e)
-		{
-			Debug.LogException(e.InnerException);
-		}
+		Engine.Invoke(target, method, null);
 	}
 }

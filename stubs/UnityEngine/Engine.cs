@@ -367,7 +367,8 @@ namespace UnityEngine
 			Invoke(b, m, args);
 		}
 
-		static object Invoke(object target, MethodInfo m, object[] args)
+		// calls a script's method; what it throws is logged and the game goes on, as in Unity (the Player's taps too)
+		public static object Invoke(object target, MethodInfo m, object[] args)
 		{
 			try
 			{
