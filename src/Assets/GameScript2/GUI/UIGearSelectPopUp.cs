@@ -737,7 +737,10 @@ public class UIGearSelectPopUp : UIBase
 		// 1. 세팅되어있는것이 우선함.
 		if (0 < lhs.GetEquipUnitDataId() && _selectedUnit.GetDataID() == lhs.GetEquipUnitDataId())
 		{
-			return -1;
+			if (!(0 < rhs.GetEquipUnitDataId() && _selectedUnit.GetDataID() == rhs.GetEquipUnitDataId()))
+			{
+				return -1;
+			}
 		}
 		else if (0 < rhs.GetEquipUnitDataId() && _selectedUnit.GetDataID() == rhs.GetEquipUnitDataId())
 		{
@@ -776,7 +779,10 @@ public class UIGearSelectPopUp : UIBase
 		// 1. 세팅되어있는것이 우선함.
 		if (0 < lhs.GetEquipUnitDataId() && _selectedUnit.GetDataID() == lhs.GetEquipUnitDataId())
 		{
-			return -1;
+			if (!(0 < rhs.GetEquipUnitDataId() && _selectedUnit.GetDataID() == rhs.GetEquipUnitDataId()))
+			{
+				return -1;
+			}
 		}
 		else if (0 < rhs.GetEquipUnitDataId() && _selectedUnit.GetDataID() == rhs.GetEquipUnitDataId())
 		{
