@@ -263,13 +263,13 @@ public class UIGearPromotionPopUp : UIBase
 				// 재화 모자름 알림
 				SBehaviourSingleton<UIManager>.Inst.OpenUIConfirm(eConfirmType.Confirm, "txt_lackfund");
 			}
-			break;
+			return;
 		case Gear.eCheckGearPromotion.NotEnoughEssence:
 			{
 				// 재료 모자름
 				SBehaviourSingleton<UIManager>.Inst.OpenUIConfirm(eConfirmType.Confirm, "txt_lackelement");
 			}
-			break;
+			return;
 		default:
 			return;
 		}
