@@ -11,6 +11,8 @@ public class GoogleManager : LoginManager
 {
 	private static Action<bool> aas;
 
+	private float _lastPlaytimeMark = 0f;
+
 	private HashSet<string> _requestedAchievementList = new HashSet<string>();
 	public GoogleManager() : base()  
 	{
@@ -160,7 +162,10 @@ public class GoogleManager : LoginManager
 			string saveString = JsonUtility.ToJson(saveData, true);
 			string encrpytString = Secure.Inst.Encrypt(saveString);
 			
-			this.saveGame(game, Encoding.UTF8.GetBytes(encrpytString), DateTime.Now.TimeOfDay);
+			float now = Time.realtimeSinceStartup;
+			TimeSpan totalPlaytime = game.TotalTimePlayed + TimeSpan.FromSeconds(now - _lastPlaytimeMark);
+			_lastPlaytimeMark = now;
+			this.saveGame(game, Encoding.UTF8.GetBytes(encrpytString), totalPlaytime);
 		}
 		else
 		{

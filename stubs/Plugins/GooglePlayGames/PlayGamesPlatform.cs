@@ -255,7 +255,7 @@ namespace GooglePlayGames
 		}
 	}
 
-	// saved games of the signed-in account: googleplay/<account>/saves/<filename>.bytes
+	// saved games of the signed-in account: googleplay/<account>/saves/<filename>.bytes, the played time beside it in .bytes.playtime
 	class SavedGameClient : ISavedGameClient
 	{
 		PlayGamesPlatform mPlatform;
@@ -269,6 +269,7 @@ namespace GooglePlayGames
 		{
 			public bool IsOpen { get; set; }
 			public string Filename { get; set; }
+			public TimeSpan TotalTimePlayed { get; set; }
 		}
 
 		string FilePath(string filename)
@@ -293,6 +294,11 @@ namespace GooglePlayGames
 			Metadata metadata = new Metadata();
 			metadata.IsOpen = true;
 			metadata.Filename = filename;
+			string playedTimePath = FilePath(filename) + ".playtime";
+			if (File.Exists(playedTimePath))
+			{
+				metadata.TotalTimePlayed = TimeSpan.FromTicks(long.Parse(File.ReadAllText(playedTimePath)));
+			}
 			callback(SavedGameRequestStatus.Success, metadata);
 		}
 
@@ -330,6 +336,10 @@ namespace GooglePlayGames
 			string path = FilePath(metadata.Filename);
 			Directory.CreateDirectory(Path.GetDirectoryName(path));
 			File.WriteAllBytes(path, updatedBinaryData);
+			if (updateForMetadata.UpdatedPlayedTime.HasValue)
+			{
+				File.WriteAllText(path + ".playtime", updateForMetadata.UpdatedPlayedTime.Value.Ticks.ToString());
+			}
 			Metadata committed = new Metadata();
 			committed.IsOpen = false;
 			committed.Filename = metadata.Filename;

@@ -24,6 +24,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
 	{
 		bool IsOpen { get; }
 		string Filename { get; }
+		TimeSpan TotalTimePlayed { get; }
 	}
 
 	public struct SavedGameMetadataUpdate
