@@ -458,6 +458,7 @@ public abstract class BattleActor : MonoBehaviour {
 					return;
 				} else {
 					addModifier._LifeTime			-= reverseMod._LifeTime;
+					RemoveModifier(reverseMod);
 				}
 			}
 
