@@ -98,7 +98,9 @@ public abstract class Modifier
 
 		if ( modifier.IsBuffModifier() ) {
 			float inputValue = dtSkill.SkillPower + (float) ( skillLevel - 1 ) * dtSkill.SkillPowerAdd;
-			modifier._Value = inputValue;
+			if ( modifierType != eModifierType.Cure ) {
+				modifier._Value = inputValue;
+			}
 
 			if ( null != comboResult && 0 < comboResult.GetComboEffectValue( eComboEffect.PowerUp ) ) {
 				Log.Debug( LogModule.Combo, "Modifier::CreateModifierBySkill : Combo PowerUp Apply : DefaultValue:{0} AfterValue:{1}", modifier._Value, modifier._Value * comboResult.GetComboEffectValue( eComboEffect.PowerUp ) );
