@@ -10,12 +10,12 @@ public class ModifierFreeze : Modifier
 	}
 
 	public override void Apply() {
-		_OwnerActor.AddStatPercent( eStat.DEF, -Config.SKILL_EFFECT_FREEZE_DECREASE_ATT_PERCENT / 100 );
+		_OwnerActor.AddStatPercent( eStat.ATT, -Config.SKILL_EFFECT_FREEZE_DECREASE_ATT_PERCENT / 100f );
 		_OwnerActor.UpdateState();
 	}
 	
 	public override void Finish() {
-		_OwnerActor.AddStatPercent( eStat.DEF, Config.SKILL_EFFECT_FREEZE_DECREASE_ATT_PERCENT / 100 );
+		_OwnerActor.AddStatPercent( eStat.ATT, Config.SKILL_EFFECT_FREEZE_DECREASE_ATT_PERCENT / 100f );
 		_OwnerActor.UpdateState();
 	}
 
