@@ -318,7 +318,7 @@ public class UIFormationPanel : UIBasePanel
 		}
 		this._FormationTotalPower.text = num.ToString();
 		DTUnitFormation unitFormation = DataManager.GetUnitFormation(eUnitFormationType.Front);
-		DTUnitFormation unitFormation2 = DataManager.GetUnitFormation(eUnitFormationType.Front);
+		DTUnitFormation unitFormation2 = DataManager.GetUnitFormation(eUnitFormationType.Back);
 		this._FormationFrontLevelLabel.text = string.Format("LV.{0}", formation.GetFrontLevel());
 		this._FormationFrontAddBonusLabel.text = string.Format("+{0:F1}%", unitFormation.ValueRise * 100f);
 		this._FormationFrontBonusLabel.text = string.Format("+{0:F1}%", formation.GetFrontBonus() * 100f);
