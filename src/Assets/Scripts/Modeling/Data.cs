@@ -47,7 +47,7 @@ public abstract class Data
 	{
 		string value = _reader.GetAttribute(attributeName);
 		float result = 0f;
-		float.TryParse(value, out result);
+		float.TryParse(value, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out result);
 
 		return result;
 	}
