@@ -2709,10 +2709,17 @@ public class StageManager : SBehaviourSingleton<StageManager>{
             _reserveSkillCardInfoList[_reserveSkillCardInfoList.Length - 1].cardIndex = -1;
         }
 
-        if (isAdd && (lastExistIndex + 1) < _reserveSkillCardInfoList.Length)
+        if (isAdd)
         {
-            _reserveSkillCardInfoList[lastExistIndex + 1].unitIndex = unitIndex;
-            _reserveSkillCardInfoList[lastExistIndex + 1].cardIndex = cardIndex;
+            for (int i = 0; i < _reserveSkillCardInfoList.Length; i++)
+            {
+                if (_reserveSkillCardInfoList[i].unitIndex < 0)
+                {
+                    _reserveSkillCardInfoList[i].unitIndex = unitIndex;
+                    _reserveSkillCardInfoList[i].cardIndex = cardIndex;
+                    break;
+                }
+            }
         }
     }
 
