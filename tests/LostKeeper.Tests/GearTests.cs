@@ -55,6 +55,8 @@ public class GearTests
 		select.OnClickHide();
 		Game.Run(0.5f);
 		Assert.False(panel._GearNode.Find("Weapon/GearCard").gameObject.activeSelf);
+		panel.OnHoldGearIcon(Action(panel._GearNode, "Weapon/BlankCard"));		// the empty slot shows no tooltip
+		Assert.Null(Game.Find<UIGearTooltip>());
 
 		panel.OnClickTip();
 		Game.Run(0.5f);

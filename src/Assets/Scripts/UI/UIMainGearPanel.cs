@@ -232,6 +232,7 @@ public class UIMainGearPanel : UIBasePanel
 				_gearHolderList[i].promoteBtnHolder.SetActive(false);
 				_gearHolderList[i].composeBtnHolder.SetActive(false);
 				_gearHolderList[i].complteBtnHolder.SetActive(false);
+				_gearHolderList[i].gear = null;
 				continue;
 			}
 						
