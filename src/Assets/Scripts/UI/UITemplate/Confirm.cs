@@ -74,6 +74,9 @@ public class UIConfirm : UIBase
 
     public void OnClickConfirm()
     {
+        if (_onClickAction != null)
+            _onClickAction();
+
         Hide();
     }
 }
