@@ -185,6 +185,8 @@ public class UIManager :  SBehaviourSingleton<UIManager>
 			_basePanel = null;
 		}
 		
+		_stackPanel.Clear();
+		
 		if( null != _rootPanel )
 		{
 			_rootPanel.Close();
