@@ -300,7 +300,7 @@ public class UIGearComposePopUp : UIBase
 		{
 		case Gear.eCheckGearCompose.NotEnoughGold:
 			SBehaviourSingleton<UIManager>.Inst.OpenUIConfirm(eConfirmType.Confirm, "txt_lackfund", null);
-			break;
+			return;
 		case Gear.eCheckGearCompose.None:
 			break;
 		default:
