@@ -1045,18 +1045,21 @@ public class UIMainWorldMapPanel : UIBasePanel
 						yield return null;
 					}
 
-					_subStageBtnHolderList[clearSubStoryStageIndex].pathSprite2.enabled = true;
-					
-					int pathSpriteWidth = _subStageBtnHolderList[clearSubStoryStageIndex].pathSprite2.width;
-					_subStageBtnHolderList[clearSubStoryStageIndex].pathSprite2.width = 17;
-					while(_subStageBtnHolderList[clearSubStoryStageIndex].pathSprite2.width < pathSpriteWidth - 17)
+					if(null != _subStageBtnHolderList[clearSubStoryStageIndex].pathSprite2)
 					{
-						_subStageBtnHolderList[clearSubStoryStageIndex].pathSprite2.width += 17;
-						if(pathSpriteWidth < _subStageBtnHolderList[clearSubStoryStageIndex].pathSprite2.width)
+						_subStageBtnHolderList[clearSubStoryStageIndex].pathSprite2.enabled = true;
+					
+						int pathSpriteWidth = _subStageBtnHolderList[clearSubStoryStageIndex].pathSprite2.width;
+						_subStageBtnHolderList[clearSubStoryStageIndex].pathSprite2.width = 17;
+						while(_subStageBtnHolderList[clearSubStoryStageIndex].pathSprite2.width < pathSpriteWidth - 17)
 						{
-							_subStageBtnHolderList[clearSubStoryStageIndex].pathSprite2.width = pathSpriteWidth;
+							_subStageBtnHolderList[clearSubStoryStageIndex].pathSprite2.width += 17;
+							if(pathSpriteWidth < _subStageBtnHolderList[clearSubStoryStageIndex].pathSprite2.width)
+							{
+								_subStageBtnHolderList[clearSubStoryStageIndex].pathSprite2.width = pathSpriteWidth;
+							}
+							yield return new WaitForSeconds(0.1f);
 						}
-						yield return new WaitForSeconds(0.1f);
 					}
 					
 					while(_CameraSystem._TargetCamera.orthographicSize < defaultOrthographicSize)
