@@ -383,7 +383,7 @@ public class Gear
 		//임시로 올린 강화 스탯 롤백
 		for(int i=0; i<_lastBonusStatInfoByEnchant.AddStatValueList.Length; ++i)
 		{
-			if(decimal.Zero < _lastBonusStatInfoByEnchant.AddStatValueList[i])
+			if(decimal.Zero != _lastBonusStatInfoByEnchant.AddStatValueList[i])
 			{
 				_addStatValueList[i] -= _lastBonusStatInfoByEnchant.AddStatValueList[i];
 			}
