@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -12,11 +13,13 @@ public class DataTests
 	{
 		Game.NewDevice();
 		eLanguageType language = Language;
+		CultureInfo culture = CultureInfo.CurrentCulture;
 		try
 		{
 			string assets = CopyAssets();
 			Assert.True(Player.BuildData());
 			Assert.True(File.Exists(Path.Combine(assets, "Resources", "Data", "localdata.bytes")));
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");		// a device whose decimals take a comma still reads the config's dots
 			Language = eLanguageType.Korean;
 			DataManager.ReLoadGameData();
 			Config.LoadConfig();
@@ -37,6 +40,7 @@ public class DataTests
 		}
 		finally
 		{
+			CultureInfo.CurrentCulture = culture;
 			Restore(language);
 		}
 	}

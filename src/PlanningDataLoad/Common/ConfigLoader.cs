@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Xml;
 using System.IO;
 using System.Text;
+using System.Globalization;
 using UnityEngine;
 using System.Runtime.Serialization.Formatters.Binary;
 
@@ -88,7 +89,7 @@ public class ConfigLoader
         }
 
         float floatValue = 0.0f;
-        if (!float.TryParse(stringValue, out floatValue))
+        if (!float.TryParse(stringValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out floatValue))
         {
             Debug.LogError(string.Format("Config {0} 필드가 float 형식이 아님.", fieldName));
             return 0.0f;
