@@ -383,6 +383,11 @@ public class Dungeon
 		
 		sortList.Sort( delegate(SortInfo lhs, SortInfo rhs) 
 		              {
+			if( lhs.ranValue == rhs.ranValue )
+			{
+				return 0;
+			}
+
 			if( lhs.ranValue < rhs.ranValue )
 			{
 				return 1;
