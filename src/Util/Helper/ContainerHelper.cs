@@ -75,7 +75,7 @@ public static class ContainerHelper
 	/// </summary>
 	public static T GetLastElement<T>(this IList<T> list) where T : class
 	{
-		if (list == null)
+		if (list == null || list.Count == 0)
 			return null;
 		return list[list.Count - 1];
 	}
