@@ -81,11 +81,11 @@ public static class MathHelper
 
 	public static int RoundToInt(float v)
 	{
-		return (int)(v + 0.5f);
+		return Mathf.FloorToInt(v + 0.5f);
 	}
 	public static int RoundToInt(double v)
 	{
-		return (int)(v + 0.5);
+		return (int)Math.Floor(v + 0.5);
 	}
 
 	public static float XZSqrMagnitude(Vector3 a, Vector3 b)
