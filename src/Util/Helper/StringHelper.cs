@@ -39,12 +39,12 @@ public static class StringHelper
 
 	public static float ToFloat(this string str, float defaultValue = 0)
 	{
-		return str.IsNullOrEmpty() ? defaultValue : float.Parse(str);
+		return str.IsNullOrEmpty() ? defaultValue : float.Parse(str, System.Globalization.CultureInfo.InvariantCulture);
 	}
 
 	public static double ToDouble(this string str, double defaultValue = 0)
 	{
-		return str.IsNullOrEmpty() ? defaultValue : double.Parse(str);
+		return str.IsNullOrEmpty() ? defaultValue : double.Parse(str, System.Globalization.CultureInfo.InvariantCulture);
 	}
 
 	public static string ToFormat(this string str, string format)
