@@ -10,11 +10,11 @@ public class ModifierBurn : Modifier
 	}
 
 	public override void Apply() {
-		_OwnerActor.AddStatPercent( eStat.DEF, -Config.SKILL_EFFECT_BURN_DECREASE_DEF_PERCENT / 100 );
+		_OwnerActor.AddStatPercent( eStat.DEF, -Config.SKILL_EFFECT_BURN_DECREASE_DEF_PERCENT / 100f );
 	}
 
 	public override void Finish() {
-		_OwnerActor.AddStatPercent( eStat.DEF, Config.SKILL_EFFECT_BURN_DECREASE_DEF_PERCENT / 100 );
+		_OwnerActor.AddStatPercent( eStat.DEF, Config.SKILL_EFFECT_BURN_DECREASE_DEF_PERCENT / 100f );
 	}
 
 	public override void TickApplyPerSec() {
