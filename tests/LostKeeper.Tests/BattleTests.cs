@@ -492,6 +492,47 @@ public class BattleTests
 		Assert.Equal(0, Engine.ExceptionCount);
 	}
 
+	// a skill's modifier, as its cast applies it when the roll comes up: a cure heals by the caster's attack each second,
+	// a freeze lowers attack (not defence) while it lasts, and a buff that outlasts the opposite debuff ends it
+	[Fact]
+	public void SkillModifiers_CureHealsByTheCastersAttack_FreezeLowersAttack_ABuffOutlastingTheDebuffEndsIt()
+	{
+		Game.ToLobbySkippingTutorial();
+		ClearStories(1);
+		Strengthen();
+		EnterStory(2);
+		BattleUnit caster = StageManager.Inst.GetBattleUnit(0);
+		BattleUnit hero = StageManager.Inst.GetBattleUnit(1);
+		Action<int> cast = skillId =>
+		{
+			DTSkill dtSkill = DataManager.GetDTSkill(skillId);
+			Modifier modifier = Modifier.CreateModifierBySkill(caster, hero, dtSkill.ModifierType1, dtSkill.ModifierLifeTime, dtSkill, 1);
+			modifier.InitializeModifier();
+			hero.ApplyModifier(modifier);
+		};
+
+		hero.OnDamage(new DamageInfo { damage = hero.HPMAX / 2, skillType = eSkillType.NormalAttack });
+		int hp = hero.HP;
+		cast(111);		// Elixir
+		Game.Run(1.1f);
+		Assert.True(hero.HP - hp >= (int)(caster.ATT * DataManager.GetDTSkill(111).SkillPower));
+
+		int att = hero.ATT, def = hero.DEF;
+		cast(101);		// Freeze
+		Assert.True(hero.ATT < att);
+		Assert.Equal(def, hero.DEF);
+		Game.Run(DataManager.GetDTSkill(101).ModifierLifeTime + 1f);
+		Assert.Equal(att, hero.ATT);
+
+		cast(110);		// ATDOWN for 6 seconds
+		Game.Run(2f);
+		cast(118);		// ATUP for 6 seconds: it outlasts the debuff's 4 left
+		Assert.False(hero.IsModifierState(eModifierType.ATDOWN));
+		Assert.True(hero.IsModifierState(eModifierType.ATUP));
+		Assert.True(hero.ATT > att);
+		Assert.Equal(0, Engine.ExceptionCount);
+	}
+
 	// the maze's five floors, every room searched (a seed that reveals every kind of hidden event, three hidden groups
 	// and a locked room): a group is skipped or fought for a gold box, the boxes at the clear counts, the clear at the end
 	[Fact]
