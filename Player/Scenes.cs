@@ -166,7 +166,7 @@ public static class Scenes
 		return stage;
 	}
 
-	// the skill/event tester (job 41): one tester per prefab, ticked on by the developer once SkillTestScene has loaded
+	// the skill/event tester: one tester per prefab, ticked on by the developer once SkillTestScene has loaded
 	// the data (each OnEnable plays it again). Inspector: the hero of unit 1, monster 1 at Pos1, and the prefab of the
 	// data's skill (DTSkill.UnitSkillPrefab), of trap 1, of potion 11 and the gold treasure box. The developer's user holds unit 1
 	static void BuildSkillTest()
@@ -189,7 +189,7 @@ public static class Scenes
 		}
 	}
 
-	// the monster tester (job 42): its Inspector names monster 3 (the data's first with a skill 1) and the stage's battle root and Pos1 as the spawn node
+	// the monster tester: its Inspector names monster 3 (the data's first with a skill 1) and the stage's battle root and Pos1 as the spawn node
 	static void BuildMonsterTest()
 	{
 		Transform root = UIRoot();

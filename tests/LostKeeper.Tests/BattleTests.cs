@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// the battle half of the world map (jobs 17-21, the battle menu of 35): a user past the tutorial (the prolog's hidden
+// the battle half of the world map and the battle menu: a user past the tutorial (the prolog's hidden
 // skip), progress set through User's own Request* methods, then the world map's and the battle panel's handlers
 public class BattleTests
 {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// skill cards (jobs 9, 10, 11) and the card book (job 29) from the lobby
+// skill cards and the card book from the lobby
 public class CardTests
 {
 	// a drag of a UIAction as it reaches the panel: from a point to a point on the screen

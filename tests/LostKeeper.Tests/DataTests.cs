@@ -5,7 +5,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// the data build (job 38), the data load (job 39), the data test scene (job 40) and the rules the tables rest on
+// the data build, the data load, the data test scene and the rules the tables rest on
 public class DataTests
 {
 	[Fact]

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// the developers' debug scenes (jobs 41, 42) through the Player's scene builders
+// the developers' debug scenes through the Player's scene builders
 public class DebugSceneTests
 {
 	// the developer ticks each tester on: the hero of unit 1 at the first spawn node plays the skill on the monster (its hit

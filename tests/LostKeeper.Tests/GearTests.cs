@@ -5,7 +5,7 @@ using Xunit;
 // the gear jobs (12-16) from the lobby's gear tab
 public class GearTests
 {
-	// job 12: tap a gear slot, pick a gear in the select popup, equip it, unequip it; sort; hold = tooltip; help
+	// tap a gear slot, pick a gear in the select popup, equip it, unequip it; sort; hold = tooltip; help
 	[Fact]
 	public void EquipGear()
 	{
@@ -66,7 +66,7 @@ public class GearTests
 		Assert.Equal(0, Engine.ExceptionCount);
 	}
 
-	// job 13: enchant for gold (refused without gold, then without essences), OK keeps; for Lua, Cancel rolls back
+	// enchant for gold (refused without gold, then without essences), OK keeps; for Lua, Cancel rolls back
 	// without refund; nothing past enchant 10
 	[Fact]
 	public void EnchantGear()
@@ -127,7 +127,7 @@ public class GearTests
 		Assert.Equal(0, Engine.ExceptionCount);
 	}
 
-	// job 14: a gear at enchant 10 is promoted to DTGear.PromotionOutputID at enchant 0; refusals; Cancel rolls back
+	// a gear at enchant 10 is promoted to DTGear.PromotionOutputID at enchant 0; refusals; Cancel rolls back
 	[Fact]
 	public void PromoteGear()
 	{
@@ -179,7 +179,7 @@ public class GearTests
 		Assert.Equal(0, Engine.ExceptionCount);
 	}
 
-	// job 15: a Master gear at enchant 10 composed with a Piece of its attribute (none owned: not selectable);
+	// a Master gear at enchant 10 composed with a Piece of its attribute (none owned: not selectable);
 	// refused without gold; Cancel rolls back (gold and piece spent), OK makes it DTGear.ComposeOutputID
 	[Fact]
 	public void ComposeGear()
@@ -244,7 +244,7 @@ public class GearTests
 		Assert.Equal(0, Engine.ExceptionCount);
 	}
 
-	// job 16: a full gear inventory warns on entering a stage; "go to gear option" opens the option popup, which
+	// a full gear inventory warns on entering a stage; "go to gear option" opens the option popup, which
 	// lists the unequipped gears: sell them for DTGear.SellPrice, disassemble them for essences (refused without
 	// the gold); an equipped gear is refused
 	[Fact]

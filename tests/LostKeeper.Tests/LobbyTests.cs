@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// the lobby (job 4), hero and card details (5), the formation (6), hero level-up (7) and property (8), the Back key (36)
+// the lobby, hero and card details, the formation, hero level-up and property, the Back key
 public class LobbyTests
 {
 	// the confirm popup's text, or null when none shows

@@ -4,7 +4,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// achievements (job 28), options (30), language (31), the Google Play menu (33) and the tips (35) from the lobby's home panel
+// achievements, options, language, the Google Play menu and the tips from the lobby's home panel
 public class OptionsTests
 {
 	[Fact]

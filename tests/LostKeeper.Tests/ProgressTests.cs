@@ -4,8 +4,8 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// progress: the tutorial and the prolog's skip (job 3), the ruin expedition (job 22), the hard-mode special
-// reward (job 23), the stories, the epilogue and the credits (job 32)
+// progress: the tutorial and the prolog's skip, the ruin expedition, the hard-mode special reward, the stories,
+// the epilogue and the credits
 public class ProgressTests
 {
 	[Fact]

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
-// the shop (jobs 24-27) from the lobby's shop button
+// the shop from the lobby's shop button
 public class ShopTests
 {
 	[Fact]

@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// the start (job 1, 2) and the save (job 34) through the Player's scenes
+// the start and the save through the Player's scenes
 public class StartTests
 {
 	// the login scene waits at the access notice; its Next, typed at the Player's console as the README gives it,
