@@ -1,4 +1,4 @@
-// Stand-in for the Google Play Games plugin's GooglePlayGames.BasicApi types that GooglerManager.cs uses:
+// Stand-in for the Google Play Games plugin's GooglePlayGames.BasicApi types that GoogleManager.cs uses:
 // CommonStatusCodes, DataSource, PlayGamesClientConfiguration(.Builder) and Achievement.
 namespace GooglePlayGames.BasicApi
 {

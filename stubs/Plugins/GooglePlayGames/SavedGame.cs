@@ -1,5 +1,5 @@
 // Stand-in for the Google Play Games plugin's saved games API (GooglePlayGames.BasicApi.SavedGame) as
-// GooglerManager.cs calls it. Saved games are files under Application.persistentDataPath/googleplay/<account>/saves/.
+// GoogleManager.cs calls it. Saved games are files under Application.persistentDataPath/googleplay/<account>/saves/.
 using System;
 
 namespace GooglePlayGames.BasicApi.SavedGame

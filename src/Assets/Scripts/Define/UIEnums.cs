@@ -37,7 +37,7 @@ public enum eGetUnitUIType
 	Prolog = 1,
 }
 
-// Confirm.cs 의 using Constants; 용 (비어 있음)
+// UIConfirm.cs 의 using Constants; 용 (비어 있음)
 namespace Constants
 {
 }
