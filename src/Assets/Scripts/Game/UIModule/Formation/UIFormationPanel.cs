@@ -106,11 +106,11 @@ public class UIFormationPanel : UIBasePanel
 
 	public UILabel _SelectedCardDEF;
 
-	private UIFormationPanel.UnitCardHolder[] _unitCardHolderList = new UIFormationPanel.UnitCardHolder[5];
+	private UIFormationPanel.UnitCardHolder[] _unitCardHolderList = new UIFormationPanel.UnitCardHolder[UNIT_VISIBLE_CARD_COUNT];
 
-	private UIFormationPanel.InitCardTranInfo[] _initCardTranInfoList = new UIFormationPanel.InitCardTranInfo[5];
+	private UIFormationPanel.InitCardTranInfo[] _initCardTranInfoList = new UIFormationPanel.InitCardTranInfo[UNIT_VISIBLE_CARD_COUNT];
 
-	private UIFormationPanel.FormationUnitHolder[] _formationUnitHolderList = new UIFormationPanel.FormationUnitHolder[4];
+	private UIFormationPanel.FormationUnitHolder[] _formationUnitHolderList = new UIFormationPanel.FormationUnitHolder[FORMATION_UNIT_COUNT];
 
 	private int _moveUnitCardIndex;
 
@@ -126,23 +126,23 @@ public class UIFormationPanel : UIBasePanel
 
 	private void Awake()
 	{
-		for (int i = 0; i < 5; i++)
+		for (int i = 0; i < UNIT_VISIBLE_CARD_COUNT; i++)
 		{
 			this._unitCardHolderList[i].holder = this._CardNode.transform.FindChild(string.Format("BigHeroCard_{0}", i + 1)).gameObject;
-			Transform transform = this._unitCardHolderList[i].holder.transform;
-			this._unitCardHolderList[i].unitCardImg = transform.FindChild("HeroImage").gameObject.GetComponent<UITexture>();
-			this._unitCardHolderList[i].unitLevelLabel = transform.FindChild("CardLevel").gameObject.GetComponent<UILabel>();
-			this._unitCardHolderList[i].unitNameLabel = transform.FindChild("CardName").gameObject.GetComponent<UILabel>();
-			this._unitCardHolderList[i].attributeIcon = transform.FindChild("AttributeIcon").gameObject.GetComponent<UISprite>();
-			this._unitCardHolderList[i].attackStyleIcon = transform.FindChild("AttributeIcon2").gameObject.GetComponent<UISprite>();
-			this._unitCardHolderList[i].uiAction = transform.FindChild("HeroFrame").gameObject.GetComponent<UIAction>();
-			this._unitCardHolderList[i].conditionNode = transform.FindChild("HeroCondition").gameObject;
+			Transform trans = this._unitCardHolderList[i].holder.transform;
+			this._unitCardHolderList[i].unitCardImg = trans.FindChild("HeroImage").gameObject.GetComponent<UITexture>();
+			this._unitCardHolderList[i].unitLevelLabel = trans.FindChild("CardLevel").gameObject.GetComponent<UILabel>();
+			this._unitCardHolderList[i].unitNameLabel = trans.FindChild("CardName").gameObject.GetComponent<UILabel>();
+			this._unitCardHolderList[i].attributeIcon = trans.FindChild("AttributeIcon").gameObject.GetComponent<UISprite>();
+			this._unitCardHolderList[i].attackStyleIcon = trans.FindChild("AttributeIcon2").gameObject.GetComponent<UISprite>();
+			this._unitCardHolderList[i].uiAction = trans.FindChild("HeroFrame").gameObject.GetComponent<UIAction>();
+			this._unitCardHolderList[i].conditionNode = trans.FindChild("HeroCondition").gameObject;
 			this._unitCardHolderList[i].batchedNode = this._unitCardHolderList[i].conditionNode.transform.FindChild("txt_batched").gameObject;
 			this._unitCardHolderList[i].exploreNode = this._unitCardHolderList[i].conditionNode.transform.FindChild("txt_Exploration").gameObject;
 			this._unitCardHolderList[i].unit = null;
-			this._initCardTranInfoList[i].localPos = transform.localPosition;
-			this._initCardTranInfoList[i].localScale = transform.localScale;
-			this._initCardTranInfoList[i].localRotation = transform.localRotation;
+			this._initCardTranInfoList[i].localPos = trans.localPosition;
+			this._initCardTranInfoList[i].localScale = trans.localScale;
+			this._initCardTranInfoList[i].localRotation = trans.localRotation;
 		}
 		this.bindFormationUnitHolder(this._FrontLeftFormationUnitNode,"FrontLeftCard",0);
 		this.bindFormationUnitHolder(this._FrontRightFormationUnitNode,"FrontRightCard",1);
@@ -153,10 +153,10 @@ public class UIFormationPanel : UIBasePanel
 	private void bindFormationUnitHolder(GameObject holder, string holderName, int index)
 	{
 		this._formationUnitHolderList[index].holder = holder;
-		Transform transform = this._formationUnitHolderList[index].holder.transform;
-		this._formationUnitHolderList[index].unitIcon = transform.FindChild("SmallHeroCard").GetComponent<UISprite>();
-		this._formationUnitHolderList[index].attackStyleIcon = transform.FindChild("AttriuteIcon").GetComponent<UISprite>();
-		this._formationUnitHolderList[index].unitLevel = transform.FindChild("CardLevel").GetComponent<UILabel>();
+		Transform trans = this._formationUnitHolderList[index].holder.transform;
+		this._formationUnitHolderList[index].unitIcon = trans.FindChild("SmallHeroCard").GetComponent<UISprite>();
+		this._formationUnitHolderList[index].attackStyleIcon = trans.FindChild("AttriuteIcon").GetComponent<UISprite>();
+		this._formationUnitHolderList[index].unitLevel = trans.FindChild("CardLevel").GetComponent<UILabel>();
 		this._formationUnitHolderList[index].unit = null;
 	}
 
@@ -207,36 +207,36 @@ public class UIFormationPanel : UIBasePanel
 		Formation formation = user.GetFormation();
 		int[] formationUnitList = formation.GetFormationUnitList();
 		List<ExploreRuinStageInfo> ExploreRuinStageInfoList = user.GetExploreRuinStageInfoList();
-		for (int i = 0; i < 5; i++)
+		for (int i = 0; i < UNIT_VISIBLE_CARD_COUNT; i++)
 		{
-			int num = this._moveUnitCardIndex + i - 2;
-			Transform transform = this._unitCardHolderList[i].holder.transform;
-			transform.localPosition = this._initCardTranInfoList[i].localPos;
-			transform.localScale = this._initCardTranInfoList[i].localScale;
-			transform.localRotation = this._initCardTranInfoList[i].localRotation;
-			if (unitList.Count <= num || num < 0)
+			int unitIndex = this._moveUnitCardIndex + i - 2;
+			Transform trans = this._unitCardHolderList[i].holder.transform;
+			trans.localPosition = this._initCardTranInfoList[i].localPos;
+			trans.localScale = this._initCardTranInfoList[i].localScale;
+			trans.localRotation = this._initCardTranInfoList[i].localRotation;
+			if (unitList.Count <= unitIndex || unitIndex < 0)
 			{
 				this._unitCardHolderList[i].holder.SetActive(false);
 				this._unitCardHolderList[i].unit = null;
 			}
 			else
 			{
-				Unit unit = unitList[num];
-				DTUnit dTUnit = DataManager.GetDTUnit(unit.GetDataID());
+				Unit unit = unitList[unitIndex];
+				DTUnit dtUnit = DataManager.GetDTUnit(unit.GetDataID());
 				this._unitCardHolderList[i].holder.SetActive(true);
-				this._unitCardHolderList[i].unitCardImg.mainTexture = SBehaviourSingleton<GameManager>.Inst.LoadUnitCardTexure(dTUnit.Image);
+				this._unitCardHolderList[i].unitCardImg.mainTexture = SBehaviourSingleton<GameManager>.Inst.LoadUnitCardTexure(dtUnit.Image);
 				this._unitCardHolderList[i].unitLevelLabel.text = string.Format("LV.{0}", unit.GetLevel());
-				this._unitCardHolderList[i].unitNameLabel.text = dTUnit.UnitName;
+				this._unitCardHolderList[i].unitNameLabel.text = dtUnit.UnitName;
 				this._unitCardHolderList[i].unit = unit;
-				this._unitCardHolderList[i].attributeIcon.spriteName = ContentsHelper.GetAttributeIcon(dTUnit.Attribute);
-				this._unitCardHolderList[i].attackStyleIcon.spriteName = ContentsHelper.GetAttackStyleIcon(dTUnit.AttackStyle);
-				if (ContainerHelper.IsCondition<int>(formationUnitList, (int formationUnit) => formationUnit == dTUnit.ID))
+				this._unitCardHolderList[i].attributeIcon.spriteName = ContentsHelper.GetAttributeIcon(dtUnit.Attribute);
+				this._unitCardHolderList[i].attackStyleIcon.spriteName = ContentsHelper.GetAttackStyleIcon(dtUnit.AttackStyle);
+				if (ContainerHelper.IsCondition<int>(formationUnitList, (int formationUnit) => formationUnit == dtUnit.ID))
 				{
 					this._unitCardHolderList[i].conditionNode.SetActive(true);
 					this._unitCardHolderList[i].batchedNode.SetActive(true);
 					this._unitCardHolderList[i].exploreNode.SetActive(false);
 				}
-				else if (ContainerHelper.IsCondition<ExploreRuinStageInfo>(ExploreRuinStageInfoList, (ExploreRuinStageInfo exploreInfo) => exploreInfo.unitDataID == dTUnit.ID))
+				else if (ContainerHelper.IsCondition<ExploreRuinStageInfo>(ExploreRuinStageInfoList, (ExploreRuinStageInfo exploreInfo) => exploreInfo.unitDataID == dtUnit.ID))
 				{
 					this._unitCardHolderList[i].conditionNode.SetActive(true);
 					this._unitCardHolderList[i].batchedNode.SetActive(false);
@@ -271,13 +271,13 @@ public class UIFormationPanel : UIBasePanel
 		{
 			return;
 		}
-		float num = 1f / (float)(unitList.Count - 1);
-		float num2 = (float)this._moveUnitCardIndex * num;
-		if (1f < num2)
+		float valuePerStep = 1f / (unitList.Count - 1);
+		float curValue = this._moveUnitCardIndex * valuePerStep;
+		if (1f < curValue)
 		{
-			num2 = 1f;
+			curValue = 1f;
 		}
-		this._CardScrollBar.value = num2;
+		this._CardScrollBar.value = curValue;
 	}
 
 	private void updateCardScrollLabel()
@@ -292,8 +292,8 @@ public class UIFormationPanel : UIBasePanel
 	{
 		User user = World.Inst.GetUser();
 		Formation formation = user.GetFormation();
-		int num = 0;
-		for (int i = 0; i < 4; i++)
+		int totalPower = 0;
+		for (int i = 0; i < FORMATION_UNIT_COUNT; i++)
 		{
 			Unit formationUnit = formation.GetFormationUnit(i);
 			if (formationUnit == null)
@@ -308,23 +308,23 @@ public class UIFormationPanel : UIBasePanel
 				this._formationUnitHolderList[i].unitIcon.enabled = true;
 				this._formationUnitHolderList[i].attackStyleIcon.enabled = true;
 				this._formationUnitHolderList[i].unitLevel.enabled = true;
-				DTUnit dTUnit = DataManager.GetDTUnit(formationUnit.GetDataID());
+				DTUnit dtUnit = DataManager.GetDTUnit(formationUnit.GetDataID());
 				this._formationUnitHolderList[i].unit = formationUnit;
-				this._formationUnitHolderList[i].unitIcon.spriteName = dTUnit.Icon;
-				this._formationUnitHolderList[i].attackStyleIcon.spriteName = ContentsHelper.GetAttackStyleIcon(dTUnit.AttackStyle);
+				this._formationUnitHolderList[i].unitIcon.spriteName = dtUnit.Icon;
+				this._formationUnitHolderList[i].attackStyleIcon.spriteName = ContentsHelper.GetAttackStyleIcon(dtUnit.AttackStyle);
 				this._formationUnitHolderList[i].unitLevel.text = string.Format("LV.{0}", formationUnit.GetLevel());
-				num += formationUnit.GetUnitPower();
+				totalPower += formationUnit.GetUnitPower();
 			}
 		}
-		this._FormationTotalPower.text = num.ToString();
-		DTUnitFormation unitFormation = DataManager.GetUnitFormation(eUnitFormationType.Front);
-		DTUnitFormation unitFormation2 = DataManager.GetUnitFormation(eUnitFormationType.Back);
+		this._FormationTotalPower.text = totalPower.ToString();
+		DTUnitFormation frontFormation = DataManager.GetUnitFormation(eUnitFormationType.Front);
+		DTUnitFormation backFormation = DataManager.GetUnitFormation(eUnitFormationType.Back);
 		this._FormationFrontLevelLabel.text = string.Format("LV.{0}", formation.GetFrontLevel());
-		this._FormationFrontAddBonusLabel.text = string.Format("+{0:F1}%", unitFormation.ValueRise * 100f);
+		this._FormationFrontAddBonusLabel.text = string.Format("+{0:F1}%", frontFormation.ValueRise * 100f);
 		this._FormationFrontBonusLabel.text = string.Format("+{0:F1}%", formation.GetFrontBonus() * 100f);
 		this._FormationFrontLevelupGoldLabel.text = formation.GetNeedFrontLevelupGold().ToString();
 		this._FormationBackLevelLabel.text = string.Format("LV.{0}", formation.GetBackLevel());
-		this._FormationBackAddBonusLabel.text = string.Format("+{0:F1}%", unitFormation2.ValueRise * 100f);
+		this._FormationBackAddBonusLabel.text = string.Format("+{0:F1}%", backFormation.ValueRise * 100f);
 		this._FormationBackBonusLabel.text = string.Format("+{0:F1}%", formation.GetBackBonus() * 100f);
 		this._FormationBackLevelupGoldLabel.text = formation.GetNeedBackLevelupGold().ToString();
 	}
@@ -337,31 +337,31 @@ public class UIFormationPanel : UIBasePanel
 		{
 			return;
 		}
-		float num = 1f / (float)(unitList.Count - 1);
+		float valuePerStep = 1f / (unitList.Count - 1);
 		Log.Debug(LogModule.UIFormation, "UIFormationPanel::OnCardScrollChanged {0} {1} {2} {3}", new object[]{
 			this._CardScrollBar.value,
-			num,
-			this._CardScrollBar.value / num,
-			Mathf.RoundToInt(this._CardScrollBar.value / num)
+			valuePerStep,
+			this._CardScrollBar.value / valuePerStep,
+			Mathf.RoundToInt(this._CardScrollBar.value / valuePerStep)
 		});
-		this._moveUnitCardIndex = Mathf.RoundToInt(this._CardScrollBar.value / num);
+		this._moveUnitCardIndex = Mathf.RoundToInt(this._CardScrollBar.value / valuePerStep);
 		this.updateUnitCard();
 		this.updateCardScrollLabel();
 	}
 
 	public void OnDragCallBack(UIActionDragInfo dragInfo)
 	{
-		Vector3 vector = dragInfo.dragPos - dragInfo.dragStartPos;
+		Vector3 dragVec = dragInfo.dragPos - dragInfo.dragStartPos;
 		if (this._dragType == UIFormationPanel.eDragType.None)
 		{
-			if (Math.Abs(vector.y) < Math.Abs(vector.x))
+			if (Math.Abs(dragVec.y) < Math.Abs(dragVec.x))
 			{
 				this._dragType = UIFormationPanel.eDragType.Card_Move;
 			}
-			else if (vector.y < 0f && dragInfo.uiAction.gameObject != this._CardNode.gameObject)
+			else if (dragVec.y < 0f && dragInfo.uiAction.gameObject != this._CardNode.gameObject)
 			{
 				Unit unit = null;
-				for (int i = 0; i < 5; i++)
+				for (int i = 0; i < UNIT_VISIBLE_CARD_COUNT; i++)
 				{
 					if (this._unitCardHolderList[i].uiAction == dragInfo.uiAction)
 					{
@@ -379,22 +379,22 @@ public class UIFormationPanel : UIBasePanel
 					return;
 				}
 				this._dragType = UIFormationPanel.eDragType.Card_Register;
-				DTUnit dTUnit = DataManager.GetDTUnit(unit.GetDataID());
+				DTUnit dtUnit = DataManager.GetDTUnit(unit.GetDataID());
 				this._dragUnitDataId = unit.GetDataID();
 				this._DragCursor.SetActive(true);
-				this._DragCursor.GetComponent<UISprite>().spriteName = dTUnit.Icon;
+				this._DragCursor.GetComponent<UISprite>().spriteName = dtUnit.Icon;
 			}
 		}
 		switch (this._dragType)
 		{
 		case UIFormationPanel.eDragType.Card_Move:
-			this.rotateCard(vector);
+			this.rotateCard(dragVec);
 			break;
 		case UIFormationPanel.eDragType.Card_Register:
 		{
 			Vector3 dragPos = dragInfo.dragPos;
-			dragPos.x = Mathf.Clamp01(dragPos.x / (float)Screen.width);
-			dragPos.y = Mathf.Clamp01(dragPos.y / (float)Screen.height);
+			dragPos.x = Mathf.Clamp01(dragPos.x / Screen.width);
+			dragPos.y = Mathf.Clamp01(dragPos.y / Screen.height);
 			this._DragCursor.transform.position = UICamera.mainCamera.ViewportToWorldPoint(dragPos);
 			break;
 		}
@@ -457,7 +457,7 @@ public class UIFormationPanel : UIBasePanel
 	public void OnDragUnitCallBack(UIActionDragInfo dragInfo)
 	{
 		Unit unit = null;
-		for (int i = 0; i < 4; i++)
+		for (int i = 0; i < FORMATION_UNIT_COUNT; i++)
 		{
 			if (this._formationUnitHolderList[i].holder == dragInfo.uiAction.gameObject)
 			{
@@ -470,13 +470,13 @@ public class UIFormationPanel : UIBasePanel
 		{
 			return;
 		}
-		DTUnit dTUnit = DataManager.GetDTUnit(unit.GetDataID());
+		DTUnit dtUnit = DataManager.GetDTUnit(unit.GetDataID());
 		this._dragUnitDataId = unit.GetDataID();
 		this._DragCursor.SetActive(true);
-		this._DragCursor.GetComponent<UISprite>().spriteName = dTUnit.Icon;
+		this._DragCursor.GetComponent<UISprite>().spriteName = dtUnit.Icon;
 		Vector3 dragPos = dragInfo.dragPos;
-		dragPos.x = Mathf.Clamp01(dragPos.x / (float)Screen.width);
-		dragPos.y = Mathf.Clamp01(dragPos.y / (float)Screen.height);
+		dragPos.x = Mathf.Clamp01(dragPos.x / Screen.width);
+		dragPos.y = Mathf.Clamp01(dragPos.y / Screen.height);
 		this._DragCursor.transform.position = UICamera.mainCamera.ViewportToWorldPoint(dragPos);
 	}
 
@@ -488,7 +488,7 @@ public class UIFormationPanel : UIBasePanel
 		}
 		User user = World.Inst.GetUser();
 		Formation formation = user.GetFormation();
-		bool flag = false;
+		bool isDropOnSlot = false;
 		RaycastHit raycastHit;
 		Camera mainCamera = UICamera.mainCamera;
 		Ray ray = mainCamera.ScreenPointToRay(dragInfo.dragPos);
@@ -498,13 +498,13 @@ public class UIFormationPanel : UIBasePanel
 			{
 				if (this._formationUnitHolderList[i].holder == raycastHit.collider.gameObject)
 				{
-					flag = true;
+					isDropOnSlot = true;
 					formation.RequestRegisterFormationUnit(this._dragUnitDataId, i);
 					break;
 				}
 			}
 		}
-		if (!flag)
+		if (!isDropOnSlot)
 		{
 			formation.RequestRegisterFormationUnit(0, this._dragUnitFormationIndex);
 		}
@@ -521,14 +521,14 @@ public class UIFormationPanel : UIBasePanel
 	{
 		User user = World.Inst.GetUser();
 		List<Unit> unitList = user.GetUnitList();
-		float num = dragVec.x - this._lastDragPosX;
+		float moveX = dragVec.x - this._lastDragPosX;
 		if (this._lastDragPosX == 0f)
 		{
 			this._accumulateLerpValue = 0f;
 		}
 		this._lastDragPosX = dragVec.x;
-		float num2 = num / 100f;
-		this._accumulateLerpValue += num2;
+		float lerpValue = moveX / 100f;
+		this._accumulateLerpValue += lerpValue;
 		if (this._accumulateLerpValue < -0.5f && unitList.Count - 1 <= this._moveUnitCardIndex)
 		{
 			this._accumulateLerpValue = -0.5f;
@@ -559,36 +559,36 @@ public class UIFormationPanel : UIBasePanel
 		}
 		if (0f < this._accumulateLerpValue)
 		{
-			for (int i = 0; i < 5; i++)
+			for (int i = 0; i < UNIT_VISIBLE_CARD_COUNT; i++)
 			{
-				float num3 = this._accumulateLerpValue;
-				int num4 = i;
-				if (num4 == 4)
+				float newLerpValue = this._accumulateLerpValue;
+				int transIdx = i;
+				if (transIdx == UNIT_VISIBLE_CARD_COUNT - 1)
 				{
-					num4 = 3;
-					num3 += 1f;
+					transIdx = UNIT_VISIBLE_CARD_COUNT - 2;
+					newLerpValue += 1f;
 				}
-				Transform transform = this._unitCardHolderList[i].holder.transform;
-				transform.localPosition = Vector3.SlerpUnclamped(this._initCardTranInfoList[num4].localPos, this._initCardTranInfoList[num4 + 1].localPos, num3);
-				transform.localScale = Vector3.LerpUnclamped(this._initCardTranInfoList[num4].localScale, this._initCardTranInfoList[num4 + 1].localScale, num3);
-				transform.localRotation = Quaternion.SlerpUnclamped(this._initCardTranInfoList[num4].localRotation, this._initCardTranInfoList[num4 + 1].localRotation, num3);
+				Transform trans = this._unitCardHolderList[i].holder.transform;
+				trans.localPosition = Vector3.SlerpUnclamped(this._initCardTranInfoList[transIdx].localPos, this._initCardTranInfoList[transIdx + 1].localPos, newLerpValue);
+				trans.localScale = Vector3.LerpUnclamped(this._initCardTranInfoList[transIdx].localScale, this._initCardTranInfoList[transIdx + 1].localScale, newLerpValue);
+				trans.localRotation = Quaternion.SlerpUnclamped(this._initCardTranInfoList[transIdx].localRotation, this._initCardTranInfoList[transIdx + 1].localRotation, newLerpValue);
 			}
 		}
 		else
 		{
-			for (int j = 0; j < 5; j++)
+			for (int j = 0; j < UNIT_VISIBLE_CARD_COUNT; j++)
 			{
-				float num5 = -this._accumulateLerpValue;
-				int num6 = j;
-				if (num6 == 0)
+				float newLerpValue = -this._accumulateLerpValue;
+				int transIdx = j;
+				if (transIdx == 0)
 				{
-					num6 = 1;
-					num5 += 1f;
+					transIdx = 1;
+					newLerpValue += 1f;
 				}
-				Transform transform2 = this._unitCardHolderList[j].holder.transform;
-				transform2.localPosition = Vector3.SlerpUnclamped(this._initCardTranInfoList[num6].localPos, this._initCardTranInfoList[num6 - 1].localPos, num5);
-				transform2.localScale = Vector3.LerpUnclamped(this._initCardTranInfoList[num6].localScale, this._initCardTranInfoList[num6 - 1].localScale, num5);
-				transform2.localRotation = Quaternion.SlerpUnclamped(this._initCardTranInfoList[num6].localRotation, this._initCardTranInfoList[num6 - 1].localRotation, num5);
+				Transform trans = this._unitCardHolderList[j].holder.transform;
+				trans.localPosition = Vector3.SlerpUnclamped(this._initCardTranInfoList[transIdx].localPos, this._initCardTranInfoList[transIdx - 1].localPos, newLerpValue);
+				trans.localScale = Vector3.LerpUnclamped(this._initCardTranInfoList[transIdx].localScale, this._initCardTranInfoList[transIdx - 1].localScale, newLerpValue);
+				trans.localRotation = Quaternion.SlerpUnclamped(this._initCardTranInfoList[transIdx].localRotation, this._initCardTranInfoList[transIdx - 1].localRotation, newLerpValue);
 			}
 		}
 	}
@@ -629,28 +629,28 @@ public class UIFormationPanel : UIBasePanel
 
 	public void OnHoldUnit(UIAction uiAction)
 	{
-		int num = -1;
+		int holderIndex = -1;
 		for (int i = 0; i < this._unitCardHolderList.Length; i++)
 		{
 			if (this._unitCardHolderList[i].uiAction == uiAction)
 			{
-				num = i;
+				holderIndex = i;
 				break;
 			}
 		}
-		if (num == -1)
+		if (holderIndex == -1)
 		{
 			return;
 		}
 		SBehaviourSingleton<UIManager>.Inst.OpenEventPanel<UIUnitInfoPopUpPanel>(new object[]{
-			this._unitCardHolderList[num].unit.GetDataID()
+			this._unitCardHolderList[holderIndex].unit.GetDataID()
 		});
 	}
 
 	public void OnHoldFormationUnit(UIAction uiAction)
 	{
 		Unit unit = null;
-		for (int i = 0; i < 4; i++)
+		for (int i = 0; i < FORMATION_UNIT_COUNT; i++)
 		{
 			if (this._formationUnitHolderList[i].holder == uiAction.gameObject)
 			{
